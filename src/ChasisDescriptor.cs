@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[DisallowMultipleComponent]
+public class ChasisDescriptor : BaseVehicleDescriptor
+{
+    public Transform chasis;
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "ParticlesParameters", menuName = "ScriptableObject/ParticlesParameters", order = 1)]
+public class ParticlesParameters : ScriptableObject
+{
+    public float particleWeight;
+}

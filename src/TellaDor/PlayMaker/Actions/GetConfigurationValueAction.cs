@@ -1,0 +1,21 @@
+using HutongGames.PlayMaker;
+using UnityEngine;
+
+namespace TellaDor.PlayMaker.Actions
+{
+    [ActionCategory("JALTALOR Configuration")]
+    public class GetConfigurationValueAction : BaseConfigurationAction
+    {
+        public string configurationKey;
+
+        public FsmString storeConfigurationValueIn;
+
+        public override void OnEnter()
+        {
+            string c;
+            this.Configuration.TryGetValue(configurationKey, out c);
+            this.storeConfigurationValueIn.Value = c;
+            Finish();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace TellaDor.Services.Infraction
+{
+    public class InfractionFilter : ScriptableObject
+    {
+        public List<InfractionId> ApplicableInfractions;
+    }
+}

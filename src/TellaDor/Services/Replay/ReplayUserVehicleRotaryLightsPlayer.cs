@@ -1,0 +1,78 @@
+using System.IO;
+using Preconditions;
+using TellaDor.Services.Replay.DataTypes;
+using UnityEngine;
+using Zenject;
+
+namespace TellaDor.Services.Replay
+{
+    public class ReplayUserVehicleRotaryLightsPlayer : ReplayBasePlayer<ReplayBoolData>
+    {
+        [Inject]
+        private ISceneReplayService replayService;
+
+        private VehicleLightsDescriptor vehicleLightsDescriptor;
+        private int vehicleId;
+        private bool placedLights = false;
+        private Animator _animator;
+        private GameObject vehicle;
+
+        public override void InitPlayer()
+        {
+            vehicleLightsDescriptor = GetComponent<VehicleLightsDescriptor>();
+        }
+
+        public override void LoadDefaultData(BinaryReader reader)
+        {
+            vehicleId = reader.ReadInt32();
+        }
+
+        protected override void DoDestroy()
+        {
+        }
+
+        public override void Play(int index)
+        {
+            if (!placedLights)
+            {
+                PositioningRotaryLights();
+            }
+
+            if (ObjectUtil.IsNull(vehicle))
+            {
+                vehicle = replayService.GetReplayObjectById(vehicleId);
+                _animator = vehicle.GetComponentInChildren<Animator>();
+            }
+
+            var currentStatus = RecordData.Get(index);
+
+            if (_animator != null)
+            {
+                SetLocalAnimator(_animator.GetLayerIndex("RotativeLight"), currentStatus);
+            }
+            
+        }
+
+        private void SetLocalAnimator(int layer, ReplayBoolData currentStatus)
+        {
+            _animator.SetBool("Rotate", currentStatus.Status);
+        }
+
+        private void PositioningRotaryLights()
+        {
+            placedLights = true;
+            var vehicleDescriptorlayer = replayService.GetReplayObjectById(vehicleId)
+                .GetComponent<SelectionRotatingLightContainerDescriptor>();
+            if (ObjectUtil.IsNotNull(vehicleDescriptorlayer))
+            {
+                for (int i = 0; i < vehicleDescriptorlayer.selectionRotatingLightContainers.Count; i++)
+                {
+                    vehicleLightsDescriptor.RotatingLights[i].transform.SetParent(vehicleDescriptorlayer
+                        .selectionRotatingLightContainers[i]);
+                    vehicleLightsDescriptor.RotatingLights[i].transform.localPosition = Vector3.zero;
+                    vehicleLightsDescriptor.RotatingLights[i].transform.localRotation = Quaternion.identity;
+                }
+            }
+        }
+    }
+}
