@@ -1,0 +1,14 @@
+/// <summary>Null checks that also see a destroyed Unity object as null.</summary>
+public static class ObjectUtil
+{
+    public static bool IsNull(object obj)
+    {
+        UnityEngine.Object unityObject = obj as UnityEngine.Object;
+        return obj == null || (!ReferenceEquals(unityObject, null) && unityObject == null);
+    }
+
+    public static bool IsNotNull(object obj)
+    {
+        return !IsNull(obj);
+    }
+}

@@ -1,0 +1,8 @@
+namespace TellaDor.Configuration
+{
+    public interface IConfiguration
+    {
+        bool TryGetValue<T>(string key, out T value);
+        string GetValue(string key);
+    }
+}

@@ -1,0 +1,42 @@
+using System.IO;
+using TellaDor.Configuration;
+using TellaDor.LevelManager;
+using TellaDor.Services;
+using TellaDor.SimulatorModes;
+using UnityEngine;
+using VehicleDynamics;
+using Zenject;
+
+namespace TellaDor
+{
+    /// <summary>
+    /// The framework's installer: reads the settings file, sets the seat (SimMode), binds the framework services,
+    /// then runs the product's installer found on the same GameObject.
+    /// </summary>
+    public class JALTALORMonoInstaller : MonoInstaller
+    {
+        public static IConfiguration Configuration { get; private set; }
+        public static ISimulatorModes SimMode { get; private set; }
+
+        [Tooltip("Settings file, relative to the application's data folder")]
+        public string settingsFile = "SimuMine.cfg";
+
+        public override void InstallBindings()
+        {
+            Configuration = new FileConfiguration(Path.Combine(Application.dataPath, settingsFile));
+            SimMode = new SimulatorModeService(Configuration);
+
+            Container.Bind<IConfiguration>().FromInstance(Configuration);
+            Container.Bind<ISimulatorModes>().FromInstance(SimMode);
+            Container.Bind<IContextService>().To<ContextService>().AsSingle();
+            Container.BindInterfacesTo<VehicleService>().AsSingle();
+
+            ProductInstaller productInstaller = GetComponent<ProductInstaller>();
+            if (productInstaller != null)
+            {
+                Container.Inject(productInstaller);
+                productInstaller.InstallBindings();
+            }
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace TellaDor.SimulatorModes
+{
+    public interface ISimulatorModes
+    {
+        bool IsInstructorMode();
+        bool IsSimulationMode();
+        bool IsReplayMode();
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+using TellaDor.Configuration;
+
+namespace TellaDor.SimulatorModes
+{
+    /// <summary>The seat named by the settings key "SimMode" (Simulator when the key is missing).</summary>
+    public class SimulatorModeService : ISimulatorModes
+    {
+        public Mode Mode { get; private set; }
+
+        public SimulatorModeService(IConfiguration configuration)
+        {
+            string mode;
+            Mode = configuration.TryGetValue("SimMode", out mode) ? (Mode)Enum.Parse(typeof(Mode), mode, true) : Mode.Simulator;
+        }
+
+        public bool IsInstructorMode()
+        {
+            return Mode == Mode.Instructor;
+        }
+
+        public bool IsSimulationMode()
+        {
+            return Mode == Mode.Simulator;
+        }
+
+        public bool IsReplayMode()
+        {
+            return Mode == Mode.Replay;
+        }
+    }
+}

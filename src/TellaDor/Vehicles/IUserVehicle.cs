@@ -1,0 +1,7 @@
+namespace TellaDor.Vehicles
+{
+    /// <summary>A vehicle that a user drives; IVehicleService.MainVehicle is the trainee's.</summary>
+    public interface IUserVehicle
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+using TellaDor.Vehicles;
+
+namespace VehicleDynamics
+{
+    public interface IVehicleService
+    {
+        IUserVehicle MainVehicle { get; }
+        void SubscribeVehicleReady(Action callback);
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Generic;
+using TellaDor.Vehicles;
+using Zenject;
+
+namespace VehicleDynamics
+{
+    /// <summary>Creates the main vehicle through the bound factory and tells the subscribers when it is ready.</summary>
+    public class VehicleService : IVehicleService, IInitializable
+    {
+        private const int MainVehicleId = 0;
+
+        [InjectOptional] private IFactory<int, Action<IUserVehicle>, IUserVehicle> _factory;
+
+        private readonly List<Action> _readyCallbacks = new List<Action>();
+
+        public IUserVehicle MainVehicle { get; private set; }
+
+        public void Initialize()
+        {
+            if (_factory != null)
+            {
+                _factory.Create(MainVehicleId, OnVehicleCreated);
+            }
+        }
+
+        public void SubscribeVehicleReady(Action callback)
+        {
+            if (MainVehicle != null)
+            {
+                callback();
+                return;
+            }
+            _readyCallbacks.Add(callback);
+        }
+
+        private void OnVehicleCreated(IUserVehicle vehicle)
+        {
+            MainVehicle = vehicle;
+            foreach (Action callback in _readyCallbacks.ToArray())
+            {
+                callback();
+            }
+            _readyCallbacks.Clear();
+        }
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.Linq;
+using TellaDor.Vehicles;
+using UnityEngine;
+using Zenject;
+
+namespace VehicleFactory
+{
+    /// <summary>Spawns the AGX user vehicle of an id: takes its layout from the scene, injects it and hands it to the callback.</summary>
+    public class AlgoryxUserVehicleFactory : IFactory<int, Action<IUserVehicle>, IUserVehicle>
+    {
+        [Inject] private DiContainer _container;
+
+        public IUserVehicle Create(int id, Action<IUserVehicle> onCreated)
+        {
+            UserVehicle vehicle = UnityEngine.Object.FindObjectsOfType<UserVehicle>().FirstOrDefault(v => v.Id == id);
+            if (vehicle == null)
+            {
+                Debug.LogError("AlgoryxUserVehicleFactory: no user vehicle with id " + id + " in the scene");
+                return null;
+            }
+            _container.InjectGameObject(vehicle.gameObject);
+            onCreated?.Invoke(vehicle);
+            return vehicle;
+        }
+    }
+}

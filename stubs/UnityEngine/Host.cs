@@ -1,0 +1,270 @@
+// Stand-in for what the Unity engine does on its own: the scene, the messages it calls by name, the frame loop, coroutines, Invoke timers, Time.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float deltaTime { get; internal set; }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float unscaledDeltaTime { get { return deltaTime; } }
+        public static float time { get; internal set; }
+        public static float fixedTime { get; internal set; }
+        public static float timeSinceLevelLoad { get { return time; } }
+        public static float realtimeSinceStartup { get { return time; } }
+        public static float timeScale { get; set; } = 1f;
+        public static int frameCount { get; internal set; }
+    }
+
+    public class YieldInstruction { }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour owner;
+        internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
+        internal object waitingOn;
+        internal bool done;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
+    }
+
+    public class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+        internal float until = float.NaN;
+        public WaitForSeconds(float seconds) { this.seconds = seconds; }
+    }
+
+    public class WaitForSecondsRealtime : WaitForSeconds
+    {
+        public WaitForSecondsRealtime(float time) : base(time) { }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForFixedUpdate : YieldInstruction { }
+
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public void Reset() { }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
+        public override bool keepWaiting { get { return !_predicate(); } }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
+        public override bool keepWaiting { get { return _predicate(); } }
+    }
+
+    public static class Host
+    {
+        private class Timer { public MonoBehaviour target; public string method; public float at; public float repeat; }
+
+        private static readonly List<GameObject> scene = new List<GameObject>();
+        private static readonly List<Coroutine> coroutines = new List<Coroutine>();
+        private static readonly List<Timer> timers = new List<Timer>();
+        private static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Behaviour> started = new List<Behaviour>();
+        private static readonly Dictionary<(Type, string), MethodInfo> messageCache = new Dictionary<(Type, string), MethodInfo>();
+
+        /// <summary>Called inside each fixed step after FixedUpdate, as a physics engine steps (AGX registers here).</summary>
+        public static event Action PhysicsStep;
+        /// <summary>Called by Clear, so that stand-ins with static state start anew.</summary>
+        public static event Action Cleared;
+
+        public static string ActiveSceneName { get; set; } = "SampleScene";
+        public static IEnumerable<GameObject> Scene { get { return scene.Where(g => !g.destroyed); } }
+
+        /// <summary>Destroys every object and resets the time, as loading an empty scene would.</summary>
+        public static void Clear()
+        {
+            foreach (var go in scene.ToList()) DestroyNow(go);
+            scene.Clear(); coroutines.Clear(); timers.Clear(); pendingDestroys.Clear(); started.Clear();
+            Time.time = 0; Time.fixedTime = 0; Time.deltaTime = 0; Time.frameCount = 0;
+            Input.Clear();
+            Gizmos.Drawings.Clear();
+            ActiveSceneName = "SampleScene";
+            Cleared?.Invoke();
+        }
+
+        internal static void Register(GameObject go) { scene.Add(go); }
+
+        internal static IEnumerable<Object> FindObjects(Type type)
+        {
+            return scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => c != null && type.IsInstanceOfType(c)).Cast<Object>();
+        }
+
+        internal static void Added(Component component)
+        {
+            if (component.gameObject.activeInHierarchy && component is Behaviour b) Wake(b);
+        }
+
+        internal static void Activate(GameObject go)
+        {
+            foreach (var b in go.transform.GetComponentsInChildren<Behaviour>(true).Where(x => x.gameObject.activeInHierarchy))
+            {
+                if (!b.awoken) Wake(b);
+                else if (b.enabled) Send(b, "OnEnable");
+            }
+        }
+
+        private static void Wake(Behaviour b)
+        {
+            b.awoken = true;
+            Send(b, "Awake");
+            if (b.enabled && !b.destroyed && b.gameObject.activeInHierarchy) Send(b, "OnEnable");
+        }
+
+        /// <summary>Calls a message by name (public or not, declared in the class or a base class), as Unity does.</summary>
+        public static void Send(object target, string message)
+        {
+            var method = Find(target.GetType(), message);
+            if (method == null) return;
+            try { method.Invoke(target, null); }
+            catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        }
+
+        public static bool Has(object target, string message) { return Find(target.GetType(), message) != null; }
+
+        private static MethodInfo Find(Type type, string message)
+        {
+            if (messageCache.TryGetValue((type, message), out var cached)) return cached;
+            MethodInfo found = null;
+            for (var t = type; t != null && found == null; t = t.BaseType)
+                found = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+            messageCache[(type, message)] = found;
+            return found;
+        }
+
+        private static List<Behaviour> Live()
+        {
+            return scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Behaviour>().ToList()).Where(b => b.isActiveAndEnabled).ToList();
+        }
+
+        /// <summary>Steps one frame: Start where due, fixed step (FixedUpdate, physics), Update, coroutines, Invoke timers, LateUpdate, deferred Destroy.</summary>
+        public static void Step()
+        {
+            Time.deltaTime = Time.fixedDeltaTime;
+            Time.frameCount++;
+            RunStarts();
+            Time.fixedTime += Time.fixedDeltaTime;
+            foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "FixedUpdate");
+            PhysicsStep?.Invoke();
+            AdvanceCoroutines(w => w is WaitForFixedUpdate);
+            Time.time += Time.deltaTime;
+            RunStarts();
+            foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "Update");
+            AdvanceCoroutines(w => w == null || (w is WaitForSeconds s && Time.time >= s.until) || (w is Coroutine c && c.done));
+            foreach (var t in timers.Where(t => Time.time >= t.at - 1e-5f).ToList())
+            {
+                if (t.target == null) { timers.Remove(t); continue; }
+                if (t.repeat > 0) t.at += t.repeat; else timers.Remove(t);
+                Send(t.target, t.method);
+            }
+            foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "LateUpdate");
+            AdvanceCoroutines(w => w is WaitForEndOfFrame);
+            foreach (var d in pendingDestroys.Where(p => Time.time >= p.Value - 1e-5f).ToList())
+            {
+                pendingDestroys.Remove(d);
+                DestroyNow(d.Key);
+            }
+            Input.EndFrame();
+        }
+
+        public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
+
+        private static void RunStarts()
+        {
+            foreach (var b in Live().Where(b => !started.Contains(b)))
+            {
+                started.Add(b);
+                Send(b, "Start");
+            }
+        }
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            var co = new Coroutine(owner, routine);
+            coroutines.Add(co);
+            Resume(co);
+            return co;
+        }
+
+        internal static void StopCoroutine(Coroutine co) { if (co != null) { co.done = true; coroutines.Remove(co); } }
+        internal static void StopCoroutines(MonoBehaviour owner) { foreach (var co in coroutines.Where(c => c.owner == owner).ToList()) StopCoroutine(co); }
+
+        private static void AdvanceCoroutines(Func<object, bool> ready)
+        {
+            foreach (var co in coroutines.ToList())
+            {
+                if (co.done) continue;
+                if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { StopCoroutine(co); continue; }
+                var w = co.waitingOn;
+                if (w is CustomYieldInstruction custom) { if (!custom.keepWaiting && ready(null)) Resume(co); }
+                else if (ready(w)) Resume(co);
+            }
+        }
+
+        private static void Resume(Coroutine co)
+        {
+            while (co.stack.Count > 0)
+            {
+                var top = co.stack.Peek();
+                if (!top.MoveNext()) { co.stack.Pop(); continue; }
+                var current = top.Current;
+                if (current is WaitForSeconds s) s.until = Time.time + s.seconds;
+                if (current is IEnumerator nested && !(current is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
+                co.waitingOn = current;
+                return;
+            }
+            co.done = true;
+            coroutines.Remove(co);
+        }
+
+        internal static void Invoke(MonoBehaviour target, string method, float delay, float repeat)
+        {
+            timers.Add(new Timer { target = target, method = method, at = Time.time + delay, repeat = repeat });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour target, string method) { timers.RemoveAll(t => t.target == target && (method == null || t.method == method)); }
+        internal static bool IsInvoking(MonoBehaviour target, string method) { return timers.Any(t => t.target == target && t.method == method); }
+
+        internal static void DestroyLater(Object obj, float delay = 0f) { pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay)); }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj.destroyed) return;
+            if (obj is GameObject go)
+            {
+                foreach (var child in go.transform.children.ToList()) DestroyNow(child.gameObject);
+                foreach (var c in go.components.ToList().Skip(1).Reverse()) DestroyNow(c);
+                go.destroyed = true;
+                if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+                scene.Remove(go);
+                return;
+            }
+            if (obj is Transform t) { DestroyNow(t.gameObject); return; }
+            if (obj is Behaviour b && b.isActiveAndEnabled && b.awoken) Send(b, "OnDisable");
+            if (obj is Component comp && (!(obj is Behaviour beh) || beh.awoken)) Send(comp, "OnDestroy");
+            if (obj is ScriptableObject) Send(obj, "OnDestroy");
+            obj.destroyed = true;
+            if (obj is Component removed) removed.gameObject.components.Remove(removed);
+            coroutines.RemoveAll(c => ReferenceEquals(c.owner, obj));
+            timers.RemoveAll(x => ReferenceEquals(x.target, obj));
+            started.Remove(obj as Behaviour);
+        }
+    }
+}

@@ -1,0 +1,45 @@
+// Stand-in for Zenject's MonoInstaller and SceneContext: runs the installers, injects the scene, then Initialize and each frame Tick.
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace Zenject
+{
+    public abstract class MonoInstaller : MonoBehaviour
+    {
+        [Inject] protected DiContainer Container { get; set; }
+
+        public virtual void InstallBindings() { }
+    }
+
+    public class SceneContext : MonoBehaviour
+    {
+        private List<ITickable> _tickables = new List<ITickable>();
+
+        /// <summary>The installers the scene lists for this context (Zenject's inspector list); unset, those on its GameObject.</summary>
+        public List<MonoInstaller> Installers { get; set; }
+        public DiContainer Container { get; private set; }
+        public bool HasInstalled { get; private set; }
+
+        /// <summary>Installs the bindings, injects every MonoBehaviour in the scene, then initializes (Zenject's Run).</summary>
+        public void Run()
+        {
+            Container = new DiContainer();
+            Container.Bind<SceneContext>().FromInstance(this);
+            foreach (var installer in Installers ?? GetComponents<MonoInstaller>().ToList())
+            {
+                Container.Inject(installer);
+                installer.InstallBindings();
+            }
+            HasInstalled = true;
+            foreach (var root in Host.Scene.Where(g => g.transform.parent == null).ToList()) Container.InjectGameObject(root);
+            foreach (var initializable in Container.ResolveAll<IInitializable>()) initializable.Initialize();
+            _tickables = Container.ResolveAll<ITickable>();
+        }
+
+        private void Update()
+        {
+            foreach (var tickable in _tickables) tickable.Tick();
+        }
+    }
+}
