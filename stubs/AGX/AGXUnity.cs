@@ -1,9 +1,55 @@
-// Stand-in for AGX Dynamics for Unity (AGXUnity): component names the project uses; no physics.
+// Stand-in for AGX Dynamics for Unity (AGXUnity): the components the project uses, keeping their state; no physics solver.
 using UnityEngine;
 
 namespace AGXUnity
 {
-    public class ScriptComponent : MonoBehaviour { }
+    public class ScriptComponent : MonoBehaviour
+    {
+        protected agxSDK.Simulation GetSimulation()
+        {
+            return Simulation.Instance.Native;
+        }
+    }
+
+    /// <summary>The scene's AGX simulation: one a scene, made on first use, stepped by the host inside the fixed step.</summary>
+    public class Simulation : ScriptComponent
+    {
+        private static Simulation _instance;
+
+        static Simulation()
+        {
+            Host.Cleared += () => _instance = null;
+        }
+
+        public static Simulation Instance
+        {
+            get
+            {
+                if (_instance == null) _instance = new GameObject("AGXUnity.Simulation").AddComponent<Simulation>();
+                return _instance;
+            }
+        }
+
+        public agxSDK.Simulation Native { get; } = new agxSDK.Simulation();
+    }
+
+    /// <summary>A float that AGX computes or the user sets.</summary>
+    public class FloatValue
+    {
+        public float Value { get; set; }
+    }
+
+    public class MassProperties
+    {
+        public FloatValue Mass { get; } = new FloatValue();
+    }
+
+    public class RigidBody : ScriptComponent
+    {
+        public MassProperties MassProperties { get; } = new MassProperties();
+        /// <summary>Set by the host: what the solver would compute.</summary>
+        public Vector3 LinearVelocity { get; set; }
+    }
 }
 
 namespace AGXUnity.Model

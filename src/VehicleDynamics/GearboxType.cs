@@ -1,0 +1,8 @@
+namespace VehicleDynamics
+{
+    public enum GearboxType
+    {
+        Automatic,
+        Manual
+    }
+}

@@ -1,0 +1,9 @@
+using VehicleDynamics.ComponentBasedModel;
+
+namespace VehicleDynamics
+{
+    public class RabbitTurtleComponent : BaseVehicleComponent, IRabbitTurtleComponent
+    {
+        public bool IsRabbitModeActive { get; set; }
+    }
+}
