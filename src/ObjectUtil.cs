@@ -1,13 +1,13 @@
 /// <summary>Null checks that also see a destroyed Unity object as null.</summary>
 public static class ObjectUtil
 {
-    public static bool IsNull(object obj)
+    public static bool IsNull(this object obj)
     {
         UnityEngine.Object unityObject = obj as UnityEngine.Object;
         return obj == null || (!ReferenceEquals(unityObject, null) && unityObject == null);
     }
 
-    public static bool IsNotNull(object obj)
+    public static bool IsNotNull(this object obj)
     {
         return !IsNull(obj);
     }

@@ -1,4 +1,4 @@
-// Namespaces of the TellaDor framework that SimuMineProductInstaller imports and whose types are not part of this
+// Namespaces that SimuMineProductInstaller and LaunchUpdateAction import and whose types are not part of this
 // program: each holds one empty marker so that the imports resolve.
 namespace TellaDor.Analysis { internal static class NamespaceMarker { } }
 namespace TellaDor.Penalties { internal static class NamespaceMarker { } }
@@ -7,3 +7,4 @@ namespace TellaDor.Tasks.Scoring { internal static class NamespaceMarker { } }
 namespace TellaDor.DynamicObjects { internal static class NamespaceMarker { } }
 namespace TellaDor.Services.Deformation.Operations { internal static class NamespaceMarker { } }
 namespace TellaDor.Services.Orchestrator.Plugins.ObjectsCreationPlugin { internal static class NamespaceMarker { } }
+namespace DynamicTerrain.Components { internal static class NamespaceMarker { } }

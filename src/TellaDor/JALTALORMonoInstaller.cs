@@ -1,7 +1,10 @@
 using System.IO;
 using TellaDor.Configuration;
+using TellaDor.Exceptions;
 using TellaDor.LevelManager;
+using TellaDor.PlayMaker;
 using TellaDor.Services;
+using TellaDor.Services.TrainingManager;
 using TellaDor.SimulatorModes;
 using UnityEngine;
 using VehicleDynamics;
@@ -29,6 +32,11 @@ namespace TellaDor
             Container.Bind<IConfiguration>().FromInstance(Configuration);
             Container.Bind<ISimulatorModes>().FromInstance(SimMode);
             Container.Bind<IContextService>().To<ContextService>().AsSingle();
+            Container.Bind<ITrainingManagerGlobalService>().To<TrainingManagerGlobalService>().AsSingle();
+            Container.BindInterfacesTo<OrchestratorService>().AsSingle();
+            Container.Bind<ICoroutineService>().To<CoroutineService>().FromNewComponentOnNewGameObject().AsSingle();
+            Container.Bind<ErrorResolver>().AsSingle();
+            Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             Container.BindInterfacesTo<VehicleService>().AsSingle();
 
             ProductInstaller productInstaller = GetComponent<ProductInstaller>();

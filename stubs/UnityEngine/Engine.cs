@@ -39,7 +39,7 @@ namespace UnityEngine
         internal static void Raise(string text, LogType type) { logMessageReceived?.Invoke(text, "", type); }
         public static void Quit() { QuitRequested = true; }
         public static void OpenURL(string url) { LastOpenedURL = url; }
-        internal static void Reset() { QuitRequested = false; LastOpenedURL = null; }
+        internal static void Reset() { QuitRequested = false; LastOpenedURL = null; dataPath = AppContext.BaseDirectory; }
     }
 
     public static class JsonUtility

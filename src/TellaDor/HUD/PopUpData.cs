@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace TellaDor.HUD
+{
+    /// <summary>What a popup screen shows.</summary>
+    public class PopUpData : ScriptableObject
+    {
+        public string title;
+        public string message;
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace TellaDor.Services
+{
+    public class CoroutineService : MonoBehaviour, ICoroutineService
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace TellaDor.Services.TrainingManager
+{
+    public interface ITrainingManagerGlobalService
+    {
+        void Clear();
+    }
+}
