@@ -19,6 +19,7 @@ namespace AGXUnity
         static Simulation()
         {
             Host.Cleared += () => _instance = null;
+            Host.PhysicsStep += () => { if (_instance != null) _instance.ContactCallbacks.Step(); };
         }
 
         public static Simulation Instance
@@ -31,6 +32,7 @@ namespace AGXUnity
         }
 
         public agxSDK.Simulation Native { get; } = new agxSDK.Simulation();
+        public ContactEventHandler ContactCallbacks { get; } = new ContactEventHandler();
     }
 
     /// <summary>A float that AGX computes or the user sets.</summary>
@@ -49,6 +51,7 @@ namespace AGXUnity
         public MassProperties MassProperties { get; } = new MassProperties();
         /// <summary>Set by the host: what the solver would compute.</summary>
         public Vector3 LinearVelocity { get; set; }
+        public Vector3 AngularVelocity { get; set; }
     }
 }
 

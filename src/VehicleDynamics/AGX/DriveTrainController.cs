@@ -34,6 +34,11 @@ namespace VehicleDynamics.AGX
             return _combustionEngine != null ? (float)_combustionEngine.getRPM() : 0f;
         }
 
+        public virtual bool IsGoingForward()
+        {
+            return GetCurrentSpeed() > 0;
+        }
+
         /// <summary>Speed in km/h.</summary>
         public abstract float GetCurrentSpeed();
     }

@@ -1,0 +1,7 @@
+namespace VehicleDynamics.AGX
+{
+    public interface ISteer
+    {
+        float NormalizedSteer { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VehicleDynamics
+{
+    /// <summary>A machine with a bucket.</summary>
+    public interface IBucket
+    {
+    }
+}

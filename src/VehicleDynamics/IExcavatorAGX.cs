@@ -1,0 +1,7 @@
+namespace VehicleDynamics
+{
+    public interface IExcavatorAGX
+    {
+        float RawSwingValue { get; }
+    }
+}
