@@ -310,7 +310,7 @@ public class BackhoeLoaderDriveTrain : DriveTrainController, IThrotle, ITraction
         float brakeTorqueFront = handBrake ? 500000 : value * 250000;
         float brakeTorqueRear = handBrake ? 500000 : value * 350000;
 
-        ApplyBrakeTorque(brakeTorqueRear, brakeTorqueFront, value, handBrake);
+        ApplyBrakeTorque(brakeTorqueFront, brakeTorqueRear, value, handBrake);
         brakeValue = value;
     }
 

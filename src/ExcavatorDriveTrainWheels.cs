@@ -17,6 +17,7 @@ using Constraint = AGXUnity.Constraint;
 using Gear = agxDriveTrain.Gear;
 using Math = System.Math;
 using Rigidbody = AGXUnity.RigidBody;
+using RangeReal = agx.RangeReal;
 using Vector3 = UnityEngine.Vector3;
 
 public class ExcavatorDriveTrainWheels : DriveTrainController, ITracksAGX

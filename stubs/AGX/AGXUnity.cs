@@ -5,6 +5,11 @@ namespace AGXUnity
 {
     public class ScriptComponent : MonoBehaviour
     {
+        public T GetInitialized<T>() where T : ScriptComponent
+        {
+            return GetComponent<T>();
+        }
+
         protected agxSDK.Simulation GetSimulation()
         {
             return Simulation.Instance.Native;
@@ -53,6 +58,20 @@ namespace AGXUnity
         public Vector3 LinearVelocity { get; set; }
         public Vector3 AngularVelocity { get; set; }
     }
+}
+
+namespace AGXUnity
+{
+    public class ContactMaterial : ScriptableObject
+    {
+        public Vector2 FrictionCoefficients { get; set; }
+    }
+}
+
+namespace AGXUnity.Utils
+{
+    // The project imports this namespace; its helpers come with the parts that call them.
+    internal static class NamespaceMarker { }
 }
 
 namespace AGXUnity.Model

@@ -99,7 +99,18 @@ namespace agx
         public Prismatic asPrismatic() { return this as Prismatic; }
     }
 
-    public class Hinge : Constraint { }
+    public class Hinge : Constraint
+    {
+        private readonly Motor1D _motor = new Motor1D();
+
+        public Hinge() { }
+        public Hinge(RigidBody body, Frame frame) { Body = body; Frame = frame; }
+
+        public RigidBody Body { get; private set; }
+        public Frame Frame { get; private set; }
+        public Motor1D getMotor1D() { return _motor; }
+    }
+
     public class Prismatic : Constraint { }
     public class CylindricalJoint : Constraint { }
 

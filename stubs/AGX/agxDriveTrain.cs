@@ -2,7 +2,7 @@
 // them; what the solver would compute (engine rpm, air flow) is set by the host.
 namespace agxDriveTrain
 {
-    public class Gear
+    public class Gear : agxPowerLine.Unit
     {
         private double _ratio = 1;
 
@@ -21,7 +21,7 @@ namespace agxDriveTrain
         public int getGear() { return _gear; }
     }
 
-    public class DryClutch
+    public class DryClutch : agxPowerLine.Unit
     {
         private double _torqueCapacity;
         private double _timeConstant;
@@ -73,7 +73,7 @@ namespace agxDriveTrain
         }
     }
 
-    public class CombustionEngine
+    public class CombustionEngine : agxPowerLine.Unit
     {
         private bool _enable;
 
@@ -90,5 +90,22 @@ namespace agxDriveTrain
         public double getAirFuelRatio() { return AirFuelRatio; }
         public void setEnable(bool enable) { _enable = enable; }
         public bool getEnable() { return _enable; }
+        public void setThrottle(double throttle) { Throttle = throttle; }
+        public double getThrottle() { return Throttle; }
+        public double Throttle { get; private set; }
+        public bool Disposed { get; private set; }
+        public void Dispose() { Disposed = true; }
+    }
+
+    public class TorqueConverter : agxPowerLine.Unit
+    {
+    }
+
+    public class Differential : agxPowerLine.Unit
+    {
+        private bool _lock;
+
+        public void setLock(bool locked) { _lock = locked; }
+        public bool getLock() { return _lock; }
     }
 }

@@ -1,14 +1,88 @@
 using agxDriveTrain;
 using agxPowerLine;
+using UnityEngine;
 using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>Base of the AGX drive trains: the combustion engine and power line that a subclass builds, and their state.</summary>
+    /// <summary>
+    /// Base of the AGX drive trains. The vehicle's container starts it (Init → OnFinishSpawn → Initialize, where a
+    /// subclass builds its engine and power line); each frame Update animates the engine rpm (CalculateCustomRPM).
+    /// </summary>
     public abstract class DriveTrainController : BaseVehicleComponent
     {
+        [SerializeField]
+        protected bool allowExternalInput;
+        [SerializeField]
+        protected CombustionParametersScriptableObject _parameters;
+        [SerializeField]
+        protected float maxSpeed = 71; // in km/h
+        [SerializeField]
+        protected float _minRPM = 800;
+        [SerializeField]
+        protected float _maxRPM = 2000;
+        // Seconds the shown rpm takes to reach the engine's
+        [SerializeField]
+        protected float rpmAnimModifier = 0.5f;
+
         protected CombustionEngine _combustionEngine;
+        protected CombustionEngineParameters _engineParameters;
         protected PowerLine _powerLine;
+        protected float desiredRPM;
+        protected float customRPM;
+        protected float _mass;
+        private bool _isInitialized;
+
+        public override void Init()
+        {
+            OnFinishSpawn();
+        }
+
+        // Builds the drive train; subclasses call this first, then build their power line on _engineParameters
+        protected virtual bool Initialize()
+        {
+            _engineParameters = _parameters != null ? _parameters.GetParameters() : CombustionEngineParameters.CarterpillarBullDozer();
+            _isInitialized = true;
+            return true;
+        }
+
+        protected virtual void Update()
+        {
+            if (_isInitialized)
+            {
+                CalculateCustomRPM();
+            }
+        }
+
+        public virtual void OnStartSpawn()
+        {
+        }
+
+        public virtual void OnFinishSpawn()
+        {
+            if (!_isInitialized)
+            {
+                Initialize();
+            }
+        }
+
+        protected virtual void CalculateCustomRPM()
+        {
+        }
+
+        protected agxSDK.Simulation GetSimulation()
+        {
+            return AGXUnity.Simulation.Instance.Native;
+        }
+
+        protected void CalculateMass()
+        {
+            _mass = 0;
+            foreach (AGXUnity.RigidBody body in GetComponentsInChildren<AGXUnity.RigidBody>())
+            {
+                _mass += body.MassProperties.Mass.Value;
+            }
+        }
 
         public virtual void StartEngine(bool enable)
         {
@@ -34,6 +108,25 @@ namespace VehicleDynamics.AGX
             return _combustionEngine != null ? (float)_combustionEngine.getRPM() : 0f;
         }
 
+        public virtual void SetThrottle(float throttle)
+        {
+            _combustionEngine.setThrottle(throttle);
+        }
+
+        // A pressed clutch pedal disengages the gearbox's clutch
+        public virtual void SetClutch(bool enabler)
+        {
+            XEGearBox gearBox = GetComponent<XEGearBox>();
+            if (gearBox != null && gearBox.clutch != null)
+            {
+                gearBox.clutch.setEngage(!enabler);
+            }
+        }
+
+        public virtual void SetBrake(float value)
+        {
+        }
+
         public virtual bool IsGoingForward()
         {
             return GetCurrentSpeed() > 0;
@@ -41,5 +134,10 @@ namespace VehicleDynamics.AGX
 
         /// <summary>Speed in km/h.</summary>
         public abstract float GetCurrentSpeed();
+
+        public float GetNormalizedSpeed()
+        {
+            return GetCurrentSpeed() / maxSpeed;
+        }
     }
 }

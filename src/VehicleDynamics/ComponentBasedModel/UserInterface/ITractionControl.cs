@@ -1,0 +1,7 @@
+namespace VehicleDynamics.ComponentBasedModel.UserInterface
+{
+    public interface ITractionControl
+    {
+        void SetTractionMode(TractionMode mode);
+    }
+}

@@ -1,0 +1,37 @@
+using VehicleDynamics.ComponentBasedModel;
+
+namespace VehicleDynamics
+{
+    /// <summary>The hand or foot throttle; locked, it holds the value it had when it was locked.</summary>
+    public class XEThrottle : BaseVehicleComponent
+    {
+        private float _throttle;
+        private float _lockedThrottle;
+
+        public bool IsThrottleLocked { get; private set; }
+
+        public float NormalizedThrottle
+        {
+            get { return IsThrottleLocked ? _lockedThrottle : _throttle; }
+            set { _throttle = value; }
+        }
+
+        public void Initialize(float throttle, float lockedThrottle, bool locked)
+        {
+            _throttle = throttle;
+            _lockedThrottle = lockedThrottle;
+            IsThrottleLocked = locked;
+        }
+
+        public void LockThrottle()
+        {
+            _lockedThrottle = _throttle;
+            IsThrottleLocked = true;
+        }
+
+        public void UnlockThrottle()
+        {
+            IsThrottleLocked = false;
+        }
+    }
+}
