@@ -1,5 +1,6 @@
 using UnityEngine;
 using AGXUnity;
+using AGXUnity.Utils;
 
 [RequireComponent(typeof(RigidBody))]
 public class CenterOfMassAGX : ScriptComponent
@@ -16,7 +17,7 @@ public class CenterOfMassAGX : ScriptComponent
 
         frameCoM = rb.Native.getCmFrame();
 
-        rb.Native.setCmPosition(new agx.Vec3(comPosition.transform.position.x, comPosition.transform.position.y, comPosition.transform.position.z));
+        rb.Native.setCmPosition(comPosition.transform.position.ToHandedVec3());
 
         return base.Initialize();
     }

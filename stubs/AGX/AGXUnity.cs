@@ -3,11 +3,26 @@ using UnityEngine;
 
 namespace AGXUnity
 {
+    /// <summary>An AGX component: Initialize runs once, on Start or when another part asks for it initialized.</summary>
     public class ScriptComponent : MonoBehaviour
     {
+        private bool _initialized;
+
+        protected virtual bool Initialize() { return true; }
+
+        public bool InitializeCallback()
+        {
+            if (!_initialized) _initialized = Initialize();
+            return _initialized;
+        }
+
+        protected void Start() { InitializeCallback(); }
+
         public T GetInitialized<T>() where T : ScriptComponent
         {
-            return GetComponent<T>();
+            var component = GetComponent<T>();
+            if (component != null) component.InitializeCallback();
+            return component;
         }
 
         protected agxSDK.Simulation GetSimulation()
@@ -49,11 +64,23 @@ namespace AGXUnity
     public class MassProperties
     {
         public FloatValue Mass { get; } = new FloatValue();
+
+        /// <summary>Takes the mass that AGX computed for the body.</summary>
+        public void SetDefaultCalculated(agx.RigidBody native)
+        {
+            if (native != null) Mass.Value = (float)native.Mass;
+        }
     }
 
     public class RigidBody : ScriptComponent
     {
+        public agx.RigidBody Native { get; } = new agx.RigidBody();
         public MassProperties MassProperties { get; } = new MassProperties();
+        public agx.RigidBody.MotionControl MotionControl
+        {
+            get { return Native.getMotionControl(); }
+            set { Native.setMotionControl(value); }
+        }
         /// <summary>Set by the host: what the solver would compute.</summary>
         public Vector3 LinearVelocity { get; set; }
         public Vector3 AngularVelocity { get; set; }
@@ -65,16 +92,73 @@ namespace AGXUnity
     public class ContactMaterial : ScriptableObject
     {
         public Vector2 FrictionCoefficients { get; set; }
+        public Vector2 SurfaceViscosity { get; set; }
     }
+
+    public class ContactMaterialEntry
+    {
+        public ContactMaterial ContactMaterial;
+        public bool IsOriented { get; set; }
+        public GameObject ReferenceObject { get; set; }
+    }
+
+    public class ContactMaterialManager : ScriptComponent
+    {
+        private readonly System.Collections.Generic.List<ContactMaterialEntry> _entries = new System.Collections.Generic.List<ContactMaterialEntry>();
+
+        public ContactMaterialEntry[] ContactMaterialEntries { get { return _entries.ToArray(); } }
+
+        public void Add(ContactMaterialEntry entry) { _entries.Add(entry); }
+    }
+}
+
+namespace AGXUnity.Collide
+{
+    public abstract class Shape : ScriptComponent
+    {
+        public agxCollide.Geometry NativeGeometry { get; } = new agxCollide.Geometry();
+        public AGXUnity.RigidBody RigidBody { get { return GetComponentInParent<AGXUnity.RigidBody>(); } }
+    }
+
+    public class Box : Shape { }
+
+    public class HeightField : Shape { }
 }
 
 namespace AGXUnity.Utils
 {
-    // The project imports this namespace; its helpers come with the parts that call them.
-    internal static class NamespaceMarker { }
+    public static class Extensions
+    {
+        /// <summary>The 32-bit FNV-1a hash of the string's characters.</summary>
+        public static uint To32BitFnv1aHash(this string text)
+        {
+            uint hash = 2166136261;
+            foreach (char c in text)
+            {
+                hash ^= System.Convert.ToByte(c);
+                hash *= 16777619;
+            }
+            return hash;
+        }
+
+        /// <summary>Unity's left-handed frame to AGX's right-handed one: x is mirrored.</summary>
+        public static agx.Vec3 ToHandedVec3(this Vector3 v) { return new agx.Vec3(-v.x, v.y, v.z); }
+        public static agx.Quat ToHandedQuat(this Quaternion q) { return new agx.Quat(-q.x, q.y, q.z, -q.w); }
+
+        public static T GetInitializedComponent<T>(this GameObject gameObject) where T : ScriptComponent
+        {
+            var component = gameObject.GetComponent<T>();
+            return component != null ? component.GetInitialized<T>() : null;
+        }
+    }
 }
 
 namespace AGXUnity.Model
 {
-    public class DeformableTerrain : AGXUnity.ScriptComponent { }
+    public class DeformableTerrain : AGXUnity.ScriptComponent
+    {
+        private readonly agxTerrain.SoilSimulationInterface _soil = new agxTerrain.SoilSimulationInterface();
+
+        public agxTerrain.SoilSimulationInterface GetSoilSimulationInterface() { return _soil; }
+    }
 }

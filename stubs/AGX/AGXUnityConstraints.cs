@@ -119,9 +119,3 @@ namespace agx
         public static double radiansToDegrees(double radians) { return radians * 180.0 / System.Math.PI; }
     }
 }
-
-namespace agxTerrain
-{
-    // The project imports this namespace; its types come with the terrain's stand-ins.
-    internal static class NamespaceMarker { }
-}

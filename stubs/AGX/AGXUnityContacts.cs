@@ -29,13 +29,15 @@ namespace AGXUnity
 
         public void OnContact(OnContactDelegate onContact, params ScriptComponent[] components)
         {
-            _contactListeners.Add(new KeyValuePair<OnContactDelegate, ScriptComponent[]>(onContact, components));
+            _contactListeners.Add(new KeyValuePair<OnContactDelegate, ScriptComponent[]>(onContact, components ?? new ScriptComponent[0]));
         }
 
         public void OnSeparation(OnSeparationDelegate onSeparation, params ScriptComponent[] components)
         {
-            _separationListeners.Add(new KeyValuePair<OnSeparationDelegate, ScriptComponent[]>(onSeparation, components));
+            _separationListeners.Add(new KeyValuePair<OnSeparationDelegate, ScriptComponent[]>(onSeparation, components ?? new ScriptComponent[0]));
         }
+
+        public int ListenerCount { get { return _contactListeners.Count + _separationListeners.Count; } }
 
         /// <summary>The host: the two components touch from now on (reported each step).</summary>
         public void AddContact(ScriptComponent component1, ScriptComponent component2)

@@ -18,13 +18,32 @@ namespace agx
         public static Vec3 Z_AXIS() { return new Vec3(0, 0, 1); }
     }
 
-    /// <summary>The rotation that turns one direction into another.</summary>
     public class Quat
     {
-        public Quat(Vec3 from, Vec3 to) { From = from; To = to; }
+        public Quat(double x, double y, double z, double w) { X = x; Y = y; Z = z; W = w; }
 
-        public Vec3 From { get; private set; }
-        public Vec3 To { get; private set; }
+        /// <summary>The shortest rotation that turns one direction into another.</summary>
+        public Quat(Vec3 from, Vec3 to)
+        {
+            double w = 1 + from.X * to.X + from.Y * to.Y + from.Z * to.Z;
+            double x = from.Y * to.Z - from.Z * to.Y, y = from.Z * to.X - from.X * to.Z, z = from.X * to.Y - from.Y * to.X;
+            double n = System.Math.Sqrt(x * x + y * y + z * z + w * w);
+            X = x / n; Y = y / n; Z = z / n; W = w / n;
+        }
+
+        public double X { get; private set; }
+        public double Y { get; private set; }
+        public double Z { get; private set; }
+        public double W { get; private set; }
+    }
+
+    /// <summary>A rotation and a translation.</summary>
+    public class AffineMatrix4x4
+    {
+        public AffineMatrix4x4(Quat rotate, Vec3 translate) { Rotate = rotate; Translate = translate; }
+
+        public Quat Rotate { get; private set; }
+        public Vec3 Translate { get; private set; }
     }
 
     public class Frame
@@ -34,8 +53,29 @@ namespace agx
         public void setLocalRotate(Quat rotation) { LocalRotate = rotation; }
     }
 
+    /// <summary>A body: it keeps what is set on it; moveTo records the kinematic target it is given.</summary>
     public class RigidBody
     {
+        public enum MotionControl { STATIC = 1, KINEMATICS = 2, DYNAMICS = 3 }
+
+        private MotionControl _motionControl = MotionControl.DYNAMICS;
+        private readonly Frame _cmFrame = new Frame();
+
+        public Vec3 Position { get; private set; } = new Vec3(0, 0, 0);
+        public Quat Rotation { get; private set; } = new Quat(0, 0, 0, 1);
+        public Vec3 CmPosition { get; private set; }
+        public double Mass { get; set; }
+        public uint MassPropertiesUpdates { get; private set; }
+        public (Vec3 position, Quat rotation, double time) MoveTarget { get; private set; }
+
+        public void setPosition(Vec3 position) { Position = position; }
+        public void setRotation(Quat rotation) { Rotation = rotation; }
+        public void moveTo(Vec3 position, Quat rotation, double time) { MoveTarget = (position, rotation, time); }
+        public void setMotionControl(MotionControl motionControl) { _motionControl = motionControl; }
+        public MotionControl getMotionControl() { return _motionControl; }
+        public Frame getCmFrame() { return _cmFrame; }
+        public void setCmPosition(Vec3 position) { CmPosition = position; }
+        public void updateMassProperties(uint mask) { MassPropertiesUpdates = mask; }
     }
 
     public class RangeReal
@@ -78,7 +118,68 @@ namespace agxSDK
         public void setTimeStep(double timeStep) { _timeStep = timeStep; }
         public void add(agx.Constraint constraint) { Contents.Add(constraint); }
         public void add(Assembly assembly) { Contents.Add(assembly); }
+        public void add(agxCollide.Geometry geometry) { Contents.Add(geometry); }
         public void remove(Assembly assembly) { Contents.Remove(assembly); }
+        public bool remove(agxCollide.Geometry geometry) { return Contents.Remove(geometry); }
+
+        /// <summary>Writes what the simulation holds, one line a part, to the path it is given; false if it cannot.</summary>
+        public bool write(string path)
+        {
+            try
+            {
+                System.IO.File.WriteAllLines(path, Contents.ConvertAll(c => c.GetType().FullName));
+                return true;
+            }
+            catch (System.Exception e) when (e is System.IO.IOException || e is System.UnauthorizedAccessException)
+            {
+                return false;
+            }
+        }
+    }
+
+    /// <summary>Receives the contacts of the geometries it listens to; what it returns decides whether a contact is kept.</summary>
+    public class ContactEventListener
+    {
+        /// <summary>KEEP_CONTACT keeps it; REMOVE_CONTACT and Discard (this project's name for it) remove it.</summary>
+        public enum KeepContactPolicy { KEEP_CONTACT, REMOVE_CONTACT, REMOVE_CONTACT_IMMEDIATELY, Discard = REMOVE_CONTACT }
+
+        public virtual KeepContactPolicy impact(double time, agxCollide.GeometryContact contact) { return KeepContactPolicy.KEEP_CONTACT; }
+        public virtual KeepContactPolicy contact(double time, agxCollide.GeometryContact contact) { return KeepContactPolicy.KEEP_CONTACT; }
+        public virtual void separation(double time, agxCollide.GeometryPair pair) { }
+    }
+}
+
+namespace agxCollide
+{
+    public class Geometry
+    {
+        public agx.AffineMatrix4x4 LocalTransform { get; private set; }
+
+        public void setLocalTransform(agx.AffineMatrix4x4 transform) { LocalTransform = transform; }
+    }
+
+    /// <summary>A contact between two geometries, with the bodies they belong to (null for a static one).</summary>
+    public class GeometryContact
+    {
+        private readonly agx.RigidBody[] _bodies;
+
+        public GeometryContact(agx.RigidBody bodyA, agx.RigidBody bodyB) { _bodies = new[] { bodyA, bodyB }; }
+
+        public agx.RigidBody rigidBody(uint index) { return _bodies[index]; }
+    }
+
+    public class GeometryPair
+    {
+    }
+}
+
+namespace agxTerrain
+{
+    public class SoilSimulationInterface
+    {
+        public List<uint> CollisionGroups { get; } = new List<uint>();
+
+        public void addCollisionGroup(uint group) { CollisionGroups.Add(group); }
     }
 }
 

@@ -71,6 +71,9 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            // As Unity does, first add what the component requires and the GameObject lacks
+            foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (!required.m_Type0.IsAbstract && GetComponent(required.m_Type0) == null) AddComponent(required.m_Type0);
             var component = (Component)Activator.CreateInstance(type, true);
             component.gameObject = this;
             components.Add(component);

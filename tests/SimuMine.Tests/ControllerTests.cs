@@ -22,14 +22,6 @@ public class ControllerTests : TestScene
         public override float GetCurrentSpeed() { return Speed; }
     }
 
-    private class TerrainService : IDeformableTerrainsOperationsService
-    {
-        public readonly List<DeformableTerrain> Terrains = new List<DeformableTerrain>();
-        public event ServiceReady OnServiceReady;
-        public List<DeformableTerrain> GetDeformableTerrains() { return Terrains; }
-        public void Ready() { OnServiceReady?.Invoke(this); }
-    }
-
     private readonly Dictionary<string, Constraint> joints = new Dictionary<string, Constraint>();
 
     private void Joints(Component controller, ConstraintType type, params string[] names)
@@ -178,7 +170,7 @@ public class ControllerTests : TestScene
 
     // ---------------------------------------------------------------- grader
 
-    private GraderController Grader(out TestDriveTrain driveTrain, out AGXCollisionWithTerrain contact, TerrainService terrains = null)
+    private GraderController Grader(out TestDriveTrain driveTrain, out AGXCollisionWithTerrain contact, FakeTerrainService terrains = null)
     {
         var vehicle = new GameObject("Grader");
         vehicle.SetActive(false);
@@ -202,7 +194,7 @@ public class ControllerTests : TestScene
         Point(grader, "rightCornerTransform", new Vector3(2, 0.5f, 0));
         Point(grader, "groundLevelReference", Vector3.zero);
         var container = new DiContainer();
-        container.Bind<IDeformableTerrainsOperationsService>().FromInstance(terrains ?? new TerrainService());
+        container.Bind<IDeformableTerrainsOperationsService>().FromInstance(terrains ?? new FakeTerrainService());
         container.Inject(contact);
         vehicle.SetActive(true);
         Host.Step();
@@ -289,7 +281,7 @@ public class ControllerTests : TestScene
     [Fact]
     public void GraderReadoutsAndBladeDiggingWhileDrivingForwardInTheTerrain()
     {
-        var terrains = new TerrainService();
+        var terrains = new FakeTerrainService();
         terrains.Terrains.Add(new GameObject("Terrain").AddComponent<DeformableTerrain>());
         var grader = Grader(out var driveTrain, out var contact, terrains);
         Angle("_moldboardTipHinge", 0.5);

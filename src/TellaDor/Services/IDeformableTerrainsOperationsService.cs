@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AGXUnity.Collide;
 using AGXUnity.Model;
 
 namespace TellaDor.Services
@@ -7,5 +8,6 @@ namespace TellaDor.Services
     public interface IDeformableTerrainsOperationsService : IService
     {
         List<DeformableTerrain> GetDeformableTerrains();
+        List<HeightField> GetHeightFields();
     }
 }
