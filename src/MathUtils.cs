@@ -5,4 +5,9 @@ public static class MathUtils
     {
         return outMin + (value - inMin) * (outMax - outMin) / (inMax - inMin);
     }
+
+    public static bool AreEquals(float a, float b)
+    {
+        return UnityEngine.Mathf.Approximately(a, b);
+    }
 }

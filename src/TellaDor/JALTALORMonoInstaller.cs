@@ -4,6 +4,7 @@ using TellaDor.Exceptions;
 using TellaDor.LevelManager;
 using TellaDor.PlayMaker;
 using TellaDor.Services;
+using TellaDor.Services.Replay;
 using TellaDor.Services.TrainingManager;
 using TellaDor.SimulatorModes;
 using UnityEngine;
@@ -37,6 +38,20 @@ namespace TellaDor
             Container.Bind<ICoroutineService>().To<CoroutineService>().FromNewComponentOnNewGameObject().AsSingle();
             Container.Bind<ErrorResolver>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
+            SignalBusInstaller.Install(Container);
+            Container.DeclareSignal<PlayReplaySignal>();
+            Container.DeclareSignal<PauseReplaySignal>();
+            Container.Bind<ReplayFileManager>().AsSingle();
+            Container.Bind<IRegistryService>().To<RegistryService>().AsSingle();
+            Container.Bind<IGameObjectCreationService>().To<GameObjectCreationService>().AsSingle();
+            if (SimMode.IsReplayMode())
+            {
+                Container.BindInterfacesTo<ReplaySceneService>().FromNewComponentOnNewGameObject().WithGameObjectName("ReplaySceneService").AsSingle();
+            }
+            if (SimMode.IsSimulationMode())
+            {
+                Container.BindInterfacesTo<ReplayRecordingService>().FromNewComponentOnNewGameObject().WithGameObjectName("ReplayRecordingService").AsSingle();
+            }
             Container.BindInterfacesTo<VehicleService>().AsSingle();
 
             ProductInstaller productInstaller = GetComponent<ProductInstaller>();

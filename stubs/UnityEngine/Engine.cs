@@ -1,6 +1,7 @@
 // Stand-in for Unity's Debug, Application, JsonUtility, Input, Gizmos, LayerMask, BoxCollider, SceneManager and the editor attributes.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -40,6 +41,15 @@ namespace UnityEngine
         public static void Quit() { QuitRequested = true; }
         public static void OpenURL(string url) { LastOpenedURL = url; }
         internal static void Reset() { QuitRequested = false; LastOpenedURL = null; dataPath = AppContext.BaseDirectory; }
+    }
+
+    public static class Resources
+    {
+        /// <summary>Every live object of a type, inactive ones included.</summary>
+        public static T[] FindObjectsOfTypeAll<T>() where T : Object
+        {
+            return Host.Scene.SelectMany(g => g.components).OfType<T>().ToArray();
+        }
     }
 
     public static class JsonUtility

@@ -11,7 +11,8 @@ namespace UnityEngine
     {
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float unscaledDeltaTime { get { return deltaTime; } }
+        public static float unscaledDeltaTime { get; internal set; }
+        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float time { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float timeSinceLevelLoad { get { return time; } }
@@ -93,7 +94,8 @@ namespace UnityEngine
         {
             foreach (var go in scene.ToList()) DestroyNow(go);
             scene.Clear(); coroutines.Clear(); timers.Clear(); pendingDestroys.Clear(); started.Clear();
-            Time.time = 0; Time.fixedTime = 0; Time.deltaTime = 0; Time.frameCount = 0;
+            Time.time = 0; Time.fixedTime = 0; Time.deltaTime = 0; Time.unscaledDeltaTime = 0; Time.frameCount = 0; Time.fixedDeltaTime = 0.02f;
+            fixedAccumulator = 0;
             Input.Clear();
             Gizmos.Drawings.Clear();
             ActiveSceneName = "SampleScene";
@@ -154,17 +156,30 @@ namespace UnityEngine
             return scene.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Behaviour>().ToList()).Where(b => b.isActiveAndEnabled).ToList();
         }
 
-        /// <summary>Steps one frame: Start where due, fixed step (FixedUpdate, physics), Update, coroutines, Invoke timers, LateUpdate, deferred Destroy.</summary>
-        public static void Step()
+        private static float fixedAccumulator;
+
+        /// <summary>Steps one frame of fixedDeltaTime: Start where due, one fixed step, then the frame's messages.</summary>
+        public static void Step() { Frame(Time.fixedDeltaTime); }
+
+        /// <summary>
+        /// Steps one frame that lasts frameTime: Start where due, as many fixed steps (FixedUpdate, physics) as fit, Update,
+        /// coroutines, Invoke timers, LateUpdate, deferred Destroy.
+        /// </summary>
+        public static void Frame(float frameTime)
         {
-            Time.deltaTime = Time.fixedDeltaTime;
             Time.frameCount++;
+            Time.unscaledDeltaTime = frameTime;
             RunStarts();
-            Time.fixedTime += Time.fixedDeltaTime;
-            foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "FixedUpdate");
-            PhysicsStep?.Invoke();
-            AdvanceCoroutines(w => w is WaitForFixedUpdate);
-            Time.time += Time.deltaTime;
+            Time.deltaTime = Time.fixedDeltaTime;
+            for (fixedAccumulator += frameTime; fixedAccumulator >= Time.fixedDeltaTime - 1e-6f; fixedAccumulator -= Time.fixedDeltaTime)
+            {
+                Time.fixedTime += Time.fixedDeltaTime;
+                foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "FixedUpdate");
+                PhysicsStep?.Invoke();
+                AdvanceCoroutines(w => w is WaitForFixedUpdate);
+            }
+            Time.deltaTime = frameTime;
+            Time.time += frameTime;
             RunStarts();
             foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "Update");
             AdvanceCoroutines(w => w == null || (w is WaitForSeconds s && Time.time >= s.until) || (w is Coroutine c && c.done));
@@ -241,6 +256,67 @@ namespace UnityEngine
 
         internal static void CancelInvoke(MonoBehaviour target, string method) { timers.RemoveAll(t => t.target == target && (method == null || t.method == method)); }
         internal static bool IsInvoking(MonoBehaviour target, string method) { return timers.Any(t => t.target == target && t.method == method); }
+
+        /// <summary>Instantiate: copies a GameObject (or a component's GameObject) with its children and components; the
+        /// copy's fields that point into the original point into the copy.</summary>
+        internal static Object Clone(Object original)
+        {
+            var source = original is Component c ? c.gameObject : (GameObject)original;
+            var map = new Dictionary<Object, Object>();
+            var copy = CloneTree(source, null, map);
+            foreach (var pair in map.Where(p => p.Key is Component && !(p.Key is Transform)).ToList()) CopyFields(pair.Key, pair.Value, map);
+            copy.SetActive(source.activeSelf);
+            return original is Component ? map[original] : copy;
+        }
+
+        private static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map)
+        {
+            var copy = new GameObject(parent == null ? source.name + "(Clone)" : source.name) { layer = source.layer, tag = source.tag };
+            copy.SetActive(false);
+            map[source] = copy;
+            map[source.transform] = copy.transform;
+            if (parent != null) copy.transform.SetParent(parent, false);
+            copy.transform.localPosition = source.transform.localPosition;
+            copy.transform.localRotation = source.transform.localRotation;
+            copy.transform.localScale = source.transform.localScale;
+            foreach (var component in source.components.Skip(1)) map[component] = copy.AddComponent(component.GetType());
+            foreach (var child in source.transform.children.ToList())
+            {
+                var childCopy = CloneTree(child.gameObject, copy.transform, map);
+                childCopy.SetActive(child.gameObject.activeSelf);
+            }
+            return copy;
+        }
+
+        // Copies the serialized fields (public, or marked SerializeField), remapping references into the copy
+        private static void CopyFields(Object from, Object to, Dictionary<Object, Object> map)
+        {
+            for (var type = from.GetType(); type != typeof(MonoBehaviour) && type != typeof(Behaviour) && type != typeof(Component); type = type.BaseType)
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false)) continue;
+                    if (field.IsNotSerialized || field.IsInitOnly) continue;
+                    field.SetValue(to, Remap(field.GetValue(from), map));
+                }
+        }
+
+        private static object Remap(object value, Dictionary<Object, Object> map)
+        {
+            if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
+            if (value is Array array)
+            {
+                var copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
+                for (int i = 0; i < array.Length; i++) copy.SetValue(Remap(array.GetValue(i), map), i);
+                return copy;
+            }
+            if (value is IList list && value.GetType().IsGenericType)
+            {
+                var copy = (IList)Activator.CreateInstance(value.GetType());
+                foreach (var item in list) copy.Add(Remap(item, map));
+                return copy;
+            }
+            return value;
+        }
 
         internal static void DestroyLater(Object obj, float delay = 0f) { pendingDestroys.Add(new KeyValuePair<Object, float>(obj, Time.time + delay)); }
 

@@ -30,6 +30,8 @@ namespace UnityEngine
         public static void Destroy(Object obj) { if (obj != null) Host.DestroyLater(obj); }
         public static void Destroy(Object obj, float delay) { if (obj != null) Host.DestroyLater(obj, delay); }
         public static void DestroyImmediate(Object obj) { if (obj != null) Host.DestroyNow(obj); }
+        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
+        public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original); }
 
         public static T FindAnyObjectByType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }

@@ -163,10 +163,17 @@ namespace Zenject
 
         public T InstantiateComponent<T>(GameObject gameObject) where T : Component
         {
-            var component = gameObject.AddComponent<T>();
+            return (T)InstantiateComponent(typeof(T), gameObject);
+        }
+
+        public Component InstantiateComponent(Type componentType, GameObject gameObject)
+        {
+            var component = gameObject.AddComponent(componentType);
             Inject(component);
             return component;
         }
+
+        public void DeclareSignal<TSignal>() { Resolve<SignalBus>().Declare(typeof(TSignal)); }
 
         /// <summary>Injects [Inject]/[InjectOptional] fields, properties and methods, base classes first, any access level.</summary>
         public void Inject(object injectable)

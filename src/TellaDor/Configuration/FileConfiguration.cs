@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
+using UnityEngine;
 
 namespace TellaDor.Configuration
 {
@@ -47,6 +49,35 @@ namespace TellaDor.Configuration
         {
             string text;
             return _values.TryGetValue(key, out text) ? text : null;
+        }
+
+        /// <summary>A settings object whose public fields come from the keys "Type.field" (a Vector3 as "x,y,z").</summary>
+        public T GetSetting<T>() where T : new()
+        {
+            T setting = new T();
+            foreach (FieldInfo field in typeof(T).GetFields())
+            {
+                string text;
+                if (!_values.TryGetValue(typeof(T).Name + "." + field.Name, out text))
+                {
+                    continue;
+                }
+                if (field.FieldType == typeof(Vector3))
+                {
+                    string[] parts = text.Split(',');
+                    field.SetValue(setting, new Vector3(Parse(parts[0]), Parse(parts[1]), Parse(parts[2])));
+                }
+                else
+                {
+                    field.SetValue(setting, Convert.ChangeType(text, field.FieldType, CultureInfo.InvariantCulture));
+                }
+            }
+            return setting;
+        }
+
+        private static float Parse(string text)
+        {
+            return float.Parse(text.Trim(), CultureInfo.InvariantCulture);
         }
     }
 }

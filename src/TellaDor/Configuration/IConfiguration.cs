@@ -4,5 +4,6 @@ namespace TellaDor.Configuration
     {
         bool TryGetValue<T>(string key, out T value);
         string GetValue(string key);
+        T GetSetting<T>() where T : new();
     }
 }

@@ -4,9 +4,15 @@ using Zenject;
 
 namespace TellaDor.Services
 {
-    /// <summary>Runs the exercise in the scene: starts the subscribed parts once it is loaded, and ends them.</summary>
+    /// <summary>
+    /// Runs the exercise in the scene: once it is loaded, starts the subscribed parts and the bound scene services with the
+    /// context's exercise; when the exercise ends, tells the scene services and ends them and the subscribed parts.
+    /// </summary>
     public class OrchestratorService : IOrchestrator, IInitializable
     {
+        [Inject] private DiContainer _container;
+        [Inject] private IContextService _context;
+
         private readonly List<IInitializeInScene> _initializers = new List<IInitializeInScene>();
         private readonly List<IFinalizeInScene> _finalizers = new List<IFinalizeInScene>();
 
@@ -29,12 +35,25 @@ namespace TellaDor.Services
             {
                 service.InitializeInScene();
             }
+            foreach (ISceneService service in _container.ResolveAll<ISceneService>())
+            {
+                service.InitializeInScene(_context.CurrentExerciseConfiguration);
+            }
             OrchestratorReady = true;
             OnLoadComplete?.Invoke();
         }
 
         public void InvokeEndExercise()
         {
+            List<ISceneService> sceneServices = _container.ResolveAll<ISceneService>();
+            foreach (ISceneService service in sceneServices)
+            {
+                service.OnExerciseEndInScene();
+            }
+            foreach (ISceneService service in sceneServices)
+            {
+                service.FinalizeInScene();
+            }
             foreach (IFinalizeInScene service in _finalizers.ToArray())
             {
                 service.FinalizeInScene();

@@ -460,7 +460,7 @@ namespace TellaDor.Services.Replay
             {
                 // la version uno la simulacion tiene un tiempo real configurado y no genera informacion a 25 Hz fijos
                 // ni tampoco tiene el deltatime debe rapasar su velocidad de simulacion
-                _currentRealReplayTime += Time.unscaledDeltaTime;
+                _currentRealReplayTime += Time.fixedUnscaledDeltaTime;
                 CurrentReplayIndex = RealTimeToIndex(_currentRealReplayTime);
                 if (_currentRealReplayTime >= _totalSimuRealTime)
                 {

@@ -1,0 +1,10 @@
+namespace TellaDor.Services.EnvironmentService.EnvironmentParams
+{
+    public enum TDaytime
+    {
+        Morning,
+        Noon,
+        Evening,
+        Night
+    }
+}

@@ -1,0 +1,10 @@
+namespace TellaDor.Services.EnvironmentService.EnvironmentParams
+{
+    public enum TDirection
+    {
+        North,
+        East,
+        South,
+        West
+    }
+}

@@ -1,0 +1,10 @@
+namespace TellaDor.Services.EnvironmentService.EnvironmentParams
+{
+    public enum TIntensity
+    {
+        None,
+        Low,
+        Medium,
+        High
+    }
+}

@@ -1,0 +1,8 @@
+namespace TellaDor.Services.EnvironmentService.EnvironmentParams
+{
+    public enum TModifier
+    {
+        Dust,
+        Lightning
+    }
+}

@@ -1,0 +1,10 @@
+namespace TellaDor.Services.EnvironmentService.EnvironmentParams
+{
+    public enum TWeather
+    {
+        Clear,
+        Cloudy,
+        Rain,
+        Fog
+    }
+}

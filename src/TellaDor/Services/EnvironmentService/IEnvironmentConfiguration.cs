@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using TellaDor.Services.EnvironmentService.EnvironmentParams;
+
+namespace TellaDor.Services.EnvironmentService
+{
+    /// <summary>The scene's environment: daytime, weather, wind and the modifier events that are on.</summary>
+    public interface IEnvironmentConfiguration
+    {
+        TDaytime CurrentDaytime { get; }
+        TWeather CurrentWeather { get; }
+        TIntensity CurrentIntensity { get; }
+        TIntensity CurrentIntensityWind { get; }
+        TDirection CurrentDirectionWind { get; }
+        IEnumerable<KeyValuePair<TModifier, bool>> CurrentModifierEventsState { get; }
+    }
+}

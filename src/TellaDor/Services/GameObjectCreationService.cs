@@ -1,0 +1,19 @@
+using UnityEngine;
+using Zenject;
+
+namespace TellaDor.Services
+{
+    /// <summary>Creates an active, injected copy of a template.</summary>
+    public class GameObjectCreationService : IGameObjectCreationService
+    {
+        [Inject] private DiContainer _container;
+
+        public GameObject Create(GameObject template)
+        {
+            GameObject copy = Object.Instantiate(template);
+            _container.InjectGameObject(copy);
+            copy.SetActive(true);
+            return copy;
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace TellaDor.Services
+{
+    public interface IRegistryService
+    {
+        GameObject GetGameObjectByGUID(string guid, Registry.RegistryType type);
+    }
+}

@@ -1,0 +1,13 @@
+namespace TellaDor.Services
+{
+    /// <summary>Plays a recorded session back in the replay seat.</summary>
+    public interface ISceneReplayService : IService, ISceneService
+    {
+        event ReplayProgress OnReplayProgress;
+        bool IsPlaying { get; }
+        void StartReplay(float normalizedTime);
+        void PauseReplay();
+        void StopReplay();
+        void RewindToIndex(float timeNormalized);
+    }
+}

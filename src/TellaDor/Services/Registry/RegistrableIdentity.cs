@@ -1,0 +1,19 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace TellaDor.Services.Registry
+{
+    /// <summary>Who an object is: the GUID of its template, its instance id in the session, and the uses it is registered for.</summary>
+    public class RegistrableIdentity : MonoBehaviour
+    {
+        public string Guid;
+        public List<RegistryType> RegisteredTypes = new List<RegistryType>();
+
+        public int InstanceID { get; set; }
+
+        public bool IsRegistredOnType(RegistryType type)
+        {
+            return RegisteredTypes.Contains(type);
+        }
+    }
+}

@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using System.Linq;
+using TellaDor.Services.Replay.DataTypes;
+
+namespace TellaDor.Services.Replay
+{
+    /// <summary>
+    /// The recorded values of a player, by step index. FinishTimeline fills every step up to the last index: between two
+    /// recorded steps a value is interpolated where its type interpolates, and held otherwise.
+    /// </summary>
+    public class ReplayDataCollection<T> where T : ReplayBaseData, new()
+    {
+        private readonly SortedDictionary<int, T> _recorded = new SortedDictionary<int, T>();
+        private T[] _timeline = new T[0];
+
+        public void Add(int index, T data)
+        {
+            _recorded[index] = data;
+        }
+
+        public void FinishTimeline(int lastIndex)
+        {
+            if (_recorded.Count == 0)
+            {
+                return;
+            }
+            KeyValuePair<int, T>[] keys = _recorded.ToArray();
+            _timeline = new T[System.Math.Max(lastIndex, keys[keys.Length - 1].Key) + 1];
+            for (int i = 0; i < _timeline.Length; i++)
+            {
+                int next = System.Array.FindIndex(keys, key => key.Key > i);
+                int previous = next < 0 ? keys.Length - 1 : next - 1;
+                if (previous < 0)
+                {
+                    _timeline[i] = keys[0].Value;
+                }
+                else if (next < 0 || keys[previous].Key == i)
+                {
+                    _timeline[i] = keys[previous].Value;
+                }
+                else
+                {
+                    int distance = keys[next].Key - keys[previous].Key;
+                    float time = (i - keys[previous].Key) / (float)distance;
+                    _timeline[i] = (T)keys[previous].Value.Interpolate(keys[previous].Value, keys[next].Value, time, distance);
+                }
+            }
+        }
+
+        public T Get(int index)
+        {
+            return _timeline[System.Math.Min(System.Math.Max(index, 0), _timeline.Length - 1)];
+        }
+
+        public void Destroy()
+        {
+            _recorded.Clear();
+            _timeline = new T[0];
+        }
+    }
+}

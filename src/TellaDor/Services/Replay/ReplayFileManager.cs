@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using TellaDor.Configuration;
+using TellaDor.SimulatorModes;
+using UnityEngine;
+
+namespace TellaDor.Services.Replay
+{
+    /// <summary>
+    /// The replay file named by the settings key "Replay_File": its header (a mark, the version and the session) is
+    /// written by CreateFile; in the replay seat the file is opened and Reader stands after the header.
+    /// </summary>
+    public class ReplayFileManager
+    {
+        private const string Mark = "SimuMineReplay";
+
+        private readonly string _path;
+
+        /// <summary>Whether the settings name a replay file.</summary>
+        public bool HasFile
+        {
+            get { return _path != null; }
+        }
+
+        public bool IsOpen { get; private set; }
+        public BinaryReader Reader { get; private set; }
+        public ReplayVersion Version { get; private set; }
+        public SessionInfo Session { get; private set; }
+
+        public ReplayFileManager(IConfiguration configuration, ISimulatorModes simulatorModes)
+        {
+            string file;
+            _path = configuration.TryGetValue("Replay_File", out file) ? Path.Combine(Application.persistentDataPath, file) : null;
+            if (simulatorModes.IsReplayMode() && _path != null && File.Exists(_path))
+            {
+                Open();
+            }
+        }
+
+        private void Open()
+        {
+            Reader = new BinaryReader(File.OpenRead(_path));
+            if (Reader.ReadString() != Mark)
+            {
+                CloseFile();
+                Debug.LogError("ReplayFileManager: " + _path + " is not a replay file");
+                return;
+            }
+            Version = (ReplayVersion)Reader.ReadInt16();
+            Session = new SessionInfo { RecordedAt = new DateTime(Reader.ReadInt64()) };
+            IsOpen = true;
+        }
+
+        /// <summary>Creates the replay file with its header; the caller writes the rest and closes the writer.</summary>
+        public BinaryWriter CreateFile(ReplayVersion version, SessionInfo session)
+        {
+            BinaryWriter writer = new BinaryWriter(File.Create(_path));
+            writer.Write(Mark);
+            writer.Write((short)version);
+            writer.Write(session.RecordedAt.Ticks);
+            return writer;
+        }
+
+        public void CloseFile()
+        {
+            if (Reader != null)
+            {
+                Reader.Close();
+                Reader = null;
+            }
+            IsOpen = false;
+        }
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Zenject;
+using Object = UnityEngine.Object;
+
+namespace TellaDor.Services.Replay
+{
+    /// <summary>
+    /// The players of one replayed object. It reads the object's body of the replay file: an int count of recorder
+    /// blocks, each an int16 RecorderID followed by what the matching player reads.
+    /// </summary>
+    public class ReplayPlayerController
+    {
+        private static readonly Dictionary<RecorderID, Type> PlayerTypes = new Dictionary<RecorderID, Type>
+        {
+            { RecorderID.MULTIPLE_TRANSFORMS, typeof(ReplayMultipleTransformsPlayer) }
+        };
+
+        private readonly List<IReplayPlayer> _players = new List<IReplayPlayer>();
+
+        public GameObject ReplayGo { get; private set; }
+
+        public ReplayPlayerController(GameObject go, DiContainer container, BinaryReader reader, int lastIndex)
+        {
+            ReplayGo = go;
+            int blocks = reader.ReadInt32();
+            for (int i = 0; i < blocks; i++)
+            {
+                RecorderID id = (RecorderID)reader.ReadInt16();
+                Type playerType;
+                if (!PlayerTypes.TryGetValue(id, out playerType))
+                {
+                    throw new InvalidDataException("Replay: no player for recorder " + id);
+                }
+                IReplayPlayer player = (IReplayPlayer)container.InstantiateComponent(playerType, go);
+                player.InitPlayer();
+                player.LoadData(reader, lastIndex);
+                _players.Add(player);
+            }
+        }
+
+        public void Play(int index) { _players.ForEach(player => player.Play(index)); }
+        public void RewindTo(int index) { _players.ForEach(player => player.RewindTo(index)); }
+        public void Pause() { _players.ForEach(player => player.Pause()); }
+        public void Unpause() { _players.ForEach(player => player.Unpause()); }
+        public void FinishInitialization() { _players.ForEach(player => player.FinishInitialization()); }
+
+        public void Destroy()
+        {
+            _players.Clear();
+            Object.Destroy(ReplayGo);
+        }
+    }
+}
