@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using VehicleDynamics;
 using VehicleDynamics.ComponentBasedModel;
+using VehicleDynamics.Components;
 using TellaDor.Configuration;
 using Zenject;
 using TellaDor.SimulatorModes;
@@ -512,6 +513,7 @@ public class BucketManager : BaseVehicleComponent, ILoadManager, ILoad
 
     private void UpdateBucketWeight()
     {
+        if (!initialized) return;
         currentLoad = particlesContained * particleWeight;
         if (bucketRB)
         {

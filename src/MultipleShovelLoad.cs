@@ -28,7 +28,7 @@ public class MultipleShovelLoad : MonoBehaviour
         TerrainToolCollection terrainToolCollection = terrain1.Native.getToolCollection(primaryShovel);
         p1 = terrainToolCollection.getSoilParticleAggregate().getInnerBodyParticles().Count;
 
-        TerrainToolCollection terrainTool2 = terrain1.Native.getToolCollection(primaryShovel);
+        TerrainToolCollection terrainTool2 = terrain2.Native.getToolCollection(primaryShovel);
         p2 = terrainTool2.getSoilParticleAggregate().getInnerBodyParticles().Count;
         print("p1  = " + p1 + " p2 " + p2);
     }

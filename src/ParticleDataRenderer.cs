@@ -30,7 +30,7 @@ public class ParticleDataRenderer : MonoBehaviour
         public bool isAlive;
     }
     
-    private const int RENDERER_LIMIT_SIZE = 1024;
+    private const int RENDERER_LIMIT_SIZE = 1023;
 
     private Queue<InterpolationData[]> dataQueue;
     private Queue<float> TimeStampsQueue;
@@ -209,7 +209,7 @@ public class ParticleDataRenderer : MonoBehaviour
             {
                 for (int i = 0; i <= matricesArrayIndex; i++)
                 {
-                    Graphics.DrawMeshInstanced(particleMesh, 0, particleMaterial, matrices[i], Math.Min(1023, particlesAlive - 1));
+                    Graphics.DrawMeshInstanced(particleMesh, 0, particleMaterial, matrices[i], Math.Min(1023, particlesAlive));
                     particlesAlive = particlesAlive - RENDERER_LIMIT_SIZE;
                 }
             }

@@ -25,7 +25,7 @@ namespace AGXUnity
             return component;
         }
 
-        protected agxSDK.Simulation GetSimulation()
+        public agxSDK.Simulation GetSimulation()
         {
             return Simulation.Instance.Native;
         }
@@ -39,7 +39,7 @@ namespace AGXUnity
         static Simulation()
         {
             Host.Cleared += () => _instance = null;
-            Host.PhysicsStep += () => { if (_instance != null) _instance.ContactCallbacks.Step(); };
+            Host.PhysicsStep += () => { if (_instance != null) _instance.DoStep(); };
         }
 
         public static Simulation Instance
@@ -53,6 +53,28 @@ namespace AGXUnity
 
         public agxSDK.Simulation Native { get; } = new agxSDK.Simulation();
         public ContactEventHandler ContactCallbacks { get; } = new ContactEventHandler();
+        public StepCallbackFunctions StepCallbacks { get; } = new StepCallbackFunctions();
+
+        /// <summary>The physics step: contacts of removed particles end, contact callbacks fire, then PostStepForward.</summary>
+        private void DoStep()
+        {
+            var terrain = FindAnyObjectByType<AGXUnity.Model.DeformableTerrain>();
+            Native.getSpace().Step(terrain != null ? terrain.Native.getSoilSimulationInterface().getGranularBodySystem() : null);
+            ContactCallbacks.Step();
+            if (StepCallbacks.PostStepForward == null) return;
+            foreach (StepCallbackFunctions.StepCallbackDef callback in StepCallbacks.PostStepForward.GetInvocationList())
+            {
+                try { callback(); }
+                catch (System.Exception e) { Debug.LogException(e); }
+            }
+        }
+    }
+
+    public class StepCallbackFunctions
+    {
+        public delegate void StepCallbackDef();
+
+        public StepCallbackDef PostStepForward;
     }
 
     /// <summary>A float that AGX computes or the user sets.</summary>
@@ -157,8 +179,13 @@ namespace AGXUnity.Model
 {
     public class DeformableTerrain : AGXUnity.ScriptComponent
     {
-        private readonly agxTerrain.SoilSimulationInterface _soil = new agxTerrain.SoilSimulationInterface();
+        public agxTerrain.Terrain Native { get; } = new agxTerrain.Terrain();
 
-        public agxTerrain.SoilSimulationInterface GetSoilSimulationInterface() { return _soil; }
+        public agxTerrain.SoilSimulationInterface GetSoilSimulationInterface() { return Native.getSoilSimulationInterface(); }
+    }
+
+    public class DeformableTerrainShovel : AGXUnity.ScriptComponent
+    {
+        public agxTerrain.Shovel Native { get; } = new agxTerrain.Shovel();
     }
 }

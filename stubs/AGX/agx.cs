@@ -14,6 +14,9 @@ namespace agx
         public double X { get; private set; }
         public double Y { get; private set; }
         public double Z { get; private set; }
+        public double x { get { return X; } }
+        public double y { get { return Y; } }
+        public double z { get { return Z; } }
 
         public static Vec3 Z_AXIS() { return new Vec3(0, 0, 1); }
     }
@@ -78,6 +81,78 @@ namespace agx
         public void updateMassProperties(uint mask) { MassPropertiesUpdates = mask; }
     }
 
+    /// <summary>A unique id.</summary>
+    public class Uuid
+    {
+        private readonly System.Guid _id = System.Guid.NewGuid();
+
+        public bool EqualWith(Uuid other) { return other != null && other._id == _id; }
+        public string str() { return _id.ToString(); }
+    }
+
+    public class ParticlePtr
+    {
+        public ParticlePtr(uint id) { Id = id; }
+
+        public uint Id { get; private set; }
+        public Vec3 Position { get; private set; }
+
+        public void setPosition(Vec3 position) { Position = position; }
+    }
+
+    /// <summary>Particles by id, numbered from 0 as they are created.</summary>
+    public class ParticleSystem
+    {
+        private uint _nextId;
+        private readonly Dictionary<uint, ParticlePtr> _alive = new Dictionary<uint, ParticlePtr>();
+
+        public List<ParticlePtr> Removed { get; } = new List<ParticlePtr>();
+
+        internal ParticlePtr Create()
+        {
+            var particle = new ParticlePtr(_nextId++);
+            _alive[particle.Id] = particle;
+            return particle;
+        }
+
+        public bool IsAlive(ParticlePtr particle) { return _alive.ContainsKey(particle.Id); }
+        public ParticlePtr getParticle(uint id) { ParticlePtr particle; return _alive.TryGetValue(id, out particle) ? particle : null; }
+
+        public bool removeParticle(ParticlePtr particle)
+        {
+            if (particle == null || !_alive.Remove(particle.Id)) return false;
+            Removed.Add(particle);
+            return true;
+        }
+    }
+
+    public class GranularBodySystem : ParticleSystem
+    {
+    }
+
+    /// <summary>A particle touching a geometry; the id it reports can be rewritten by whoever reads it.</summary>
+    public class ParticleGeometryContactPtr
+    {
+        private readonly uint _geometry;
+        private readonly Vec3 _point;
+        private uint _particleId;
+
+        public ParticleGeometryContactPtr(uint geometry, ParticlePtr particle, Vec3 point)
+        {
+            _geometry = geometry;
+            Particle = particle;
+            _particleId = particle.Id;
+            _point = point;
+        }
+
+        public ParticlePtr Particle { get; private set; }
+
+        public uint getGeometry() { return _geometry; }
+        public uint getParticleId() { return _particleId; }
+        public void setParticleId(uint id) { _particleId = id; }
+        public Vec3 point() { return _point; }
+    }
+
     public class RangeReal
     {
         public RangeReal(double lower, double upper) { Lower = lower; Upper = upper; }
@@ -110,6 +185,9 @@ namespace agxSDK
     public class Simulation
     {
         private double _timeStep = UnityEngine.Time.fixedDeltaTime;
+        private readonly agxCollide.Space _space = new agxCollide.Space();
+
+        public agxCollide.Space getSpace() { return _space; }
 
         /// <summary>What has been added to the simulation and not removed, in order.</summary>
         public List<object> Contents { get; } = new List<object>();
@@ -153,7 +231,15 @@ namespace agxCollide
 {
     public class Geometry
     {
+        private static uint _nextId;
+        private readonly agx.Uuid _uuid = new agx.Uuid();
+
+        public uint Id { get; } = _nextId++;
+        public string Name { get; set; } = "";
         public agx.AffineMatrix4x4 LocalTransform { get; private set; }
+
+        public agx.Uuid getUuid() { return _uuid; }
+        public string getName() { return Name; }
 
         public void setLocalTransform(agx.AffineMatrix4x4 transform) { LocalTransform = transform; }
     }
@@ -171,15 +257,80 @@ namespace agxCollide
     public class GeometryPair
     {
     }
+
+    public class ParticleGeometryContactVector : List<agx.ParticleGeometryContactPtr>
+    {
+    }
+
+    /// <summary>The collision space: the host sets which particles touch which geometries; a removed particle's contacts end at the next step.</summary>
+    public class Space
+    {
+        private readonly Dictionary<uint, Geometry> _geometries = new Dictionary<uint, Geometry>();
+        private readonly ParticleGeometryContactVector _contacts = new ParticleGeometryContactVector();
+
+        public agx.ParticleGeometryContactPtr AddContact(Geometry geometry, agx.ParticlePtr particle, agx.Vec3 point)
+        {
+            _geometries[geometry.Id] = geometry;
+            var contact = new agx.ParticleGeometryContactPtr(geometry.Id, particle, point);
+            _contacts.Add(contact);
+            return contact;
+        }
+
+        internal void Step(agx.ParticleSystem particles)
+        {
+            _contacts.RemoveAll(contact => particles != null && !particles.IsAlive(contact.Particle));
+        }
+
+        public ParticleGeometryContactVector getParticleGeometryContacts() { return _contacts; }
+        public Geometry getGeometry(uint id) { Geometry geometry; return _geometries.TryGetValue(id, out geometry) ? geometry : null; }
+    }
 }
 
 namespace agxTerrain
 {
     public class SoilSimulationInterface
     {
+        private readonly agx.GranularBodySystem _granular = new agx.GranularBodySystem();
+
         public List<uint> CollisionGroups { get; } = new List<uint>();
 
         public void addCollisionGroup(uint group) { CollisionGroups.Add(group); }
+        public agx.GranularBodySystem getGranularBodySystem() { return _granular; }
+        public agx.ParticlePtr createSoilParticle() { return _granular.Create(); }
+    }
+
+    public class Shovel
+    {
+    }
+
+    /// <summary>The soil a shovel holds; the host sets its particles.</summary>
+    public class SoilParticleAggregate
+    {
+        public List<agx.ParticlePtr> InnerBodyParticles { get; } = new List<agx.ParticlePtr>();
+
+        public List<agx.ParticlePtr> getInnerBodyParticles() { return InnerBodyParticles; }
+    }
+
+    public class TerrainToolCollection
+    {
+        private readonly SoilParticleAggregate _aggregate = new SoilParticleAggregate();
+
+        public SoilParticleAggregate getSoilParticleAggregate() { return _aggregate; }
+    }
+
+    public class Terrain
+    {
+        private readonly SoilSimulationInterface _soil = new SoilSimulationInterface();
+        private readonly Dictionary<Shovel, TerrainToolCollection> _tools = new Dictionary<Shovel, TerrainToolCollection>();
+
+        public SoilSimulationInterface getSoilSimulationInterface() { return _soil; }
+
+        public TerrainToolCollection getToolCollection(Shovel shovel)
+        {
+            TerrainToolCollection tools;
+            if (!_tools.TryGetValue(shovel, out tools)) _tools[shovel] = tools = new TerrainToolCollection();
+            return tools;
+        }
     }
 }
 
@@ -244,6 +395,24 @@ namespace agxPowerLine
 }
 
 namespace agxModel
+{
+    // The project imports this namespace; none of its types are used.
+    internal static class NamespaceMarker { }
+}
+
+namespace agxUtil
+{
+    // The project imports this namespace; none of its types are used.
+    internal static class NamespaceMarker { }
+}
+
+namespace agxData
+{
+    // The project imports this namespace; none of its types are used.
+    internal static class NamespaceMarker { }
+}
+
+namespace agxCSharpExtensions
 {
     // The project imports this namespace; none of its types are used.
     internal static class NamespaceMarker { }

@@ -98,6 +98,7 @@ namespace UnityEngine
             fixedAccumulator = 0;
             Input.Clear();
             Gizmos.Drawings.Clear();
+            Graphics.Drawings.Clear();
             ActiveSceneName = "SampleScene";
             Cleared?.Invoke();
         }
@@ -137,6 +138,31 @@ namespace UnityEngine
             if (method == null) return;
             try { method.Invoke(target, null); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+        }
+
+        /// <summary>Calls a message that takes one argument (OnTriggerEnter(Collider) ...), as Unity does when it happens.</summary>
+        public static void Send(object target, string message, object argument)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var method = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, new[] { argument.GetType() }, null)
+                    ?? t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(m => m.Name == message && m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType.IsInstanceOfType(argument));
+                if (method == null) continue;
+                try { method.Invoke(target, new[] { argument }); }
+                catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
+                return;
+            }
+        }
+
+        internal static object Call(object target, string method)
+        {
+            for (var t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var found = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+                if (found != null) return found.Invoke(target, null);
+            }
+            throw new MissingMethodException(target.GetType().Name, method);
         }
 
         public static bool Has(object target, string message) { return Find(target.GetType(), message) != null; }

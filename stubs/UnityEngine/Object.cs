@@ -33,6 +33,13 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original); }
 
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            var copy = Instantiate(original);
+            (copy is Component c ? c.transform : ((GameObject)(Object)copy).transform).SetParent(parent, false);
+            return copy;
+        }
+
         public static T FindAnyObjectByType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Host.FindObjects(typeof(T)).Cast<T>().ToArray(); }
@@ -171,6 +178,7 @@ namespace UnityEngine
         public static void print(object message) { Debug.Log(message); }
 
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Host.Call(this, methodName)); }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutine(routine); }
         public void StopAllCoroutines() { Host.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time, -1); }

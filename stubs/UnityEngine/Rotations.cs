@@ -171,6 +171,8 @@ namespace UnityEngine
             return m;
         }
 
+        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) { this = TRS(pos, q, s); }
+
         public Quaternion rotation
         {
             get
