@@ -5,6 +5,7 @@ using TellaDor.LevelManager;
 using TellaDor.PlayMaker;
 using TellaDor.Services;
 using TellaDor.Services.Replay;
+using TellaDor.Services.Telemetry;
 using TellaDor.Services.TrainingManager;
 using TellaDor.SimulatorModes;
 using UnityEngine;
@@ -37,6 +38,7 @@ namespace TellaDor
             Container.BindInterfacesTo<OrchestratorService>().AsSingle();
             Container.Bind<ICoroutineService>().To<CoroutineService>().FromNewComponentOnNewGameObject().AsSingle();
             Container.Bind<ErrorResolver>().AsSingle();
+            Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable)).To<TelemetryService>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             SignalBusInstaller.Install(Container);
             Container.DeclareSignal<PlayReplaySignal>();

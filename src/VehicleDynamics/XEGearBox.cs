@@ -8,7 +8,7 @@ namespace VehicleDynamics {
     /// The XE lever gearbox: the lever (R, N, F) and a forward and a reverse gear index choose a gear ratio, which each
     /// Update moves toward, by at most gearRInc a frame, and puts on the AGX gear.
     /// </summary>
-    public class XEGearBox : BaseVehicleComponent {
+    public class XEGearBox : BaseVehicleComponent, IGearbox {
         public enum LeverGears {
             R,
             N,
@@ -167,6 +167,9 @@ namespace VehicleDynamics {
                 return -((int)_current.reverseGear + 1);
             }
             return 0;
+        }
+
+        void IGearbox.SetHandBrakeParking(int mode) {
         }
 
         public GearboxAutomaticGear GetAutomaticMode() {

@@ -4,13 +4,110 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
+
+    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
+
+    /// <summary>
+    /// A particle system: it emits while playing; once stopped it still plays while particles it emitted live (the host
+    /// sets them with SetParticles). Its modules are views that write back to it.
+    /// </summary>
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public bool isEmitting { get; private set; }
+        private bool _playing;
+        private Particle[] _particles = new Particle[0];
+        private Vector3 _shapePosition = Vector3.zero;
+        private Vector3 _shapeScale = Vector3.one;
+        private bool _emissionEnabled = true;
+        private MinMaxCurve _startSpeed = 5f;
+        private MinMaxCurve _startSize = 1f;
+        private MinMaxCurve _startLifetime = 5f;
+        private MinMaxGradient _startColor = Color.white;
 
-        public void Play() { isPlaying = isEmitting = true; }
-        public void Stop() { isPlaying = isEmitting = false; }
+        public struct Particle
+        {
+            public float startSize;
+            public Vector3 position;
+        }
+
+        public struct MinMaxCurve
+        {
+            public ParticleSystemCurveMode mode;
+            public float constant;
+            public float constantMin;
+            public float constantMax;
+
+            public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve { constant = constant, constantMin = constant, constantMax = constant }; }
+        }
+
+        public struct MinMaxGradient
+        {
+            public Color color;
+
+            public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient { color = color }; }
+        }
+
+        public struct ShapeModule
+        {
+            private readonly ParticleSystem _system;
+            internal ShapeModule(ParticleSystem system) { _system = system; }
+
+            public Vector3 position { get { return _system._shapePosition; } set { _system._shapePosition = value; } }
+            public Vector3 scale { get { return _system._shapeScale; } set { _system._shapeScale = value; } }
+        }
+
+        public struct EmissionModule
+        {
+            private readonly ParticleSystem _system;
+            internal EmissionModule(ParticleSystem system) { _system = system; }
+
+            public bool enabled { get { return _system._emissionEnabled; } set { _system._emissionEnabled = value; } }
+        }
+
+        public struct MainModule
+        {
+            private readonly ParticleSystem _system;
+            internal MainModule(ParticleSystem system) { _system = system; }
+
+            public MinMaxCurve startSpeed { get { return _system._startSpeed; } set { _system._startSpeed = value; } }
+            public MinMaxCurve startSize { get { return _system._startSize; } set { _system._startSize = value; } }
+            public MinMaxCurve startLifetime { get { return _system._startLifetime; } set { _system._startLifetime = value; } }
+            public float startLifetimeMultiplier { get { return _system._startLifetime.constant; } set { _system._startLifetime.constant = value; } }
+            public MinMaxGradient startColor { get { return _system._startColor; } set { _system._startColor = value; } }
+        }
+
+        public ShapeModule shape { get { return new ShapeModule(this); } }
+        public EmissionModule emission { get { return new EmissionModule(this); } }
+        public MainModule main { get { return new MainModule(this); } }
+
+        public bool isEmitting { get; private set; }
+        public bool isPlaying { get { return _playing || (!isEmitting && _particles.Length > 0 && _stoppedEmitting); } }
+        public int particleCount { get { return _particles.Length; } }
+
+        private bool _stoppedEmitting;
+
+        public void Play() { _playing = isEmitting = true; _stoppedEmitting = false; }
+        public void Stop() { Stop(true, ParticleSystemStopBehavior.StopEmitting); }
+
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
+        {
+            _playing = isEmitting = false;
+            _stoppedEmitting = stopBehavior == ParticleSystemStopBehavior.StopEmitting;
+            if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) _particles = new Particle[0];
+        }
+
+        public int GetParticles(Particle[] particles)
+        {
+            int count = System.Math.Min(particles.Length, _particles.Length);
+            System.Array.Copy(_particles, particles, count);
+            return count;
+        }
+
+        public void SetParticles(Particle[] particles, int size)
+        {
+            _particles = new Particle[size];
+            System.Array.Copy(particles, _particles, size);
+        }
     }
 
     public class Renderer : Component

@@ -256,7 +256,7 @@ public class GearboxTests : TestScene
         Host.Step(5);
         Assert.Equal(2, box.AGXgearBox.getGear()); // no manual shifting off MANUAL
 
-        VehicleDynamics.Common.Interfaces.IGearboxExtended queries = box;
+        var queries = box;
         Assert.Equal(GearboxAutomaticGear.P, queries.GetAutomaticMode());
         queries.SetAutomaticMode(GearboxAutomaticGear.D);
         queries.ShiftAutomaticMode(-1);

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace VehicleDynamics.AGX
 {
     /// <summary>The wheel loader's tools: the boom and bucket cylinders and the steering articulation, driven by speed commands.</summary>
-    public class WheelLoaderController : MachineryAGXController
+    public class WheelLoaderController : MachineryAGXController, IWheelLoaderAGX
     {
         [SerializeField] protected Constraint BoomPrismatic;
         [SerializeField] protected Constraint BucketPrismatic;

@@ -1,11 +1,7 @@
 namespace VehicleDynamics.Common.Interfaces
 {
+    /// <summary>A gearbox with the preselected gear and the XE gear readouts.</summary>
     public interface IGearboxExtended : IGearbox
     {
-        int PreselectedGear { get; }
-        float XEGear { get; }
-        bool IsTemporalMode { get; }
-        float AVGGear { get; }
-        float RGearTimePerc { get; }
     }
 }
