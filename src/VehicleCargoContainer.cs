@@ -23,6 +23,7 @@ public class VehicleCargoContainer : CCargoContainer
         if (_simulatorModes.IsSimulationMode())
         {
             loadManager = vehicleService.MainVehicle.Dynamics.GetInteriorComponent<ILoadManager>();
+            maxCargo = loadManager.GetMaxLoad();
             vehiceReady = true;
             enabled = true;
         

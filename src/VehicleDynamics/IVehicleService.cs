@@ -7,5 +7,6 @@ namespace VehicleDynamics
     {
         IUserVehicle MainVehicle { get; }
         void SubscribeVehicleReady(Action callback);
+        event Action OnCompletedSpawn;
     }
 }

@@ -1,12 +1,16 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using TellaDor.Vehicles;
 using Zenject;
 
 namespace VehicleDynamics
 {
-    /// <summary>Creates the main vehicle through the bound factory and tells the subscribers when it is ready.</summary>
-    public class VehicleService : IVehicleService, IInitializable
+    /// <summary>
+    /// Creates the main vehicle through the bound factory and tells the subscribers when it is ready, then that its spawn
+    /// is complete; it enumerates the user vehicles.
+    /// </summary>
+    public class VehicleService : IVehicleService, IInitializable, IEnumerable<IUserVehicle>
     {
         private const int MainVehicleId = 0;
 
@@ -15,6 +19,7 @@ namespace VehicleDynamics
         private readonly List<Action> _readyCallbacks = new List<Action>();
 
         public IUserVehicle MainVehicle { get; private set; }
+        public event Action OnCompletedSpawn;
 
         public void Initialize()
         {
@@ -42,6 +47,26 @@ namespace VehicleDynamics
                 callback();
             }
             _readyCallbacks.Clear();
+            CompleteSpawn();
+        }
+
+        /// <summary>The vehicle has (re)spawned.</summary>
+        public void CompleteSpawn()
+        {
+            OnCompletedSpawn?.Invoke();
+        }
+
+        public IEnumerator<IUserVehicle> GetEnumerator()
+        {
+            if (MainVehicle != null)
+            {
+                yield return MainVehicle;
+            }
+        }
+
+        IEnumerator IEnumerable.GetEnumerator()
+        {
+            return GetEnumerator();
         }
     }
 }

@@ -135,12 +135,39 @@ namespace UnityEngine
     {
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
+
+        /// <summary>The world axis-aligned box that holds the collider.</summary>
+        public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+
+        public virtual Vector3 ClosestPoint(Vector3 position) { return transform.position; }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; } = Vector3.zero;
         public Vector3 size { get; set; } = Vector3.one;
+
+        public override Bounds bounds
+        {
+            get
+            {
+                var result = new Bounds(transform.TransformPoint(center), Vector3.zero);
+                for (int corner = 0; corner < 8; corner++)
+                {
+                    var offset = new Vector3(corner % 2 == 0 ? -0.5f : 0.5f, corner / 2 % 2 == 0 ? -0.5f : 0.5f, corner / 4 == 0 ? -0.5f : 0.5f);
+                    result.Encapsulate(transform.TransformPoint(center + Vector3.Scale(size, offset)));
+                }
+                return result;
+            }
+        }
+
+        public override Vector3 ClosestPoint(Vector3 position)
+        {
+            Vector3 local = transform.InverseTransformPoint(position) - center;
+            Vector3 half = size * 0.5f;
+            local = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
+            return transform.TransformPoint(center + local);
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)] public sealed class SerializeField : Attribute { }

@@ -85,6 +85,8 @@ namespace UnityEngine
         public static event Action PhysicsStep;
         /// <summary>Called by Clear, so that stand-ins with static state start anew.</summary>
         public static event Action Cleared;
+        /// <summary>Called at the end of each frame, as input devices end their "pressed this frame" state.</summary>
+        public static event Action FrameEnded;
 
         public static string ActiveSceneName { get; set; } = "SampleScene";
         public static IEnumerable<GameObject> Scene { get { return scene.Where(g => !g.destroyed); } }
@@ -155,6 +157,30 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Two colliders start or stop touching as triggers: the behaviours of each one's GameObject, and of the GameObject
+        /// of the rigidbody it belongs to, get the message with the other collider.
+        /// </summary>
+        public static void Trigger(string message, Collider a, Collider b)
+        {
+            foreach (var behaviour in Receivers(a)) Send(behaviour, message, b);
+            foreach (var behaviour in Receivers(b)) Send(behaviour, message, a);
+        }
+
+        /// <summary>Two colliders collide or part: the same receivers get the message with a Collision of the other.</summary>
+        public static void Collide(string message, Collider a, Collider b)
+        {
+            foreach (var behaviour in Receivers(a)) Send(behaviour, message, new Collision { collider = b });
+            foreach (var behaviour in Receivers(b)) Send(behaviour, message, new Collision { collider = a });
+        }
+
+        private static IEnumerable<MonoBehaviour> Receivers(Collider collider)
+        {
+            var body = collider.GetComponentInParent<Rigidbody>();
+            var own = collider.GetComponents<MonoBehaviour>();
+            return body == null || body.gameObject == collider.gameObject ? own : own.Concat(body.GetComponents<MonoBehaviour>());
+        }
+
         internal static object Call(object target, string method)
         {
             for (var t = target.GetType(); t != null; t = t.BaseType)
@@ -223,6 +249,7 @@ namespace UnityEngine
                 DestroyNow(d.Key);
             }
             Input.EndFrame();
+            FrameEnded?.Invoke();
         }
 
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }

@@ -112,12 +112,24 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
+        private Material _material;
+
         public bool enabled { get; set; } = true;
+        /// <summary>The renderer's own material, made on first use.</summary>
+        public Material material { get { return _material ?? (_material = new Material()); } set { _material = value; } }
     }
 
     public class Mesh : Object { }
 
-    public class Material : Object { }
+    public class Material : Object
+    {
+        private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
+
+        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+
+        public void SetColor(string name, Color value) { _colors[name] = value; }
+        public Color GetColor(string name) { Color value; return _colors.TryGetValue(name, out value) ? value : Color.white; }
+    }
 
     public static class Graphics
     {

@@ -137,6 +137,12 @@ namespace UnityEngine
         public Vector3 min { get { return center - extents; } }
         public Vector3 max { get { return center + extents; } }
 
+        public bool Contains(Vector3 point)
+        {
+            Vector3 low = min, high = max;
+            return point.x >= low.x && point.x <= high.x && point.y >= low.y && point.y <= high.y && point.z >= low.z && point.z <= high.z;
+        }
+
         public void Encapsulate(Vector3 point)
         {
             Vector3 newMin = Vector3.Min(min, point);

@@ -33,3 +33,23 @@ namespace VehiclePhysics
 
     public class VPWheelDeviceInput : VehicleBehaviour { }
 }
+
+namespace VehiclePhysics
+{
+    /// <summary>Scales the tyre friction of a vehicle's wheels; keeps the multiplier it was given per vehicle.</summary>
+    public static class VPTireFrictionMultiplier
+    {
+        private static readonly System.Collections.Generic.Dictionary<VehicleBase, float> multipliers = new System.Collections.Generic.Dictionary<VehicleBase, float>();
+
+        public static void SetFrictionMultiplierInAllWheels(VehicleBase vehicle, float multiplier)
+        {
+            if (vehicle != null) multipliers[vehicle] = multiplier;
+        }
+
+        public static float GetFrictionMultiplier(VehicleBase vehicle)
+        {
+            float multiplier;
+            return multipliers.TryGetValue(vehicle, out multiplier) ? multiplier : 1f;
+        }
+    }
+}

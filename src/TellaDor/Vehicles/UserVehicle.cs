@@ -1,4 +1,5 @@
 using UnityEngine;
+using VehicleDynamics.ComponentBasedModel;
 
 namespace TellaDor.Vehicles
 {
@@ -6,6 +7,11 @@ namespace TellaDor.Vehicles
     public class UserVehicle : MonoBehaviour, IUserVehicle
     {
         [SerializeField] private int vehicleId;
+
+        public ConfigurableVehicle Dynamics
+        {
+            get { return GetComponentInChildren<ConfigurableVehicle>(true); }
+        }
 
         public int Id
         {

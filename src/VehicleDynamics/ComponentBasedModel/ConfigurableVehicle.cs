@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using VehiclePhysics;
 
 namespace VehicleDynamics.ComponentBasedModel
 {
@@ -8,9 +9,20 @@ namespace VehicleDynamics.ComponentBasedModel
     {
         private BaseVehicleComponent[] _components;
 
+        public VehicleBase VehicleBase
+        {
+            get { return GetComponentInChildren<VehicleBase>(true); }
+        }
+
         public T GetVehicleComponent<T>()
         {
             return GetComponentInChildren<T>(true);
+        }
+
+        /// <summary>A part of the vehicle's inside (load, retarder, wheels ...), found as the components find each other.</summary>
+        public T GetInteriorComponent<T>()
+        {
+            return GetVehicleComponent<T>();
         }
 
         private void Start()

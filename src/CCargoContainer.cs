@@ -1,0 +1,41 @@
+using UnityEngine;
+
+/// <summary>Something that holds cargo up to a maximum: a vehicle's bed or bucket, or an unload zone.</summary>
+public class CCargoContainer : MonoBehaviour
+{
+    protected float cargo;
+    protected float ratio;
+    protected float maxCargo;
+
+    public float GetCargoRatio
+    {
+        get { return ratio; }
+    }
+
+    public virtual void SetCargo(float newCargo)
+    {
+        cargo = newCargo;
+        ratio = maxCargo > 0 && !float.IsInfinity(maxCargo) ? cargo / maxCargo : 0;
+    }
+
+    /// <summary>Adds (or, negative, takes) cargo, never below empty nor, unless allowed, above full; returns what changed.</summary>
+    public float AddCargo(float addCargo, bool canBeLoadedWhenFull = false)
+    {
+        float newCargo = Mathf.Max(0, cargo + addCargo);
+        if (!canBeLoadedWhenFull)
+        {
+            newCargo = Mathf.Min(newCargo, maxCargo);
+        }
+        float applied = newCargo - cargo;
+        if (applied != 0)
+        {
+            SetCargo(newCargo);
+        }
+        return applied;
+    }
+
+    public void SetCargoRatioFromOthers(float newRatio)
+    {
+        SetCargo(newRatio * maxCargo);
+    }
+}

@@ -1,0 +1,5 @@
+public enum CargoType
+{
+    SAND,
+    ROCK
+}

@@ -1,0 +1,9 @@
+/// <summary>The kind of zone where cargo is unloaded.</summary>
+public enum UnloadZone
+{
+    SandDumper,
+    RockDumper,
+    Sand,
+    Rocks,
+    Crusher
+}
