@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Zenject;
 
-public class InverseBucketManagerSync : NetAuthorityBehaviour
+public partial class InverseBucketManagerSync : NetAuthorityBehaviour
 {
 
     [Inject]
@@ -38,14 +38,14 @@ public class InverseBucketManagerSync : NetAuthorityBehaviour
 
     private void GetCellsData()
     {
-        CmdGet();
+        CallCmdGet();
     }
 
     [Command(channel = 2)]
     void CmdGet()
     {
         if (hasAuthority) { return; }
-        RpcGet();
+        CallRpcGet();
     }
 
     [ClientRpc(channel = 2)]
@@ -78,7 +78,7 @@ public class InverseBucketManagerSync : NetAuthorityBehaviour
     {
         for (int i = 0; i < _cells.Length; i++)
         {
-            CmdSend(i, _cells[i]);
+            CallCmdSend(i, _cells[i]);
         }
     }
 
@@ -110,7 +110,7 @@ public class InverseBucketManagerSync : NetAuthorityBehaviour
     [Command(channel = 2)]
     void CmdSend(int cellId, float cellFill)
     {
-        RpcUpdate(cellId, cellFill);
+        CallRpcUpdate(cellId, cellFill);
     }
 
     [ClientRpc(channel = 2)]

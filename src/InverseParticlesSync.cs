@@ -3,7 +3,7 @@ using UnityEngine;
 
 using UnityEngine.Networking;
 
-public class InverseParticlesSync : NetAuthorityBehaviour
+public partial class InverseParticlesSync : NetAuthorityBehaviour
 {
     public ParticleSystem[] particles;
 
@@ -17,14 +17,14 @@ public class InverseParticlesSync : NetAuthorityBehaviour
 
     private void GetParticlesData()
     {
-        CmdGetParticles();
+        CallCmdGetParticles();
     }
 
     [Command(channel = 5)]
     private void CmdGetParticles()
     {
         if (hasAuthority) { return; }
-        RpcGetParticles();
+        CallRpcGetParticles();
     }
 
     [ClientRpc(channel = 5)]
@@ -40,7 +40,7 @@ public class InverseParticlesSync : NetAuthorityBehaviour
             float valmin = mode == ParticleSystemCurveMode.Constant ? ps.main.startSpeed.constant : ps.main.startSpeed.constantMin;
             float valmax = mode == ParticleSystemCurveMode.Constant ? ps.main.startSpeed.constant : ps.main.startSpeed.constantMax;
 
-            CmdBroadcastParticle(i,
+            CallCmdBroadcastParticle(i,
                 ps.emission.enabled,
                 ps.main.startLifetimeMultiplier,
                 ps.main.startColor.color.a,
@@ -56,7 +56,7 @@ public class InverseParticlesSync : NetAuthorityBehaviour
         bool isPlaying,
         int mode, float speedMin, float speedMax, float startSize)
     {
-        RpcSetParticle(particleIndex,
+        CallRpcSetParticle(particleIndex,
                 emissionEnabled, startLifeTime, startColor, isPlaying,
                  mode, speedMin, speedMax,
                 startSize);

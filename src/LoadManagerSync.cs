@@ -3,7 +3,7 @@ using UnityEngine.Networking;
 using VehicleDynamics;
 using Zenject;
 
-public class LoadManagerSync : NetAuthorityBehaviour
+public partial class LoadManagerSync : NetAuthorityBehaviour
 {
 
     [Inject]
@@ -54,7 +54,7 @@ public class LoadManagerSync : NetAuthorityBehaviour
         {
             isfirstTimeEqual = false;
             currentPercent = percent;
-            CmdSend(currentPercent, CurrentShovelID());
+            CallCmdSend(currentPercent, CurrentShovelID());
             _forceSend = false;
             modified = true;
         }
@@ -65,7 +65,7 @@ public class LoadManagerSync : NetAuthorityBehaviour
         // 0.99013 and that way it will be transformed in 1 or 0.
         if (percent == lastPercent && modified == true)
         {
-            CmdSend(currentPercent, CurrentShovelID());
+            CallCmdSend(currentPercent, CurrentShovelID());
             modified = false;
         }
 
@@ -81,13 +81,13 @@ public class LoadManagerSync : NetAuthorityBehaviour
 
     public void ForceSendLoadSync()
     {
-        CmdSend(currentPercent, CurrentShovelID());
+        CallCmdSend(currentPercent, CurrentShovelID());
     }
 
     [Command(channel = 2)]
     void CmdSend(float currentPer, int currentShovelID)
     {
-        RpcUpdate(currentPer, currentShovelID);
+        CallRpcUpdate(currentPer, currentShovelID);
     }
 
     [ClientRpc(channel = 2)]

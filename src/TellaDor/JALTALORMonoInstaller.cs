@@ -39,6 +39,7 @@ namespace TellaDor
             Container.Bind<ICoroutineService>().To<CoroutineService>().FromNewComponentOnNewGameObject().AsSingle();
             Container.Bind<ErrorResolver>().AsSingle();
             Container.Bind<IInputService>().To<InputService>().AsSingle();
+            Container.Bind<INetworkService>().To<NetworkService>().AsSingle();
             Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable)).To<TelemetryService>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             SignalBusInstaller.Install(Container);

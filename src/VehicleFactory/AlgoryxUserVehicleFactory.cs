@@ -19,6 +19,10 @@ namespace VehicleFactory
                 Debug.LogError("AlgoryxUserVehicleFactory: no user vehicle with id " + id + " in the scene");
                 return null;
             }
+            if (vehicle.GetComponent<UnityEngine.Networking.NetworkIdentity>() != null)
+            {
+                NetAuthorityBehaviour.AddBehaviours(vehicle.gameObject);
+            }
             _container.InjectGameObject(vehicle.gameObject);
             onCreated?.Invoke(vehicle);
             return vehicle;

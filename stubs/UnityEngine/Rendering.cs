@@ -117,6 +117,7 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         /// <summary>The renderer's own material, made on first use.</summary>
         public Material material { get { return _material ?? (_material = new Material()); } set { _material = value; } }
+        public Material sharedMaterial { get; set; }
     }
 
     public class Mesh : Object { }

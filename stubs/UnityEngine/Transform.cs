@@ -36,6 +36,7 @@ namespace UnityEngine
         }
 
         public Transform GetChild(int index) { return children[index]; }
+        public bool IsChildOf(Transform parent) { for (var t = this; t != null; t = t._parent) if (t == parent) return true; return false; }
         public Transform Find(string n) { return children.FirstOrDefault(c => c.name == n); }
         public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 

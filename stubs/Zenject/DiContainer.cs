@@ -224,6 +224,11 @@ namespace Zenject
 
 namespace ModestTree
 {
+    public static class LinqExtensions
+    {
+        public static bool IsEmpty<T>(this IEnumerable<T> items) { return !items.Any(); }
+    }
+
     public static class Assert
     {
         public static void IsNotNull(object value)

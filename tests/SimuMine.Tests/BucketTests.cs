@@ -34,17 +34,23 @@ public class BucketTests : TestScene
         return go.AddComponent<T>();
     }
 
-    /// <summary>A 1000 kg bucket for 1000 kg of 10 kg particles, with its area, bones, detector and effect.</summary>
     private BucketManager Bucket(float load = 0.5f, System.Action<BucketManager> setUp = null)
     {
-        var go = new GameObject("Bucket");
+        var bucket = BuildBucket(new GameObject("Bucket"), setUp);
+        bucket.GetComponent<BucketParticlesDetector>().OnMassVariation += mass => massEvents.Add(mass);
+        bucket.InitializedByService(terrain, Mode.Simulator, new FileConfiguration(TempFile("SimuMine.cfg", "Configuration_ParticleWeight=10")), load);
+        return bucket;
+    }
+
+    /// <summary>A 1000 kg bucket for 1000 kg of particles, with its area, bones, detector and effect, as its prefab holds it.</summary>
+    internal static BucketManager BuildBucket(GameObject go, System.Action<BucketManager> setUp = null)
+    {
         go.SetActive(false);
         go.AddComponent<AGXUnity.RigidBody>().MassProperties.Mass.Value = 1000;
         var areas = go.AddComponent<BucketAreasManager>();
         areas.bucketArea = Part<BuckektArea>("Area");
         Set(areas.bucketArea, "visual", areas.bucketArea.transform);
         var detector = go.AddComponent<BucketParticlesDetector>();
-        detector.OnMassVariation += mass => massEvents.Add(mass);
         var bucket = go.AddComponent<BucketManager>();
         bucket.bucketRB = go.GetComponent<AGXUnity.RigidBody>();
         var parameters = ScriptableObject.CreateInstance<DumperLoadParameters>();
@@ -54,8 +60,12 @@ public class BucketTests : TestScene
         Set(bucket, "bucketAreasManager", areas);
         Set(bucket, "bucketParticlesDetector", detector);
         var bones = new GameObject("Bones").transform;
-        for (int i = 0; i < 9; i++) new GameObject("Bone").transform.SetParent(new GameObject("Pile").transform);
-        foreach (var pile in Resources.FindObjectsOfTypeAll<Transform>().Where(t => t.name == "Pile")) pile.SetParent(bones);
+        for (int i = 0; i < 9; i++)
+        {
+            var pile = new GameObject("Pile").transform;
+            new GameObject("Bone").transform.SetParent(pile);
+            pile.SetParent(bones);
+        }
         bucket.DynamicSandPilesBonesRoot = bones;
         bucket.maxPercentDif = 20;
         bucket.maxCellBoneHeight = 1;
@@ -64,7 +74,6 @@ public class BucketTests : TestScene
         setUp?.Invoke(bucket);
         go.SetActive(true);
         Host.Step();
-        bucket.InitializedByService(terrain, Mode.Simulator, new FileConfiguration(TempFile("SimuMine.cfg", "Configuration_ParticleWeight=10")), load);
         return bucket;
     }
 

@@ -1,0 +1,69 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+
+/// <summary>
+/// Base of the parts that keep a networked object's copies in step. AddBehaviours puts every part that the object needs
+/// on it (ShouldAddBehaviour, then AddBehaviourToGameObject and DefaultConfiguration); when the copy is spawned it is
+/// authorized and NetStart runs; the copy with authority then runs NetUpdate sendRate times a second.
+/// </summary>
+public abstract class NetAuthorityBehaviour : NetworkBehaviour
+{
+    private static readonly Type[] Behaviours = typeof(NetAuthorityBehaviour).Assembly.GetTypes()
+        .Where(type => type.IsSubclassOf(typeof(NetAuthorityBehaviour)) && !type.IsAbstract).ToArray();
+
+    // Sends a second; 0 sends nothing
+    protected int sendRate;
+    protected bool authorized;
+
+    protected abstract bool ShouldAddBehaviour();
+    protected abstract void AddBehaviourToGameObject();
+    protected abstract void DefaultConfiguration();
+
+    protected virtual void NetStart()
+    {
+    }
+
+    protected virtual void NetUpdate()
+    {
+    }
+
+    /// <summary>Adds to a networked object each part that it needs.</summary>
+    public static void AddBehaviours(GameObject networkedObject)
+    {
+        foreach (Type type in Behaviours)
+        {
+            NetAuthorityBehaviour behaviour = (NetAuthorityBehaviour)networkedObject.AddComponent(type);
+            if (!behaviour.ShouldAddBehaviour())
+            {
+                DestroyImmediate(behaviour);
+                continue;
+            }
+            behaviour.AddBehaviourToGameObject();
+            behaviour.DefaultConfiguration();
+        }
+    }
+
+    public override void OnStartClient()
+    {
+        authorized = true;
+        NetStart();
+    }
+
+    public override void OnStartAuthority()
+    {
+        if (sendRate > 0)
+        {
+            InvokeRepeating(nameof(SendUpdate), 1f / sendRate, 1f / sendRate);
+        }
+    }
+
+    private void SendUpdate()
+    {
+        if (hasAuthority)
+        {
+            NetUpdate();
+        }
+    }
+}

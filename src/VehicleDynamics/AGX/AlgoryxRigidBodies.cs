@@ -1,0 +1,17 @@
+using AGXUnity;
+using UnityEngine;
+
+namespace VehicleDynamics.AGX
+{
+    /// <summary>An object's AGX bodies; on a remote copy they follow the network instead of the solver.</summary>
+    public class AlgoryxRigidBodies : MonoBehaviour
+    {
+        public void SetNetPhysics()
+        {
+            foreach (AGXUnity.RigidBody body in GetComponentsInChildren<AGXUnity.RigidBody>(true))
+            {
+                body.MotionControl = agx.RigidBody.MotionControl.KINEMATICS;
+            }
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VehicleDynamics
+{
+    /// <summary>A vehicle's wheels.</summary>
+    public interface IWheels
+    {
+    }
+}
