@@ -1,11 +1,14 @@
 using System;
 using TellaDor.Vehicles;
+using VehicleDatabase;
 
 namespace VehicleDynamics
 {
     public interface IVehicleService
     {
         IUserVehicle MainVehicle { get; }
+        /// <summary>What the HUD shows of the main vehicle's kind (its helper), or null.</summary>
+        UserVehicleHelper RemoteStaticInfo { get; }
         void SubscribeVehicleReady(Action callback);
         event Action OnCompletedSpawn;
     }

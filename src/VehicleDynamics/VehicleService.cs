@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using TellaDor.Vehicles;
+using UnityEngine;
+using VehicleDatabase;
 using Zenject;
 
 namespace VehicleDynamics
@@ -19,6 +21,7 @@ namespace VehicleDynamics
         private readonly List<Action> _readyCallbacks = new List<Action>();
 
         public IUserVehicle MainVehicle { get; private set; }
+        public UserVehicleHelper RemoteStaticInfo { get; private set; }
         public event Action OnCompletedSpawn;
 
         public void Initialize()
@@ -42,6 +45,7 @@ namespace VehicleDynamics
         private void OnVehicleCreated(IUserVehicle vehicle)
         {
             MainVehicle = vehicle;
+            RemoteStaticInfo = (vehicle as Component)?.GetComponent<UserVehicleHelper>();
             foreach (Action callback in _readyCallbacks.ToArray())
             {
                 callback();

@@ -49,11 +49,7 @@ namespace UnityEngine
     }
 }
 
-namespace UnityEngine.Events
-{
-    // The project imports this namespace; none of its types are used.
-    internal static class NamespaceMarker { }
-}
+
 
 namespace UnityEngine.SocialPlatforms
 {

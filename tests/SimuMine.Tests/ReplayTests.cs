@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using TellaDor.Configuration;
+using TellaDor.HUD;
 using TellaDor.Services;
 using TellaDor.Services.EnvironmentService;
 using TellaDor.Services.EnvironmentService.EnvironmentParams;
@@ -143,6 +144,35 @@ public class ReplayTests : TestScene
         Host.Step(10);
         Assert.False(replay.IsPlaying); // the end of the recording
         Assert.Equal(64, replay.CurrentReplayIndex);
+    }
+
+    [Fact]
+    public void HudTransportControlsPlayPauseAndSeekTheReplay()
+    {
+        WriteReplay(ReplayVersion.v0);
+        var controls = new GameObject("Replay HUD").AddComponent<HDES_Replay>();
+        controls.gameObject.AddComponent<HCOM_Replay>();
+        controls.transform.SetParent(new GameObject("Screen").AddComponent<HScreen>().transform);
+        controls.playButton = new GameObject("Play").AddComponent<HButton>();
+        controls.pauseButton = new GameObject("Pause").AddComponent<HButton>();
+        controls.slider = new GameObject("Slider").AddComponent<HSlider>();
+        controls.replayTime = new GameObject("Time").AddComponent<UnityEngine.UI.Text>();
+        var replay = Replay(out _);
+        Assert.Equal("00:00 / 00:02", controls.replayTime.text);
+
+        controls.slider.value = 0.25f;
+        controls.playButton.OnPointerClick();
+        Assert.Equal(new[] { false, true }, new[] { controls.playButton.gameObject.activeSelf, controls.pauseButton.gameObject.activeSelf });
+        Host.Frame(1f);
+        Assert.Equal(48, replay.CurrentReplayIndex);
+        Assert.Equal("00:01 / 00:02", controls.replayTime.text);
+        Assert.Equal(0.75f, controls.slider.value);
+
+        controls.pauseButton.OnPointerClick();
+        Assert.False(replay.IsPlaying);
+        Assert.True(controls.playButton.gameObject.activeSelf);
+        controls.slider.OnDrag(0.25f);
+        Assert.Equal(16, replay.CurrentReplayIndex);
     }
 
     [Fact]

@@ -9,5 +9,12 @@ namespace TellaDor.Services
         void PauseReplay();
         void StopReplay();
         void RewindToIndex(float timeNormalized);
+        float CurrentReplayTime { get; }
+        float LastReplayTime { get; }
+        float CurrentReplayNormalized { get; }
+        float CurrentRealReplayTime { get; }
+        float TotalSimuRealTime { get; }
+        float CurrentRealReplayNormalized { get; }
+        float GetRealTimeCurrentPositionSlider(float timeNormalized);
     }
 }

@@ -5,5 +5,8 @@ namespace TellaDor.Services.Telemetry
     {
         bool ExistsTelemetryInfo();
         bool TryGetValue(TelemetryId id, out float value);
+        bool ContainsId(TelemetryId id);
+        /// <summary>The value of an id, or 0 if the simulation seat has not published it.</summary>
+        float GetValue(TelemetryId id);
     }
 }

@@ -10,6 +10,18 @@ namespace TellaDor.Services.Telemetry
         MassLoaded,
         Velocity,
         RPM,
-        MotorStatus
+        MotorStatus,
+        IsAutomatic,
+        AutomaticGear,
+        GearShift,
+        XEGear,
+        Retarder,
+        EngineTemperature,
+        IgnitionKey,
+        BrakeMec,
+        ManualRetarder,
+        EmergencyBrake,
+        BrakePedal,
+        GasPedal
     }
 }

@@ -37,5 +37,17 @@ namespace TellaDor.Services.Telemetry
         {
             return _values.TryGetValue(id, out value);
         }
+
+        public bool ContainsId(TelemetryId id)
+        {
+            return _values.ContainsKey(id);
+        }
+
+        public float GetValue(TelemetryId id)
+        {
+            float value;
+            _values.TryGetValue(id, out value);
+            return value;
+        }
     }
 }

@@ -1,0 +1,10 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TellaDor.HUD
+{
+    public class HDES_GP_HeatingSlider : MonoBehaviour, IHComponentDescriptor
+    {
+        public Slider heatingSlider;
+    }
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace TellaDor.HUD
+{
+    /// <summary>The basic dashboard's readouts: automatic gear, gear, retarder, rpm and speed.</summary>
+    public class HDES_IG_BasicDashboard : MonoBehaviour, IHComponentDescriptor
+    {
+        public Text gears;
+        public Text littleGear;
+        public Text retarder;
+        public Text rpm;
+        public Text velocity;
+    }
+}
