@@ -368,6 +368,14 @@ namespace UnityEngine
                 foreach (var item in list) copy.Add(Remap(item, map));
                 return copy;
             }
+            var type = value?.GetType();
+            if (type != null && type.IsClass && type.IsSerializable && type.Namespace?.StartsWith("System") != true)
+            {
+                // A plain [Serializable] class is serialized by value: the copy gets its own, with its references remapped
+                var copy = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+                foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)) field.SetValue(copy, Remap(field.GetValue(value), map));
+                return copy;
+            }
             return value;
         }
 

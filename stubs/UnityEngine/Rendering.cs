@@ -120,6 +120,21 @@ namespace UnityEngine
         public Material sharedMaterial { get; set; }
     }
 
+    public enum LineAlignment { View, TransformZ }
+
+    public class LineRenderer : Renderer
+    {
+        private Vector3[] _positions = new Vector3[0];
+
+        public float startWidth { get; set; } = 1f;
+        public float endWidth { get; set; } = 1f;
+        public LineAlignment alignment { get; set; }
+        public int positionCount { get { return _positions.Length; } set { System.Array.Resize(ref _positions, value); } }
+
+        public int GetPositions(Vector3[] positions) { int n = System.Math.Min(positions.Length, _positions.Length); System.Array.Copy(_positions, positions, n); return n; }
+        public void SetPositions(Vector3[] positions) { System.Array.Copy(positions, _positions, System.Math.Min(positions.Length, _positions.Length)); }
+    }
+
     public class Mesh : Object { }
 
     public class Material : Object
