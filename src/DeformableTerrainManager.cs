@@ -19,6 +19,7 @@ using TellaDor.SimulatorModes;
 using VehicleDynamics;
 
 using Vec2i = agx.Vec2i;
+using Terrain = UnityEngine.Terrain;
 
 
 public class DeformableTerrainManager : MonoBehaviour

@@ -17,7 +17,7 @@ public class PipelineDepthController : ScriptComponent, IDitch
     [SerializeField] private AGXUnity.Collide.Shape shape;
     TerrainGridControl gridControl;
     [SerializeField] private AGXUnity.Collide.Cylinder cylinder;
-    public RigidBody rb;
+    public AGXUnity.RigidBody rb;
     public double initialSubmergedMass { get; set; }
     public double initialSubmergedVolume { get; set; }
     public double currentSubmergedMass { get; set; }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using AGXUnity.Model;
+using TellaDor.SimulatorModes;
 using VehicleDynamics.ComponentBasedModel;
 
 /// <summary>The vehicle's shovel: the terrains it digs in, and whether it is digging.</summary>
@@ -11,5 +12,22 @@ public class ShovelManager : BaseVehicleComponent
     public bool IsInitialized()
     {
         return terrains != null;
+    }
+
+    /// <summary>The terrain service hands the shovel the terrains it digs in.</summary>
+    public void InitializedByService(ShovelParameters shovel, List<DeformableTerrain> deformableTerrains, bool isRemote, Mode simulatorMode)
+    {
+        terrains = deformableTerrains;
+    }
+
+    /// <summary>Without AGX the shovel digs in no terrain.</summary>
+    public void InitializedByService(ShovelParameters shovel, bool isRemote, Mode simulatorMode)
+    {
+        terrains = new List<DeformableTerrain>();
+    }
+
+    public void Dispose()
+    {
+        terrains = null;
     }
 }

@@ -1,4 +1,4 @@
-// Namespaces that SimuMineProductInstaller and LaunchUpdateAction import and whose types are not part of this
+// Namespaces that SimuMineProductInstaller, LaunchUpdateAction and the terrain services import and whose types are not part of this
 // program: each holds one empty marker so that the imports resolve.
 namespace TellaDor.Analysis { internal static class NamespaceMarker { } }
 namespace TellaDor.Penalties { internal static class NamespaceMarker { } }
@@ -7,4 +7,8 @@ namespace TellaDor.Tasks.Scoring { internal static class NamespaceMarker { } }
 namespace TellaDor.DynamicObjects { internal static class NamespaceMarker { } }
 namespace TellaDor.Services.Deformation.Operations { internal static class NamespaceMarker { } }
 namespace TellaDor.Services.Orchestrator.Plugins.ObjectsCreationPlugin { internal static class NamespaceMarker { } }
-namespace DynamicTerrain.Components { internal static class NamespaceMarker { } }
+namespace NetworkingServer.Network { internal static class NamespaceMarker { } }
+namespace TellaDor.GUI.Messages { internal static class NamespaceMarker { } }
+namespace TellaDor.Services.Telemetry.ExerciseDatabase { internal static class NamespaceMarker { } }
+namespace TellaDor.Exercises { internal static class NamespaceMarker { } }
+namespace TellaDor.Utils { internal static class NamespaceMarker { } }

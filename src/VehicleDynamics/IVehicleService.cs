@@ -9,6 +9,8 @@ namespace VehicleDynamics
         IUserVehicle MainVehicle { get; }
         /// <summary>What the HUD shows of the main vehicle's kind (its helper), or null.</summary>
         UserVehicleHelper RemoteStaticInfo { get; }
+        /// <summary>In the instructor seat, the graphic copy of the trainee's vehicle, or null.</summary>
+        IRemoteVehicleHelper RemoteMotorVehicle { get; }
         void SubscribeVehicleReady(Action callback);
         event Action OnCompletedSpawn;
     }

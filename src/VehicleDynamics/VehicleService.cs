@@ -22,6 +22,10 @@ namespace VehicleDynamics
 
         public IUserVehicle MainVehicle { get; private set; }
         public UserVehicleHelper RemoteStaticInfo { get; private set; }
+        public IRemoteVehicleHelper RemoteMotorVehicle
+        {
+            get { return UnityEngine.Object.FindObjectOfType<MotorVehicle>(); }
+        }
         public event Action OnCompletedSpawn;
 
         public void Initialize()

@@ -55,12 +55,24 @@ namespace AGXUnity
         public ContactEventHandler ContactCallbacks { get; } = new ContactEventHandler();
         public StepCallbackFunctions StepCallbacks { get; } = new StepCallbackFunctions();
 
-        /// <summary>The physics step: contacts of removed particles end, contact callbacks fire, then PostStepForward.</summary>
+        /// <summary>
+        /// The physics step: contacts of removed particles end, contact callbacks fire, the terrains step (SimulationPost
+        /// sees their modified vertices), each terrain shows its heights, then PostStepForward.
+        /// </summary>
         private void DoStep()
         {
             var terrain = FindAnyObjectByType<AGXUnity.Model.DeformableTerrain>();
             Native.getSpace().Step(terrain != null ? terrain.Native.getSoilSimulationInterface().getGranularBodySystem() : null);
             ContactCallbacks.Step();
+            var terrains = FindObjectsOfType<AGXUnity.Model.DeformableTerrain>();
+            foreach (var deformable in terrains) deformable.Native.Step();
+            if (StepCallbacks.SimulationPost != null)
+                foreach (StepCallbackFunctions.StepCallbackDef callback in StepCallbacks.SimulationPost.GetInvocationList())
+                {
+                    try { callback(); }
+                    catch (System.Exception e) { Debug.LogException(e); }
+                }
+            foreach (var deformable in terrains) deformable.UpdateHeights();
             if (StepCallbacks.PostStepForward == null) return;
             foreach (StepCallbackFunctions.StepCallbackDef callback in StepCallbacks.PostStepForward.GetInvocationList())
             {
@@ -75,6 +87,7 @@ namespace AGXUnity
         public delegate void StepCallbackDef();
 
         public StepCallbackDef PostStepForward;
+        public StepCallbackDef SimulationPost;
     }
 
     /// <summary>A float that AGX computes or the user sets.</summary>
@@ -142,7 +155,16 @@ namespace AGXUnity.Collide
         public AGXUnity.RigidBody RigidBody { get { return GetComponentInParent<AGXUnity.RigidBody>(); } }
     }
 
-    public class Box : Shape { }
+    public class Box : Shape
+    {
+        public Vector3 HalfExtents { get; set; } = new Vector3(0.5f, 0.5f, 0.5f);
+    }
+
+    public class Cylinder : Shape
+    {
+        public float Height { get; set; } = 1f;
+        public float Radius { get; set; } = 0.5f;
+    }
 
     public class HeightField : Shape { }
 }
@@ -177,15 +199,66 @@ namespace AGXUnity.Utils
 
 namespace AGXUnity.Model
 {
+    public class DeformableTerrainMaterial : ScriptableObject { }
+
+    /// <summary>AGX's deformable terrain over a Unity Terrain: each step it writes its modified heights into the TerrainData.</summary>
     public class DeformableTerrain : AGXUnity.ScriptComponent
     {
+        private readonly agxTerrain.TerrainProperties _properties = new agxTerrain.TerrainProperties();
+        private readonly System.Collections.Generic.List<DeformableTerrainShovel> _shovels = new System.Collections.Generic.List<DeformableTerrainShovel>();
+        private float[,] _initialHeights;
+
         public agxTerrain.Terrain Native { get; } = new agxTerrain.Terrain();
+        public DeformableTerrainMaterial TerrainMaterial { get; set; }
+        public TerrainData TerrainData { get { var terrain = GetComponent<Terrain>(); return terrain != null ? terrain.terrainData : null; } }
+        public System.Collections.Generic.IReadOnlyList<DeformableTerrainShovel> Shovels { get { return _shovels; } }
 
         public agxTerrain.SoilSimulationInterface GetSoilSimulationInterface() { return Native.getSoilSimulationInterface(); }
+        public agxTerrain.TerrainProperties GetProperties() { return _properties; }
+
+        public bool Add(DeformableTerrainShovel shovel)
+        {
+            if (_shovels.Contains(shovel)) return false;
+            _shovels.Add(shovel);
+            return true;
+        }
+
+        protected override bool Initialize()
+        {
+            var data = TerrainData;
+            if (data != null) _initialHeights = data.GetHeights(0, 0, data.heightmapResolution, data.heightmapResolution);
+            return true;
+        }
+
+        /// <summary>Back to the heights the terrain started with.</summary>
+        public void ResetHeights()
+        {
+            InitializeCallback();
+            Native.ClearHeights();
+            if (_initialHeights != null) TerrainData.SetHeights(0, 0, _initialHeights);
+        }
+
+        // AGX grid vertex (i, j) is the Unity heightmap's [res - j - 1, res - i - 1], in heightmapScale.y units
+        internal void UpdateHeights()
+        {
+            var data = TerrainData;
+            if (data == null || Native.getModifiedVertices().Count == 0) return;
+            InitializeCallback();
+            int resolution = data.heightmapResolution;
+            var heights = data.GetHeights(0, 0, resolution, resolution);
+            foreach (var vertex in Native.getModifiedVertices())
+                heights[resolution - vertex.y - 1, resolution - vertex.x - 1] = (float)(Native.getHeight(vertex) / data.heightmapScale.y);
+            data.SetHeights(0, 0, heights);
+        }
     }
 
     public class DeformableTerrainShovel : AGXUnity.ScriptComponent
     {
         public agxTerrain.Shovel Native { get; } = new agxTerrain.Shovel();
     }
+}
+
+namespace AGXUnity.Rendering
+{
+    public class DeformableTerrainParticleRenderer : AGXUnity.ScriptComponent { }
 }

@@ -1,5 +1,6 @@
 // Stand-in for AGX Dynamics' native namespaces agx, agxSDK and agxPowerLine: the types the project uses, keeping their state.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace agx
 {
@@ -20,6 +21,27 @@ namespace agx
 
         public static Vec3 Z_AXIS() { return new Vec3(0, 0, 1); }
     }
+
+    /// <summary>A vertex of a terrain's height grid.</summary>
+    public struct Vec2i
+    {
+        public Vec2i(long x, long y) { this.x = x; this.y = y; }
+
+        public long x { get; }
+        public long y { get; }
+    }
+
+    /// <summary>An element of a terrain's voxel grid.</summary>
+    public struct Vec3i
+    {
+        public Vec3i(long x, long y, long z) { this.x = x; this.y = y; this.z = z; }
+
+        public long x { get; }
+        public long y { get; }
+        public long z { get; }
+    }
+
+    public class Vec3iVector : List<Vec3i> { }
 
     public class Quat
     {
@@ -116,6 +138,7 @@ namespace agx
         }
 
         public bool IsAlive(ParticlePtr particle) { return _alive.ContainsKey(particle.Id); }
+        internal IEnumerable<ParticlePtr> Alive { get { return _alive.Values.ToList(); } }
         public ParticlePtr getParticle(uint id) { ParticlePtr particle; return _alive.TryGetValue(id, out particle) ? particle : null; }
 
         public bool removeParticle(ParticlePtr particle)
@@ -242,6 +265,9 @@ namespace agxCollide
         public string getName() { return Name; }
 
         public void setLocalTransform(agx.AffineMatrix4x4 transform) { LocalTransform = transform; }
+        // The solver's positions are not computed here
+        public agx.Vec3 getPosition() { return new agx.Vec3(0, 0, 0); }
+        public agx.Vec3 getLocalPosition() { return new agx.Vec3(0, 0, 0); }
     }
 
     /// <summary>A contact between two geometries, with the bodies they belong to (null for a static one).</summary>
@@ -318,12 +344,110 @@ namespace agxTerrain
         public SoilParticleAggregate getSoilParticleAggregate() { return _aggregate; }
     }
 
+    public class ModifiedVerticesVector : List<agx.Vec2i> { }
+
+    public class TerrainProperties
+    {
+        public double SoilParticleSizeScaling { get; private set; } = 1;
+        public bool CreateParticles { get; private set; } = true;
+
+        public void setSoilParticleSizeScaling(double scaling) { SoilParticleSizeScaling = scaling; }
+        public void setCreateParticles(bool enable) { CreateParticles = enable; }
+    }
+
+    public class TerrainBulkProperties
+    {
+        public double DeltaReposeAngle { get; private set; }
+        public double Density { get; set; } = 2000;
+
+        public void setDeltaReposeAngle(double angle) { DeltaReposeAngle = angle; }
+    }
+
+    public class TerrainMaterial
+    {
+        private readonly TerrainBulkProperties _bulk = new TerrainBulkProperties();
+
+        public TerrainBulkProperties getBulkProperties() { return _bulk; }
+    }
+
+    /// <summary>The terrain's voxel grid: how full each element is (the host sets it) and its compaction.</summary>
+    public class TerrainGridControl
+    {
+        private readonly Terrain _terrain;
+
+        internal TerrainGridControl(Terrain terrain) { _terrain = terrain; }
+
+        public Dictionary<agx.Vec3i, double> Occupancy { get; } = new Dictionary<agx.Vec3i, double>();
+
+        public double getOccupancy(agx.Vec3i element) { double occupancy; return Occupancy.TryGetValue(element, out occupancy) ? occupancy : 0; }
+        public double getCompaction(agx.Vec3i element) { return _terrain.Compaction; }
+        public double convertOccupancyToMassKg(double occupancy) { return occupancy * _terrain.getVoxelVolume() * _terrain.getTerrainMaterial().getBulkProperties().Density; }
+    }
+
     public class Terrain
     {
+        public enum MassType { SOIL, HCM_BOUNDARY }
+
         private readonly SoilSimulationInterface _soil = new SoilSimulationInterface();
         private readonly Dictionary<Shovel, TerrainToolCollection> _tools = new Dictionary<Shovel, TerrainToolCollection>();
+        private readonly Dictionary<(long, long), double> _heights = new Dictionary<(long, long), double>();
+        private readonly Dictionary<(agxCollide.Geometry, MassType), List<agx.Vec3i>> _intersections = new Dictionary<(agxCollide.Geometry, MassType), List<agx.Vec3i>>();
+        private readonly TerrainMaterial _material = new TerrainMaterial();
+        private ModifiedVerticesVector _pending = new ModifiedVerticesVector();
+        private ModifiedVerticesVector _modified = new ModifiedVerticesVector();
+
+        public Terrain() { GridControl = new TerrainGridControl(this); }
+
+        public TerrainGridControl GridControl { get; }
+        public double Compaction { get; private set; } = 1;
+        /// <summary>The side of a voxel (m).</summary>
+        public double ElementSize { get; set; } = 0.5;
 
         public SoilSimulationInterface getSoilSimulationInterface() { return _soil; }
+        public TerrainMaterial getTerrainMaterial() { return _material; }
+        public TerrainGridControl getTerrainGridControl() { return GridControl; }
+        public void setCompaction(double compaction) { Compaction = compaction; }
+        public double getVoxelVolume() { return ElementSize * ElementSize * ElementSize; }
+
+        /// <summary>The host: the solver moved a vertex of the height grid (m); it shows as modified in the next step.</summary>
+        public void SetHeight(int i, int j, double height)
+        {
+            _heights[(i, j)] = height;
+            _pending.Add(new agx.Vec2i(i, j));
+        }
+
+        public double getHeight(agx.Vec2i vertex) { double height; return _heights.TryGetValue((vertex.x, vertex.y), out height) ? height : 0; }
+        /// <summary>The vertices modified in the last step.</summary>
+        public ModifiedVerticesVector getModifiedVertices() { return _modified; }
+
+        /// <summary>The step: the vertices the host moved become this step's modified ones.</summary>
+        public void Step()
+        {
+            _modified = _pending;
+            _pending = new ModifiedVerticesVector();
+        }
+
+        public void ClearHeights() { _heights.Clear(); }
+
+        /// <summary>The host: the grid elements a geometry overlaps, with their mass kind.</summary>
+        public void SetIntersectingElements(agxCollide.Geometry geometry, MassType type, params agx.Vec3i[] elements) { _intersections[(geometry, type)] = elements.ToList(); }
+
+        public void getIntersectingActiveGridElements(agxCollide.Geometry geometry, agx.Vec3iVector elements, MassType type)
+        {
+            List<agx.Vec3i> intersecting;
+            if (_intersections.TryGetValue((geometry, type), out intersecting)) elements.AddRange(intersecting.Where(e => GridControl.getOccupancy(e) > 0));
+        }
+
+        public void getIntersectingGridElements(agxCollide.Geometry geometry, agx.Vec3iVector elements)
+        {
+            elements.AddRange(_intersections.Where(pair => pair.Key.Item1 == geometry).SelectMany(pair => pair.Value));
+        }
+
+        public void clearAllSoilParticles()
+        {
+            var granular = _soil.getGranularBodySystem();
+            foreach (var particle in granular.Alive) granular.removeParticle(particle);
+        }
 
         public TerrainToolCollection getToolCollection(Shovel shovel)
         {

@@ -13,11 +13,109 @@ namespace UnityEngine.Networking
     [AttributeUsage(AttributeTargets.Method)]
     public sealed class ClientRpcAttribute : Attribute { public int channel; }
 
-    public class NetworkConnection { }
+    public delegate void NetworkMessageDelegate(NetworkMessage netMsg);
 
-    public static class NetworkServer { public static bool active = true; }
+    public class MessageBase
+    {
+        public virtual void Serialize(NetworkWriter writer) { }
+        public virtual void Deserialize(NetworkReader reader) { }
+    }
 
-    public static class NetworkClient { public static bool active = true; }
+    public class NetworkMessage
+    {
+        public short msgType;
+        public NetworkConnection conn;
+        public NetworkReader reader;
+
+        public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()
+        {
+            var message = new TMsg();
+            message.Deserialize(reader);
+            return message;
+        }
+    }
+
+    /// <summary>One end of a client's link to the server: the server's end delivers to the client, the client's to the server.</summary>
+    public class NetworkConnection
+    {
+        internal Dictionary<short, NetworkMessageDelegate> handlers;
+        internal NetworkConnection peer;
+
+        public int connectionId;
+        public bool isConnected = true;
+
+        /// <summary>Sends a message; it arrives when the frame ends, as over a network.</summary>
+        public bool Send(short msgType, MessageBase msg)
+        {
+            var writer = new NetworkWriter();
+            msg.Serialize(writer);
+            var bytes = writer.ToArray();
+            NetworkServer.Pending.Add(() =>
+            {
+                NetworkMessageDelegate handler;
+                if (isConnected && handlers.TryGetValue(msgType, out handler))
+                    handler(new NetworkMessage { msgType = msgType, conn = peer, reader = new NetworkReader(bytes) });
+            });
+            return true;
+        }
+    }
+
+    public static class NetworkServer
+    {
+        internal static readonly Dictionary<short, NetworkMessageDelegate> Handlers = new Dictionary<short, NetworkMessageDelegate>();
+        internal static readonly List<Action> Pending = new List<Action>();
+
+        public static bool active = true;
+        /// <summary>The server's end of each client's connection.</summary>
+        public static readonly List<NetworkConnection> connections = new List<NetworkConnection>();
+
+        static NetworkServer()
+        {
+            Host.FrameEnded += () =>
+            {
+                var arrived = Pending.ToList();
+                Pending.Clear();
+                foreach (var deliver in arrived) deliver();
+            };
+            Host.Cleared += () => { Handlers.Clear(); Pending.Clear(); connections.Clear(); };
+        }
+
+        public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { Handlers[msgType] = handler; }
+        public static void UnregisterHandler(short msgType) { Handlers.Remove(msgType); }
+    }
+
+    /// <summary>A client of the server in this process (loopback): made connected.</summary>
+    public class NetworkClient
+    {
+        private readonly Dictionary<short, NetworkMessageDelegate> _handlers = new Dictionary<short, NetworkMessageDelegate>();
+
+        public static bool active = true;
+
+        public NetworkClient()
+        {
+            var serverEnd = new NetworkConnection { connectionId = NetworkServer.connections.Count, handlers = _handlers };
+            connection = new NetworkConnection { connectionId = serverEnd.connectionId, handlers = NetworkServer.Handlers, peer = serverEnd };
+            serverEnd.peer = connection;
+            NetworkServer.connections.Add(serverEnd);
+        }
+
+        /// <summary>The client's end of its connection to the server.</summary>
+        public NetworkConnection connection { get; private set; }
+
+        public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { _handlers[msgType] = handler; }
+        public void UnregisterHandler(short msgType) { _handlers.Remove(msgType); }
+        public bool Send(short msgType, MessageBase msg) { return connection.Send(msgType, msg); }
+    }
+
+    public static class ClientScene
+    {
+        /// <summary>The object with that id here: the server's copy.</summary>
+        public static GameObject FindLocalObject(NetworkInstanceId netId)
+        {
+            var copy = NetworkIdentity.Copies(netId).OrderByDescending(identity => identity.isServer).FirstOrDefault();
+            return copy != null ? copy.gameObject : null;
+        }
+    }
 
     public static class NetworkCRC
     {
@@ -162,6 +260,8 @@ namespace UnityEngine.Networking
         public void Write(bool value) { _writer.Write(value); }
         public void Write(float value) { _writer.Write(value); }
         public void Write(NetworkInstanceId value) { WritePackedUInt32(value.Value); }
+        public void WriteBytesAndSize(byte[] buffer, int count) { _writer.Write((ushort)count); _writer.Write(buffer, 0, count); }
+        public byte[] ToArray() { _writer.Flush(); return _stream.ToArray(); }
 
         /// <summary>UNet's packed unsigned int: 1 to 5 bytes.</summary>
         public void WritePackedUInt32(uint value)
@@ -200,6 +300,7 @@ namespace UnityEngine.Networking
         public bool ReadBoolean() { return _reader.ReadBoolean(); }
         public float ReadSingle() { return _reader.ReadSingle(); }
         public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
+        public byte[] ReadBytesAndSize() { return _reader.ReadBytes(_reader.ReadUInt16()); }
 
         public uint ReadPackedUInt32()
         {

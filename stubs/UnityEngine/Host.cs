@@ -272,6 +272,7 @@ namespace UnityEngine
         }
 
         internal static void StopCoroutine(Coroutine co) { if (co != null) { co.done = true; coroutines.Remove(co); } }
+        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine) { StopCoroutine(coroutines.FirstOrDefault(c => c.owner == owner && c.stack.LastOrDefault() == routine)); }
         internal static void StopCoroutines(MonoBehaviour owner) { foreach (var co in coroutines.Where(c => c.owner == owner).ToList()) StopCoroutine(co); }
 
         private static void AdvanceCoroutines(Func<object, bool> ready)

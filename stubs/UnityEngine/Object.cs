@@ -31,7 +31,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float delay) { if (obj != null) Host.DestroyLater(obj, delay); }
         public static void DestroyImmediate(Object obj) { if (obj != null) Host.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
-        public static T Instantiate<T>(T original) where T : Object { return (T)Host.Clone(original); }
+        public static T Instantiate<T>(T original) where T : Object { return original is TerrainData data ? (T)(Object)data.Copy() : (T)Host.Clone(original); }
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object
         {
@@ -43,6 +43,7 @@ namespace UnityEngine
         public static T FindAnyObjectByType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T FindObjectOfType<T>() where T : Object { return FindObjectsOfType<T>().FirstOrDefault(); }
         public static T[] FindObjectsOfType<T>() where T : Object { return Host.FindObjects(typeof(T)).Cast<T>().ToArray(); }
+        public static T[] FindObjectsOfType<T>(bool includeInactive) where T : Object { return includeInactive ? Resources.FindObjectsOfTypeAll<T>() : FindObjectsOfType<T>(); }
     }
 
     public sealed class GameObject : Object
@@ -180,6 +181,7 @@ namespace UnityEngine
         public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Host.Call(this, methodName)); }
         public void StopCoroutine(Coroutine routine) { Host.StopCoroutine(routine); }
+        public void StopCoroutine(IEnumerator routine) { Host.StopCoroutine(this, routine); }
         public void StopAllCoroutines() { Host.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.Invoke(this, methodName, time, repeatRate); }

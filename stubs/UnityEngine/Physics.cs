@@ -82,26 +82,27 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
+        public Collider collider;
     }
 
     public static class Physics
     {
-        private static readonly List<KeyValuePair<float, int>> groundPlanes = new List<KeyValuePair<float, int>>();
+        private static readonly List<(float height, int layer, Collider collider)> groundPlanes = new List<(float, int, Collider)>();
 
         static Physics() { Host.Cleared += () => groundPlanes.Clear(); }
 
-        /// <summary>The host: a horizontal ground at a height, on a layer.</summary>
-        public static void AddGroundPlane(float height, int layer) { groundPlanes.Add(new KeyValuePair<float, int>(height, layer)); }
+        /// <summary>The host: a horizontal ground at a height, on a layer, that the hits report as the collider.</summary>
+        public static void AddGroundPlane(float height, int layer, Collider collider = null) { groundPlanes.Add((height, layer, collider)); }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = new RaycastHit { distance = Mathf.Infinity };
             foreach (var plane in groundPlanes)
             {
-                if ((layerMask & (1 << plane.Value)) == 0 || ray.direction.y >= 0 || ray.origin.y < plane.Key) continue;
-                float distance = (plane.Key - ray.origin.y) / ray.direction.y;
+                if ((layerMask & (1 << plane.layer)) == 0 || ray.direction.y >= 0 || ray.origin.y < plane.height) continue;
+                float distance = (plane.height - ray.origin.y) / ray.direction.y;
                 if (distance <= maxDistance && distance < hitInfo.distance)
-                    hitInfo = new RaycastHit { distance = distance, point = ray.origin + ray.direction * distance, normal = Vector3.up };
+                    hitInfo = new RaycastHit { distance = distance, point = ray.origin + ray.direction * distance, normal = Vector3.up, collider = plane.collider };
             }
             return hitInfo.distance < Mathf.Infinity;
         }

@@ -120,6 +120,8 @@ namespace UnityEngine
         public Material sharedMaterial { get; set; }
     }
 
+    public class MeshRenderer : Renderer { }
+
     public enum LineAlignment { View, TransformZ }
 
     public class LineRenderer : Renderer

@@ -4,10 +4,16 @@ using AGXUnity.Model;
 
 namespace TellaDor.Services
 {
-    /// <summary>The deformable terrains of the scene and the operations on them.</summary>
-    public interface IDeformableTerrainsOperationsService : IService
+    /// <summary>The deformable terrains of the scene and the operations on them; the orchestrator starts and ends it.</summary>
+    public interface IDeformableTerrainsOperationsService : IService, ISceneService
     {
         List<DeformableTerrain> GetDeformableTerrains();
         List<HeightField> GetHeightFields();
+        /// <summary>The heights a small mound starts with in the instructor and replay seats.</summary>
+        UnityEngine.TerrainData SmallMoundTerrainData { get; }
+        void RegisterTerrain(DynamicTerrain.Components.DeformableTerrain terrain);
+        void UnregisterTerrain(DynamicTerrain.Components.DeformableTerrain terrain);
+        void RegisterTerrainModifier(DynamicTerrain.Components.TerrainModifier modifier);
+        void UnregisterTerrainModifier(DynamicTerrain.Components.TerrainModifier modifier);
     }
 }

@@ -7,5 +7,6 @@ namespace TellaDor.Services
     public interface INetworkService
     {
         event Action<NetworkConnection> OnServerDetectsFullLoadedClient;
+        event Action<NetworkConnection> OnClientDisconnected;
     }
 }

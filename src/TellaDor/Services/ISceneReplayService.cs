@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using UnityEngine;
+
 namespace TellaDor.Services
 {
     /// <summary>Plays a recorded session back in the replay seat.</summary>
@@ -16,5 +19,6 @@ namespace TellaDor.Services
         float TotalSimuRealTime { get; }
         float CurrentRealReplayNormalized { get; }
         float GetRealTimeCurrentPositionSlider(float timeNormalized);
+        List<GameObject> GraphicVehicles { get; set; }
     }
 }

@@ -2,6 +2,8 @@ namespace TellaDor.SimulatorModes
 {
     public interface ISimulatorModes
     {
+        Mode Mode { get; }
+        bool IsTrainingManagerMode();
         bool IsInstructorMode();
         bool IsSimulationMode();
         bool IsReplayMode();

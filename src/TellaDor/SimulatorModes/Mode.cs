@@ -5,6 +5,7 @@ namespace TellaDor.SimulatorModes
     {
         Simulator,
         Instructor,
-        Replay
+        Replay,
+        TrainingManager
     }
 }

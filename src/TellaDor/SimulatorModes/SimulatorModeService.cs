@@ -28,5 +28,10 @@ namespace TellaDor.SimulatorModes
         {
             return Mode == Mode.Replay;
         }
+
+        public bool IsTrainingManagerMode()
+        {
+            return Mode == Mode.TrainingManager;
+        }
     }
 }

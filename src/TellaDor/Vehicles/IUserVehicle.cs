@@ -1,3 +1,4 @@
+using UnityEngine;
 using VehicleDynamics.ComponentBasedModel;
 
 namespace TellaDor.Vehicles
@@ -6,5 +7,10 @@ namespace TellaDor.Vehicles
     public interface IUserVehicle
     {
         ConfigurableVehicle Dynamics { get; }
+        /// <summary>The vehicle's model: the GameObject that holds its parts.</summary>
+        GameObject Model3D { get; }
+        /// <summary>A part anywhere in the vehicle (inactive ones too), or null.</summary>
+        T GetComponentInVehicle<T>();
+        T[] GetComponentsInVehicle<T>();
     }
 }

@@ -13,6 +13,21 @@ namespace TellaDor.Vehicles
             get { return GetComponentInChildren<ConfigurableVehicle>(true); }
         }
 
+        public GameObject Model3D
+        {
+            get { return gameObject; }
+        }
+
+        public T GetComponentInVehicle<T>()
+        {
+            return GetComponentInChildren<T>(true);
+        }
+
+        public T[] GetComponentsInVehicle<T>()
+        {
+            return GetComponentsInChildren<T>(true);
+        }
+
         public int Id
         {
             get { return vehicleId; }

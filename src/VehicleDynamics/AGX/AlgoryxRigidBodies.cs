@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>An object's AGX bodies; on a remote copy they follow the network instead of the solver.</summary>
+    /// <summary>An object's AGX bodies; on a remote copy they follow the network, in a replay the recording, not the solver.</summary>
     public class AlgoryxRigidBodies : MonoBehaviour
     {
         public void SetNetPhysics()
@@ -12,6 +12,11 @@ namespace VehicleDynamics.AGX
             {
                 body.MotionControl = agx.RigidBody.MotionControl.KINEMATICS;
             }
+        }
+
+        public void SetReplayAGXPhysics()
+        {
+            SetNetPhysics();
         }
     }
 }

@@ -16,5 +16,10 @@ namespace VehicleDynamics.ComponentBasedModel
         public virtual void OnUpdate()
         {
         }
+
+        /// <summary>The part's session ends.</summary>
+        public virtual void Shutdown()
+        {
+        }
     }
 }

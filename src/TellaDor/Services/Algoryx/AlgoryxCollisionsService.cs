@@ -1,7 +1,20 @@
+using System.Collections.Generic;
+
 namespace TellaDor.Services.Algoryx
 {
-    /// <summary>Part of the TellaDor framework that SimuMineProductInstaller binds; its work is not part of this program.</summary>
-    public class AlgoryxCollisionsService
+    /// <summary>Keeps the dynamic AGX bodies registered for the scene's collisions, with their tags.</summary>
+    public class AlgoryxCollisionsService : IAlgoryxCollisionsService
     {
+        public Dictionary<AGXUnity.RigidBody, MultiTag> DynamicRigidBodies { get; } = new Dictionary<AGXUnity.RigidBody, MultiTag>();
+
+        public void RegisterDynamicRigidBody(AGXUnity.RigidBody rigidBody, MultiTag tags)
+        {
+            DynamicRigidBodies[rigidBody] = tags;
+        }
+
+        public void DesregisterDynamicRigidBody(AGXUnity.RigidBody rigidBody)
+        {
+            DynamicRigidBodies.Remove(rigidBody);
+        }
     }
 }

@@ -19,6 +19,9 @@ using UnityEngine.Networking;
 using VehicleDynamics;
 using VehicleFactory;
 using Zenject;
+using VehicleDynamics.Components;
+using DeformableTerrain = DynamicTerrain.Components.DeformableTerrain;
+using TerrainModifier = DynamicTerrain.Components.TerrainModifier;
 
 namespace TellaDor.Services.DeformableTerrains
 {
@@ -381,7 +384,7 @@ namespace TellaDor.Services.DeformableTerrains
 
                 netMessageService.RegisterServerBroadcastOthers<NetIdentityNetMessage>(NetMessageType.INSTRUCTOR_VEHICLE_NETID);
                 SendNetIdVehicle();
-                netMessageService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_REQUESTINITIALSTATUS, new EmptyNetMessage());
+                netMessageService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, new EmptyNetMessage());
 
                 initialStatusMessageId = netMessageService.RegisterClientMessageHandler<AGXTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, InitialStatusReceived);
                 tileModifiedMessageId = netMessageService.RegisterClientMessageHandler<AGXTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_TILEMODIFIED, UpdatedStatusReceived);

@@ -19,6 +19,7 @@ using TellaDor.Services.Telemetry.ExerciseDatabase;
 using TellaDor.Exercises;
 using TellaDor.Exceptions;
 using TellaDor.Utils;
+using VehicleDynamics.Components;
 
 namespace TellaDor.Services.DeformableTerrains
 {
@@ -137,7 +138,7 @@ namespace TellaDor.Services.DeformableTerrains
 
         public void SetNetBucketPercent(float percent)
         {
-            _netService.ClientSendMessageToServer(NetMessageType.BUCKET_PERCENTAGE_CHANGED, new FloatNetMessage(percent));
+            _netService.ClientSendMessageToServer(NetMessageType.FILL_BUCKET_PERCENT, new FloatNetMessage(percent));
         }
 
         public event EventHandler<TileModifiedEventArgs> TileModifiedTerrain;
@@ -190,7 +191,7 @@ namespace TellaDor.Services.DeformableTerrains
                 _netService.RegisterServerBroadcastOthers<NetIdentityNetMessage>(NetMessageType.INSTRUCTOR_VEHICLE_NETID);
                 SendNetIdVehicle();
 
-                _netService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_INITIALSTATUS_REQUEST, new EmptyNetMessage());
+                _netService.ClientSendMessageToServer(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, new EmptyNetMessage());
 
                 //Defines client message handlers for terrain messages
                 _initialStatusMessageId = _netService.RegisterClientMessageHandler<AGXTerrainStatusNetMessage>(NetMessageType.DEFORMABLEMESH_INITIALSTATUS, InitialStatusReceived);

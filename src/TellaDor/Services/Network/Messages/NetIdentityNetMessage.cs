@@ -1,0 +1,28 @@
+using UnityEngine.Networking;
+
+namespace TellaDor.Services.Network.Messages
+{
+    public class NetIdentityNetMessage : BaseNetMessage
+    {
+        public NetworkInstanceId instanceId;
+
+        public NetIdentityNetMessage()
+        {
+        }
+
+        public NetIdentityNetMessage(NetworkInstanceId instanceId)
+        {
+            this.instanceId = instanceId;
+        }
+
+        public override void Serialize(NetworkWriter writer)
+        {
+            writer.Write(instanceId);
+        }
+
+        public override void Deserialize(NetworkReader reader)
+        {
+            instanceId = reader.ReadNetworkId();
+        }
+    }
+}

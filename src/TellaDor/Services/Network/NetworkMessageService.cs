@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TellaDor.Services.Network.Messages;
+using UnityEngine.Networking;
+
+namespace TellaDor.Services.Network
+{
+    /// <summary>
+    /// The seat's network messages over UNet: its client's connection to the server, and the server's handlers. A client
+    /// may have several handlers of one type; each is registered and unregistered on its own.
+    /// </summary>
+    public class NetworkMessageService : INetworkMessageService
+    {
+        private readonly NetworkClient _client = new NetworkClient();
+        private readonly Dictionary<NetMessageType, List<KeyValuePair<NetworkMessageID, Action<BaseNetMessage>>>> _clientHandlers =
+            new Dictionary<NetMessageType, List<KeyValuePair<NetworkMessageID, Action<BaseNetMessage>>>>();
+
+        public void RegisterServerMessageHandler(NetMessageType type, Action<NetworkMessage> handler)
+        {
+            NetworkServer.RegisterHandler((short)type, message => handler(message));
+        }
+
+        public void UnRegisterServerMessageHandler(NetMessageType type)
+        {
+            NetworkServer.UnregisterHandler((short)type);
+        }
+
+        public void RegisterServerBroadcastOthers<T>(NetMessageType type) where T : BaseNetMessage, new()
+        {
+            NetworkServer.RegisterHandler((short)type, message =>
+            {
+                T content = message.ReadMessage<T>();
+                foreach (NetworkConnection connection in NetworkServer.connections.Where(connection => connection != message.conn))
+                {
+                    connection.Send((short)type, content);
+                }
+            });
+        }
+
+        public NetworkMessageID RegisterClientMessageHandler<T>(NetMessageType type, Action<BaseNetMessage> handler) where T : BaseNetMessage, new()
+        {
+            var id = new NetworkMessageID(type);
+            if (!_clientHandlers.ContainsKey(type))
+            {
+                _clientHandlers[type] = new List<KeyValuePair<NetworkMessageID, Action<BaseNetMessage>>>();
+                _client.RegisterHandler((short)type, message =>
+                {
+                    BaseNetMessage content = message.ReadMessage<T>();
+                    foreach (var registered in _clientHandlers[type].ToList())
+                    {
+                        registered.Value(content);
+                    }
+                });
+            }
+            _clientHandlers[type].Add(new KeyValuePair<NetworkMessageID, Action<BaseNetMessage>>(id, handler));
+            return id;
+        }
+
+        public void UnRegisterClientMessageHandler(NetworkMessageID id)
+        {
+            if (id != null && _clientHandlers.TryGetValue(id.Type, out var handlers))
+            {
+                handlers.RemoveAll(registered => registered.Key == id);
+            }
+        }
+
+        public void ClientSendMessageToServer(NetMessageType type, BaseNetMessage message)
+        {
+            _client.Send((short)type, message);
+        }
+
+        public void ServerSendMessageToClient(NetworkConnection connection, NetMessageType type, BaseNetMessage message)
+        {
+            connection.Send((short)type, message);
+        }
+    }
+}
