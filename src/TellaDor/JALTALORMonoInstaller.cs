@@ -4,12 +4,14 @@ using TellaDor.Exceptions;
 using TellaDor.LevelManager;
 using TellaDor.PlayMaker;
 using TellaDor.Services;
+using TellaDor.Services.Network;
 using TellaDor.Services.Replay;
 using TellaDor.Services.Telemetry;
 using TellaDor.Services.TrainingManager;
 using TellaDor.SimulatorModes;
 using UnityEngine;
 using VehicleDynamics;
+using TrainingSystem.MonoBehaviours;
 using Zenject;
 
 namespace TellaDor
@@ -34,12 +36,18 @@ namespace TellaDor
             Container.Bind<IConfiguration>().FromInstance(Configuration);
             Container.Bind<ISimulatorModes>().FromInstance(SimMode);
             Container.Bind<IContextService>().To<ContextService>().AsSingle();
-            Container.Bind<ITrainingManagerGlobalService>().To<TrainingManagerGlobalService>().AsSingle();
+            Container.Bind(typeof(ITrainingManagerGlobalService), typeof(ITrainingManagerSceneService)).To<TrainingManagerGlobalService>().AsSingle();
+            // The main vehicle is there before the orchestrator starts the scene's services
+            Container.BindInterfacesTo<VehicleService>().AsSingle();
             Container.BindInterfacesTo<OrchestratorService>().AsSingle();
             Container.Bind<ICoroutineService>().To<CoroutineService>().FromNewComponentOnNewGameObject().AsSingle();
             Container.Bind<ErrorResolver>().AsSingle();
             Container.Bind<IInputService>().To<InputService>().AsSingle();
             Container.Bind<INetworkService>().To<NetworkService>().AsSingle();
+            Container.Bind<INetworkMessageService>().To<NetworkMessageService>().AsSingle();
+            Container.Bind<IGUIService>().To<GUIService>().AsSingle();
+            Container.Bind<ILocalizationService>().To<LocalizationService>().AsSingle();
+            Container.Bind<IVehicleConfigurationParserService>().To<VehicleConfigurationParserService>().AsSingle();
             Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable)).To<TelemetryService>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             SignalBusInstaller.Install(Container);
@@ -56,7 +64,6 @@ namespace TellaDor
             {
                 Container.BindInterfacesTo<ReplayRecordingService>().FromNewComponentOnNewGameObject().WithGameObjectName("ReplayRecordingService").AsSingle();
             }
-            Container.BindInterfacesTo<VehicleService>().AsSingle();
 
             ProductInstaller productInstaller = GetComponent<ProductInstaller>();
             if (productInstaller != null)

@@ -223,8 +223,10 @@ namespace AGXUnity.Model
             return true;
         }
 
+        // As AGX's components do, the terrain joins the scene's simulation (made on first use)
         protected override bool Initialize()
         {
+            Simulation.Instance.InitializeCallback();
             var data = TerrainData;
             if (data != null) _initialHeights = data.GetHeights(0, 0, data.heightmapResolution, data.heightmapResolution);
             return true;

@@ -12,6 +12,17 @@ namespace Zenject
         public virtual void InstallBindings() { }
     }
 
+    public enum BindTypes { Self, AllInterfaces, AllInterfacesAndSelf }
+
+    /// <summary>Binds components of the scene in the scene's context (the first that runs over them), as BindType says.</summary>
+    public class ZenjectBinding : MonoBehaviour
+    {
+        internal SceneContext context;
+
+        public Component[] Components = new Component[0];
+        public BindTypes BindType = BindTypes.Self;
+    }
+
     public class SceneContext : MonoBehaviour
     {
         private List<ITickable> _tickables = new List<ITickable>();
@@ -31,6 +42,14 @@ namespace Zenject
                 Container.Inject(installer);
                 installer.InstallBindings();
             }
+            foreach (var binding in Resources.FindObjectsOfTypeAll<ZenjectBinding>().Where(b => b.context == null))
+                foreach (var component in binding.Components)
+                {
+                    var contracts = binding.BindType == BindTypes.Self ? new System.Type[0] : component.GetType().GetInterfaces();
+                    if (binding.BindType != BindTypes.AllInterfaces) contracts = contracts.Append(component.GetType()).ToArray();
+                    Container.Bind(contracts).FromInstance(component);
+                    binding.context = this;
+                }
             HasInstalled = true;
             foreach (var root in Host.Scene.Where(g => g.transform.parent == null).ToList()) Container.InjectGameObject(root);
             foreach (var initializable in Container.ResolveAll<IInitializable>()) initializable.Initialize();
