@@ -25,7 +25,10 @@ namespace Zenject
 
     public class SceneContext : MonoBehaviour
     {
+        private static readonly HashSet<GameObject> sceneRoots = new HashSet<GameObject>();
         private List<ITickable> _tickables = new List<ITickable>();
+
+        static SceneContext() { Host.Cleared += () => sceneRoots.Clear(); }
 
         /// <summary>The installers the scene lists for this context (Zenject's inspector list); unset, those on its GameObject.</summary>
         public List<MonoInstaller> Installers { get; set; }
@@ -51,7 +54,8 @@ namespace Zenject
                     binding.context = this;
                 }
             HasInstalled = true;
-            foreach (var root in Host.Scene.Where(g => g.transform.parent == null).ToList()) Container.InjectGameObject(root);
+            // A scene's objects belong to the context that ran over them first (the scene they were loaded with)
+            foreach (var root in Host.Scene.Where(g => g.transform.parent == null && sceneRoots.Add(g)).ToList()) Container.InjectGameObject(root);
             foreach (var initializable in Container.ResolveAll<IInitializable>()) initializable.Initialize();
             _tickables = Container.ResolveAll<ITickable>();
         }

@@ -443,8 +443,6 @@ namespace TellaDor.Services.DeformableTerrains
             if (_deformableTerrains == null || _deformableTerrains.Count <= 0)
                 return;
 
-            SetUpSendMassVariation();
-
             _piBucketManager = remoteGo.GetComponentInChildren<BucketManager>();
             ShovelManager remoteShovelManager = remoteGo.GetComponentInChildren<ShovelManager>();
             AGXParticlesDetector remoteParticleDetector = remoteGo.GetComponentInChildren<AGXParticlesDetector>();

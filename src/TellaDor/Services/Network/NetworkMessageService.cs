@@ -2,32 +2,52 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using TellaDor.Services.Network.Messages;
+using TellaDor.SimulatorModes;
 using UnityEngine.Networking;
+using Zenject;
 
 namespace TellaDor.Services.Network
 {
     /// <summary>
-    /// The seat's network messages over UNet: its client's connection to the server, and the server's handlers. A client
+    /// The seat's network messages over UNet: its client's connection to the server, and the server's handlers. The
+    /// simulation seat hosts the session: the other seats are clients only, and their server handlers go nowhere. A client
     /// may have several handlers of one type; each is registered and unregistered on its own.
     /// </summary>
     public class NetworkMessageService : INetworkMessageService
     {
+        [Inject] private ISimulatorModes _simulatorModes;
+
         private readonly NetworkClient _client = new NetworkClient();
         private readonly Dictionary<NetMessageType, List<KeyValuePair<NetworkMessageID, Action<BaseNetMessage>>>> _clientHandlers =
             new Dictionary<NetMessageType, List<KeyValuePair<NetworkMessageID, Action<BaseNetMessage>>>>();
 
+        private bool IsServer
+        {
+            get { return _simulatorModes.IsSimulationMode(); }
+        }
+
         public void RegisterServerMessageHandler(NetMessageType type, Action<NetworkMessage> handler)
         {
-            NetworkServer.RegisterHandler((short)type, message => handler(message));
+            if (IsServer)
+            {
+                NetworkServer.RegisterHandler((short)type, message => handler(message));
+            }
         }
 
         public void UnRegisterServerMessageHandler(NetMessageType type)
         {
-            NetworkServer.UnregisterHandler((short)type);
+            if (IsServer)
+            {
+                NetworkServer.UnregisterHandler((short)type);
+            }
         }
 
         public void RegisterServerBroadcastOthers<T>(NetMessageType type) where T : BaseNetMessage, new()
         {
+            if (!IsServer)
+            {
+                return;
+            }
             NetworkServer.RegisterHandler((short)type, message =>
             {
                 T content = message.ReadMessage<T>();
