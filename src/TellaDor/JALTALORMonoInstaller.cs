@@ -4,6 +4,7 @@ using TellaDor.Exceptions;
 using TellaDor.LevelManager;
 using TellaDor.PlayMaker;
 using TellaDor.Services;
+using TellaDor.Services.Infraction;
 using TellaDor.Services.Network;
 using TellaDor.Services.Replay;
 using TellaDor.Services.Telemetry;
@@ -48,6 +49,7 @@ namespace TellaDor
             Container.Bind<IGUIService>().To<GUIService>().AsSingle();
             Container.Bind<ILocalizationService>().To<LocalizationService>().AsSingle();
             Container.Bind<IVehicleConfigurationParserService>().To<VehicleConfigurationParserService>().AsSingle();
+            Container.BindInterfacesTo<DummyInfractionService>().AsSingle();
             Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable)).To<TelemetryService>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             SignalBusInstaller.Install(Container);

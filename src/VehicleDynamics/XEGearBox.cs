@@ -149,7 +149,7 @@ namespace VehicleDynamics {
 
         // The gear number: positive forward, negative in reverse, 0 in neutral
         protected virtual float GetCurrentGear() {
-            return Gear();
+            return leverGear == LeverGears.R ? -Gear() : Gear();
         }
 
         protected virtual float GetReverseGearPercentage() {
@@ -159,12 +159,13 @@ namespace VehicleDynamics {
         protected virtual void SetAvgGear(float gearValue) {
         }
 
+        // The engaged gear's number, forward or reverse; 0 in neutral
         public int Gear() {
             if (leverGear == LeverGears.F) {
                 return (int)_current.forwardGear + 1;
             }
             if (leverGear == LeverGears.R) {
-                return -((int)_current.reverseGear + 1);
+                return (int)_current.reverseGear + 1;
             }
             return 0;
         }

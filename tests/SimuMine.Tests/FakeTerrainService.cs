@@ -25,4 +25,6 @@ public class FakeTerrainService : IDeformableTerrainsOperationsService
     public void InitializeInScene(IExerciseConfiguration exerciseConfiguration) { Ready(); }
     public void OnExerciseEndInScene() { }
     public void FinalizeInScene() { }
+    public ISceneryCargoManager CargoManager;
+    public ISceneryCargoManager GetSceneryCargoManager() { return CargoManager; }
 }

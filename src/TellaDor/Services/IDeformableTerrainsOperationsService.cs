@@ -15,5 +15,6 @@ namespace TellaDor.Services
         void UnregisterTerrain(DynamicTerrain.Components.DeformableTerrain terrain);
         void RegisterTerrainModifier(DynamicTerrain.Components.TerrainModifier modifier);
         void UnregisterTerrainModifier(DynamicTerrain.Components.TerrainModifier modifier);
+        ISceneryCargoManager GetSceneryCargoManager();
     }
 }

@@ -180,7 +180,7 @@ namespace VehicleDynamics.AGX
         {
             get
             {
-                return _rawSwingValue;
+                return SwingHinge != null ? GetHingeDegrees(SwingHinge) : _rawSwingValue;
             }
         }
 
