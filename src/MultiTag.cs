@@ -5,4 +5,9 @@ using UnityEngine;
 public class MultiTag : MonoBehaviour
 {
     public List<Tags> Tags = new List<Tags>();
+
+    public bool ContainsTag(Tags tag)
+    {
+        return Tags.Contains(tag);
+    }
 }

@@ -12,3 +12,5 @@ namespace TellaDor.GUI.Messages { internal static class NamespaceMarker { } }
 namespace TellaDor.Services.Telemetry.ExerciseDatabase { internal static class NamespaceMarker { } }
 namespace TellaDor.Exercises { internal static class NamespaceMarker { } }
 namespace TellaDor.Utils { internal static class NamespaceMarker { } }
+namespace TellaDor.Common { internal static class NamespaceMarker { } }
+namespace TellaDor.Customizations.ApiMessages._2016_1 { internal static class NamespaceMarker { } }

@@ -4,6 +4,7 @@ using TellaDor.Exceptions;
 using TellaDor.LevelManager;
 using TellaDor.PlayMaker;
 using TellaDor.Services;
+using TellaDor.Services.EnvironmentService;
 using TellaDor.Services.Infraction;
 using TellaDor.Services.Network;
 using TellaDor.Services.Replay;
@@ -50,6 +51,7 @@ namespace TellaDor
             Container.Bind<ILocalizationService>().To<LocalizationService>().AsSingle();
             Container.Bind<IVehicleConfigurationParserService>().To<VehicleConfigurationParserService>().AsSingle();
             Container.BindInterfacesTo<DummyInfractionService>().AsSingle();
+            Container.BindInterfacesTo<SceneEnvironmentService>().AsSingle();
             Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable)).To<TelemetryService>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             SignalBusInstaller.Install(Container);

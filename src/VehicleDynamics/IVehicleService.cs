@@ -4,7 +4,8 @@ using VehicleDatabase;
 
 namespace VehicleDynamics
 {
-    public interface IVehicleService
+    /// <summary>The session's vehicles; ready once the main vehicle is there.</summary>
+    public interface IVehicleService : TellaDor.Services.IService
     {
         IUserVehicle MainVehicle { get; }
         /// <summary>What the HUD shows of the main vehicle's kind (its helper), or null.</summary>

@@ -12,7 +12,7 @@ namespace VehicleDynamics
     /// Creates the main vehicle through the bound factory and tells the subscribers when it is ready, then that its spawn
     /// is complete; it enumerates the user vehicles.
     /// </summary>
-    public class VehicleService : IVehicleService, IInitializable, IEnumerable<IUserVehicle>
+    public class VehicleService : IVehicleService, IVehicleLightsController, IInitializable, IEnumerable<IUserVehicle>
     {
         private const int MainVehicleId = 0;
 
@@ -27,6 +27,27 @@ namespace VehicleDynamics
             get { return UnityEngine.Object.FindObjectOfType<MotorVehicle>(); }
         }
         public event Action OnCompletedSpawn;
+
+        public string ServiceName
+        {
+            get { return "VehicleService"; }
+        }
+
+        public bool IsServiceReady
+        {
+            get { return MainVehicle != null; }
+        }
+
+        public event TellaDor.Services.ServiceReady OnServiceReady;
+        public event TellaDor.Services.ServiceInitializationFailed OnServiceFailed;
+
+        // The main vehicle's lights are ready with it
+        public bool IsReady
+        {
+            get { return IsServiceReady; }
+        }
+
+        public event Action OnReady;
 
         public void Initialize()
         {
@@ -55,6 +76,8 @@ namespace VehicleDynamics
                 callback();
             }
             _readyCallbacks.Clear();
+            OnServiceReady?.Invoke(this);
+            OnReady?.Invoke();
             CompleteSpawn();
         }
 

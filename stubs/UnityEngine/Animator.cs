@@ -12,6 +12,7 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public int layerCount { get; set; } = 1;
+        public bool logWarnings { get; set; } = true;
 
         // No animation clips play here: each layer stays in its entry state
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }

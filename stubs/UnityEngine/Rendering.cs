@@ -144,6 +144,7 @@ namespace UnityEngine
         private readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
 
         public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
+        public Vector2 mainTextureOffset { get; set; }
 
         public void SetColor(string name, Color value) { _colors[name] = value; }
         public Color GetColor(string name) { Color value; return _colors.TryGetValue(name, out value) ? value : Color.white; }

@@ -27,4 +27,12 @@ public class FakeTerrainService : IDeformableTerrainsOperationsService
     public void FinalizeInScene() { }
     public ISceneryCargoManager CargoManager;
     public ISceneryCargoManager GetSceneryCargoManager() { return CargoManager; }
+    public DeformableTerrainManager TerrainManager { get { return null; } }
+    public event System.EventHandler<TellaDor.Services.DeformableTerrains.DeformableTerrainService.TileModifiedEventArgs> TileModifiedTerrain;
+    public event System.EventHandler<ParticlesData> Replay_ParticlesModify;
+    public void ApplyReplayMessageDataToTerrain(int terrainId, int[] compressedData) { }
+    public void RestoreTerrainInitialStatus() { }
+    public void ApplyReplayMessageDataToParticles(ParticlesData data) { }
+    public void ResetParticlesData() { }
+    public void ParticlesPause(bool enable) { }
 }

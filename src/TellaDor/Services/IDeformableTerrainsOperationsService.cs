@@ -16,5 +16,13 @@ namespace TellaDor.Services
         void RegisterTerrainModifier(DynamicTerrain.Components.TerrainModifier modifier);
         void UnregisterTerrainModifier(DynamicTerrain.Components.TerrainModifier modifier);
         ISceneryCargoManager GetSceneryCargoManager();
+        DeformableTerrainManager TerrainManager { get; }
+        event System.EventHandler<TellaDor.Services.DeformableTerrains.DeformableTerrainService.TileModifiedEventArgs> TileModifiedTerrain;
+        event System.EventHandler<ParticlesData> Replay_ParticlesModify;
+        void ApplyReplayMessageDataToTerrain(int terrainId, int[] compressedData);
+        void RestoreTerrainInitialStatus();
+        void ApplyReplayMessageDataToParticles(ParticlesData data);
+        void ResetParticlesData();
+        void ParticlesPause(bool enable);
     }
 }

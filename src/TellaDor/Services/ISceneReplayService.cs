@@ -20,5 +20,7 @@ namespace TellaDor.Services
         float CurrentRealReplayNormalized { get; }
         float GetRealTimeCurrentPositionSlider(float timeNormalized);
         List<GameObject> GraphicVehicles { get; set; }
+        event System.Action OnGraphicVehicleReplay;
+        GameObject GetReplayObjectById(int id);
     }
 }

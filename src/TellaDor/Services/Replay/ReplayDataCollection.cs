@@ -47,6 +47,27 @@ namespace TellaDor.Services.Replay
             }
         }
 
+        /// <summary>The value recorded at exactly that index, if one was.</summary>
+        public bool TryGet(int index, out T data)
+        {
+            return _recorded.TryGetValue(index, out data);
+        }
+
+        /// <summary>The first value recorded after an index, and its index (-1, and no value, when there is none).</summary>
+        public T GetNextValid(int index, out int nextIndex)
+        {
+            foreach (KeyValuePair<int, T> recorded in _recorded)
+            {
+                if (recorded.Key > index)
+                {
+                    nextIndex = recorded.Key;
+                    return recorded.Value;
+                }
+            }
+            nextIndex = -1;
+            return null;
+        }
+
         public T Get(int index)
         {
             return _timeline[System.Math.Min(System.Math.Max(index, 0), _timeline.Length - 1)];

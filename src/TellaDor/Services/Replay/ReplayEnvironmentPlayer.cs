@@ -3,6 +3,7 @@ using System.IO;
 using TellaDor.Services.EnvironmentService;
 using TellaDor.Services.Replay.DataTypes;
 using Zenject;
+using EnvironmentParams = TellaDor.Services.EnvironmentService.EnvironmentParams;
 
 namespace TellaDor.Services.Replay
 {

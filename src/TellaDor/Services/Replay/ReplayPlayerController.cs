@@ -15,7 +15,27 @@ namespace TellaDor.Services.Replay
     {
         private static readonly Dictionary<RecorderID, Type> PlayerTypes = new Dictionary<RecorderID, Type>
         {
-            { RecorderID.MULTIPLE_TRANSFORMS, typeof(ReplayMultipleTransformsPlayer) }
+            { RecorderID.MULTIPLE_TRANSFORMS, typeof(ReplayMultipleTransformsPlayer) },
+            { RecorderID.CAMERAPIVOT, typeof(ReplayCameraPivotPlayer) },
+            { RecorderID.CIRCUIT_LINE, typeof(ReplayCircuitLinePlayer) },
+            { RecorderID.CONNECTED_STATUS, typeof(ReplayConnectedStatusPlayer) },
+            { RecorderID.CYCLIST_ANIMATION, typeof(ReplayCyclistAnimationPlayer) },
+            { RecorderID.DOLLY_TRANSFORMS, typeof(ReplayDolliesPlayer) },
+            { RecorderID.DUMPER_BUCKET_TRANSFORM, typeof(ReplayDumperBucketRotationPlayer) },
+            { RecorderID.DUMPER_BUCKET_LOAD, typeof(ReplayDumperLoadPlayer) },
+            { RecorderID.DUMPER_TRANSFORMS, typeof(ReplayDumperPlayer) },
+            { RecorderID.ENVIRONMENT, typeof(ReplayEnvironmentPlayer) },
+            { RecorderID.MULTIPLE_PLATE, typeof(ReplayMultiplePlatesPlayer) },
+            { RecorderID.MULTIPLE_WHEELS, typeof(ReplayMultipleWheelsPivotPlayer) },
+            { RecorderID.NET_SPAWNED_PARTICLES, typeof(ReplayNetSpawnedParticlesPlayer) },
+            { RecorderID.OFFSET_TEXTURE, typeof(ReplayOffsetTexturePlayer) },
+            { RecorderID.OPTIONAL_CARGO_PIECES, typeof(ReplayOptionalCargoPlayer) },
+            { RecorderID.PARTICLE_SHAPE_SYSTEM, typeof(ReplayParticleShapeSystemPlayer) },
+            { RecorderID.USERVEHICLE_ROTARYLIGHTS, typeof(ReplayUserVehicleRotaryLightsPlayer) },
+            { RecorderID.BACKHOE_LOADER_TRANSFORMS, typeof(ReplayBackhoeLoaderPlayer) },
+            { RecorderID.DEFORMABLEMESH, typeof(ReplayDeformableTerrainPlayer) },
+            { RecorderID.DEFORMABLE_TERRAIN_AGX, typeof(ReplayDeformableTerrainAGXPlayer) },
+            { RecorderID.DEF_TERRAIN_PARTICLES, typeof(ReplayDeformableTerrainParticlesPlayer) },
         };
 
         private readonly List<IReplayPlayer> _players = new List<IReplayPlayer>();

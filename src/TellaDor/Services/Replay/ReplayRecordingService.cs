@@ -18,7 +18,11 @@ namespace TellaDor.Services.Replay
     /// </summary>
     public class ReplayRecordingService : MonoBehaviour, ISceneService
     {
-        private static readonly Type[] RecorderTypes = { typeof(ReplayMultipleTransformsRecorder) };
+        // Each recorder that has a player (the excavator loader's has none: a file holding its block could not be read)
+        private static readonly Type[] RecorderTypes =
+        {
+            typeof(ReplayMultipleTransformsRecorder), typeof(ReplayDolliesRecorder), typeof(ReplayDumperRecorder), typeof(ReplayCameraPivotRecorder), typeof(ReplayDumperBucketRotationRecorder), typeof(ReplayDumperLoadRecorder), typeof(ReplayMultiplePlatesRecorder), typeof(ReplayMultipleWheelsPivotRecorder), typeof(ReplayOptionalCargoRecorder), typeof(ReplayOffsetTextureRecorder), typeof(ReplayCircuitLineRecorder), typeof(ReplayEnvironmentRecorder), typeof(ReplayCyclistAnimationRecorder), typeof(ReplayUserVehicleRotaryLightsRecorder), typeof(ReplayParticleShapeSystemRecorder), typeof(ReplayNetSpawnedParticlesRecorder), typeof(ReplayConnectedStatusRecorder), typeof(ReplayDeformableTerrainRecorder), typeof(ReplayDeformableTerrainAGXRecorder), typeof(ReplayDeformableTerrainParticlesnRecorder)
+        };
         private static readonly MethodInfo AddRecorder = typeof(ReplayBaseRecorder).GetMethods()
             .First(method => method.Name == "AddRecorder" && method.GetParameters().Length == 3);
 
@@ -63,7 +67,7 @@ namespace TellaDor.Services.Replay
             }
             foreach (ReplayBaseRecorder recorder in _recorded.SelectMany(entry => entry.Value))
             {
-                if (_index % recorder.Rate == 0)
+                if (recorder != null && _index % recorder.Rate == 0)
                 {
                     recorder.Record(_index);
                 }

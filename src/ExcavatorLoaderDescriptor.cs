@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>An excavator loader's moving model: its axes and cylinders.</summary>
+public class ExcavatorLoaderDescriptor : MonoBehaviour
+{
+    public Transform boomAxis;
+    public Transform rearBucketAxis;
+    public Transform frontBucketAxis;
+    public Transform armAxis;
+    public Transform swingAxis;
+    public HydraulicCylinder boomToArmUpCylinder = new HydraulicCylinder();
+    public HydraulicCylinder boomToArmDownCylinder = new HydraulicCylinder();
+    public HydraulicCylinder boomToSwingCylinder = new HydraulicCylinder();
+    public HydraulicCylinder bucketToBoomCylinder = new HydraulicCylinder();
+}

@@ -1,0 +1,4 @@
+/// <summary>A vehicle's plates.</summary>
+public class PlateDescriptor : VehicleTextureDescriptor
+{
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>The animator of a vehicle's rotating beacons.</summary>
+public class RotaryLightsAnimationSync : MonoBehaviour
+{
+    public Animator RotaryLightAnimator;
+}

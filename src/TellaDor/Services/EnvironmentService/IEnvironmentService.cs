@@ -1,0 +1,18 @@
+using System;
+using TellaDor.Services.EnvironmentService.EnvironmentParams;
+
+namespace TellaDor.Services.EnvironmentService
+{
+    /// <summary>The scene's environment, which each seat shows: it tells every change of its configuration.</summary>
+    public interface IEnvironmentService
+    {
+        IEnvironmentConfiguration EnvironmentConfig { get; }
+        event Action<IEnvironmentConfiguration> OnEnvConfiguration;
+        void SetModifier(TDaytime daytime);
+        void SetModifier(TWeather weather);
+        void SetModifier(TModifier modifier, bool enabled);
+        void SetIntensity(TIntensity intensity);
+        void SetWindIntensity(TIntensity intensity);
+        void SetWindDirection(TDirection direction);
+    }
+}

@@ -1,0 +1,4 @@
+/// <summary>A vehicle's wheel pivots.</summary>
+public class WheelsPivotDescriptor : VehicleTextureDescriptor
+{
+}
