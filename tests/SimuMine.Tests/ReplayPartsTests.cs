@@ -225,4 +225,46 @@ public class ReplayPartsTests : TestScene
         replay.RewindToIndex(1f);
         Assert.True(copy.activeSelf);
     }
+
+    [Fact]
+    public void DugTerrainPlaysBackThroughTheReplaySeatsTerrainService()
+    {
+        Func<bool, GameObject> vehicle = active =>
+        {
+            var model = TerrainTests.Vehicle().gameObject;
+            model.SetActive(false);
+            var identity = model.AddComponent<RegistrableIdentity>();
+            identity.Guid = "vehicle";
+            identity.RegisteredTypes.Add(RegistryType.Replay);
+            model.AddComponent<MultipleTransformsDescriptor>().transforms.Add(model.transform);
+            model.SetActive(active);
+            return model;
+        };
+        var settings = TerrainTests.Settings + "Configuration_Terrain_Record_Interval=0.5\n";
+        Time.fixedDeltaTime = 0.03125f;
+        var terrain = TerrainTests.UnityTerrain(0).gameObject.AddComponent<AGXUnity.Model.DeformableTerrain>();
+        vehicle(true);
+        TerrainTests.Service<TellaDor.Services.DeformableTerrains.DeformableTerrainAGXService>();
+        Part("ReplayServices", true, part => part.AddComponent<ReplayServicesDescriptor>());
+        simulation = StartContext(Settings("Simulator", true) + settings);
+        for (int k = 0; k <= 30; k++)
+        {
+            // digging for longer than the recorder's 0.5 s interval
+            if (k >= 5 && k <= 25) for (int i = 10; i <= 15; i++) for (int j = 10; j <= 15; j++) terrain.Native.SetHeight(i, j, 2.5);
+            Host.Step();
+        }
+        var recorded = simulation.Container.Resolve<IDeformableTerrainsOperationsService>().TerrainManager.GetTerrainHeights(0);
+        simulation.Container.Resolve<IOrchestrator>().InvokeEndExercise();
+        Host.Clear();
+
+        var replayed = TerrainTests.UnityTerrain(0);
+        vehicle(false);
+        var service = TerrainTests.Service<TellaDor.Services.DeformableTerrains.DeformableTerrainService>();
+        Part("ReplayServices", true, part => part.AddComponent<ReplayServicesDescriptor>());
+        var replay = (ReplaySceneService)StartContext(Settings("Replay", true) + settings).Container.Resolve<ISceneReplayService>();
+        Host.Step();
+        Assert.Empty(service.TerrainManager.ModifiedVerticesSinceConnection(0));
+        replay.RewindToIndex(1f);
+        Assert.Equal(recorded, replayed.terrainData.GetHeights(0, 0, 33, 33));
+    }
 }

@@ -311,6 +311,10 @@ namespace TellaDor.Services.Replay
                     gameObjectCreationService.Create(template);
 
                 newGameObject.GetComponent<Registry.RegistrableIdentity>().InstanceID = instanceID;
+                if (newGameObject.GetComponent<TellaDor.Vehicles.IUserVehicle>() != null)
+                {
+                    GraphicVehicles = (GraphicVehicles ?? new List<GameObject>()).Append(newGameObject).ToList();
+                }
 
                 replayControllers.Add(instanceID,
                     new ReplayPlayerController(newGameObject, container, reader, LastReplayIndex));
