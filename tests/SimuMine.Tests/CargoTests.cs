@@ -9,7 +9,7 @@ using Xunit;
 
 public class CargoTests : TestScene
 {
-    private class LoadManager : MonoBehaviour, ILoadManager
+    internal class LoadManager : MonoBehaviour, ILoadManager
     {
         public float GetMaxLoad() { return 20000; }
     }

@@ -15,11 +15,6 @@ using Zenject;
 
 public class InfractionTests : VehicleRigScene
 {
-    private class LoadManager : MonoBehaviour, ILoadManager
-    {
-        public float GetMaxLoad() { return 20000; }
-    }
-
     private readonly List<string> infractions = new List<string>();
 
     /// <summary>The trainee's vehicle, built inactive: it is made active as the scene starts.</summary>
@@ -134,7 +129,7 @@ public class InfractionTests : VehicleRigScene
     {
         TerrainTests.UnityTerrain(0).gameObject.AddComponent<AGXUnity.Model.DeformableTerrain>();
         TerrainTests.Service<TellaDor.Services.DeformableTerrains.DeformableTerrainAGXService>();
-        vehicle.AddComponent<LoadManager>();
+        vehicle.AddComponent<CargoTests.LoadManager>();
         cargo = vehicle.AddComponent<VehicleCargoContainer>();
         var zone = new GameObject("Zone").AddComponent<UnloadZoneContainer>();
         zone.zoneMaxCargo = 100000;
@@ -167,7 +162,7 @@ public class InfractionTests : VehicleRigScene
     public void DumperUnloadingFromHighAboveTheGroundIsAnInfraction()
     {
         var vehicle = TerrainTests.Vehicle().gameObject;
-        var back = TerrainTests.Child(vehicle.transform, "BedBack").transform;
+        var back = Child(vehicle.transform, "BedBack").transform;
         vehicle.AddComponent<LoadableDumperDescriptor>().raycastBackDumperPosition = back;
         var zone = CargoScene(vehicle, out var cargo);
         Detector<UnloadingCargoFromHighAGXInfraction>();

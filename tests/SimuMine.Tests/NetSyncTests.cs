@@ -25,13 +25,6 @@ public class NetSyncTests : TestScene
         public int GetParamID() { return 2; }
     }
 
-    private static GameObject Child(GameObject parent, string name)
-    {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
-        return child;
-    }
-
     /// <summary>One copy of a networked object, built by build and given the net parts it needs, as a spawned prefab.</summary>
     private static GameObject Copy(string name, Action<GameObject> build)
     {

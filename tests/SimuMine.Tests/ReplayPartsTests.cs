@@ -27,8 +27,7 @@ public class ReplayPartsTests : TestScene
 
     private static T Child<T>(GameObject parent, string name) where T : Component
     {
-        var child = new GameObject(name);
-        child.transform.SetParent(parent.transform);
+        var child = Child(parent, name);
         return child.GetComponent<T>() ?? child.AddComponent<T>();
     }
 
