@@ -1,3 +1,5 @@
+using agxDriveTrain;
+using agxPowerLine;
 using AGXUnity;
 using UnityEngine;
 using VehicleDynamics;
@@ -10,9 +12,32 @@ public class DumperDrivetrain : DriveTrainController, IThrotle
 
     public float NormalizedThrotle { get; set; }
 
+    protected override bool Initialize()
+    {
+        base.Initialize();
+        DumperGearBox gearBox = GetComponent<DumperGearBox>();
+        if (gearBox) gearBox.Initialize();
+        XEGearBox xeGearBox = GetComponent<XEGearBox>();
+        if (xeGearBox) xeGearBox.Initialize();
+
+        _powerLine = new PowerLine();
+        GetSimulation().add(_powerLine);
+        _combustionEngine = new CombustionEngine(_engineParameters);
+        _combustionEngine.setThrottle(0);
+        _powerLine.add(_combustionEngine);
+        if (gearBox)
+        {
+            Shaft engineShaft = new Shaft();
+            _combustionEngine.connect(engineShaft);
+            engineShaft.connect(gearBox.AGXDryClutch);
+        }
+        return true;
+    }
+
+    // Signed: negative in reverse
     public float GetSpeedMeterPerSecond()
     {
-        return chassis.LinearVelocity.magnitude;
+        return Vector3.Dot(chassis.LinearVelocity, chassis.transform.forward);
     }
 
     public override float GetCurrentSpeed()

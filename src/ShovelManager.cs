@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using AGXUnity;
 using AGXUnity.Model;
 using TellaDor.SimulatorModes;
 using VehicleDynamics.ComponentBasedModel;
@@ -8,6 +9,7 @@ public class ShovelManager : BaseVehicleComponent
 {
     public bool _isDigging;
     public List<DeformableTerrain> terrains;
+    private agxTerrain.Shovel _shovel;
 
     public bool IsInitialized()
     {
@@ -18,6 +20,14 @@ public class ShovelManager : BaseVehicleComponent
     public void InitializedByService(ShovelParameters shovel, List<DeformableTerrain> deformableTerrains, bool isRemote, Mode simulatorMode)
     {
         terrains = deformableTerrains;
+        _shovel = shovel.deformableTerrainShovel.Native;
+        Simulation.Instance.StepCallbacks.PostStepForward += Post;
+    }
+
+    // Digging while a terrain reports soil in the shovel
+    private void Post()
+    {
+        _isDigging = terrains != null && terrains.Exists(terrain => terrain.Native.getToolCollection(_shovel).getSoilParticleAggregate().getInnerBodyParticles().Count > 0);
     }
 
     /// <summary>Without AGX the shovel digs in no terrain.</summary>
@@ -28,6 +38,7 @@ public class ShovelManager : BaseVehicleComponent
 
     public void Dispose()
     {
+        Simulation.Instance.StepCallbacks.PostStepForward -= Post;
         terrains = null;
     }
 }

@@ -7,13 +7,23 @@ namespace VehicleDynamics
     {
         private float _throttle;
         private float _lockedThrottle;
+        private IThrotle _vehicleThrotle;
 
         public bool IsThrottleLocked { get; private set; }
 
         public float NormalizedThrottle
         {
             get { return IsThrottleLocked ? _lockedThrottle : _throttle; }
-            set { _throttle = value; }
+            set
+            {
+                _throttle = value;
+                if (_vehicleThrotle != null) _vehicleThrotle.NormalizedThrotle = NormalizedThrottle;
+            }
+        }
+
+        public override void InjectDependencies(IContainer container)
+        {
+            _vehicleThrotle = container.GetVehicleComponent<IThrotle>();
         }
 
         public void Initialize(float throttle, float lockedThrottle, bool locked)

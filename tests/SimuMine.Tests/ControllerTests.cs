@@ -105,7 +105,7 @@ public class ControllerTests : VehicleRigScene
         var excavator = Excavator(out _, out var shovel);
         Set(excavator, "shouldCheckAboveThreshold", true);
         var bucket = Get<AGXUnity.RigidBody>(excavator, "bucketRB");
-        shovel._isDigging = true;
+        Soil(shovel, true);
         bucket.AngularVelocity = new Vector3(0.5f, 0, 0);
         Host.Step();
         Assert.True(excavator.IsExcavatorDigging);
@@ -113,7 +113,7 @@ public class ControllerTests : VehicleRigScene
         Host.Step();
         Assert.False(excavator.IsExcavatorDigging);
         bucket.AngularVelocity = new Vector3(0.5f, 0, 0);
-        shovel._isDigging = false;
+        Soil(shovel, false);
         Host.Step();
         Assert.False(excavator.IsExcavatorDigging);
     }
@@ -213,7 +213,7 @@ public class ControllerTests : VehicleRigScene
         Simulation.Instance.ContactCallbacks.AddContact(blade, terrains.Terrains[0]);
         Host.Step();
         Assert.False(grader.IsBladeDigging); // standing still
-        driveTrain.Speed = 5;
+        Drive(driveTrain, 5);
         Assert.True(grader.IsBladeDigging);
         Assert.True(contact.ContactHasTag("Bucket"));
         Assert.False(contact.ListHasTag("Ripper"));

@@ -350,6 +350,7 @@ public class DriveTrainTests : TestScene
         Assert.True(train.GetComponent<XEBrakes>().ParkingBrake);
         Get<CombustionEngine>(train, "_combustionEngine").RPM = 700; // idle: the hydraulics at their rated speed
         Host.Step();
+        Assert.Equal(0.49, Get<CombustionEngine>(train, "_combustionEngine").getThrottle(), 5); // the device's throttle reaches the engine, less the brake's 0.3
         Assert.True(boom.GetController<TargetSpeedController>().Enable);
         Assert.Equal(-0.2f, Get<Constraint>(loader, "SteerHinge").GetController<TargetSpeedController>().Speed, 4); // ramping to -0.5
 

@@ -60,7 +60,7 @@ public class FxTests : VehicleRigScene
         vehicle.AddComponent<ConfigurableVehicle>();
         vehicle.AddComponent<TestDriveTrain>().Speed = 12;
         var shovel = vehicle.AddComponent<ShovelManager>();
-        shovel._isDigging = true;
+        Soil(shovel, true);
         vehicle.AddComponent<TelemetryProducer>();
         var telemetry = StartContext("SimMode=Simulator\nAlgorix_Enabled=false\n").Container.Resolve<ITelemetryService>();
         Host.Step();
@@ -72,7 +72,7 @@ public class FxTests : VehicleRigScene
         effects.InitializeByServicePI(telemetry);
         Host.Step();
         Assert.True(loading.isEmitting);
-        shovel._isDigging = false;
+        Soil(shovel, false);
         Host.Step(2);
         Assert.False(loading.isEmitting);
 
@@ -154,10 +154,10 @@ public class FxTests : VehicleRigScene
         Host.Step();
         effects.InitializeByServiceSIM();
         Touch(terrains, grader.GetComponent<CollisionGroups>());
-        driveTrain.Speed = 5;
+        Drive(driveTrain, 5);
         Host.Step();
         Assert.True(descriptor.stonesSmoke.isEmitting);
-        driveTrain.Speed = -2;
+        Drive(driveTrain, -2);
         Host.Step();
         Assert.False(descriptor.stonesSmoke.isEmitting);
     }
@@ -176,7 +176,7 @@ public class FxTests : VehicleRigScene
         Set(effects, "particlesDetector", detector);
         Set(effects, "excavatorController", excavator);
         effects.InitializeByServiceSIM();
-        shovel._isDigging = true;
+        Soil(shovel, true);
         Get<AGXUnity.RigidBody>(excavator, "bucketRB").AngularVelocity = new Vector3(0.5f, 0, 0);
         detector.CallOnMassVariation(5);
         Host.Step();

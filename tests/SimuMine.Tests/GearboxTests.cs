@@ -3,6 +3,7 @@ using agxDriveTrain;
 using UnityEngine;
 using VehicleDynamics;
 using VehicleDynamics.AGX;
+using VehicleDynamics.ComponentBasedModel;
 using Xunit;
 
 public class GearboxTests : TestScene
@@ -149,6 +150,7 @@ public class GearboxTests : TestScene
         DumperBrakes parking = null;
         var box = Spawn<Dumper775GearBox>(go =>
             {
+                go.AddComponent<ConfigurableVehicle>();
                 train = go.AddComponent<DumperDrivetrain>();
                 parking = go.AddComponent<DumperBrakes>();
                 Set(train, "chassis", go.AddComponent<AGXUnity.RigidBody>());
@@ -159,9 +161,8 @@ public class GearboxTests : TestScene
         box.cluthTorqueModifier = new float[] { 1, 0.5f, 0.6f, 0.7f, 0.8f, 0.9f, 1, 1 };
         Set(box, "dumperDriveTrain", train);
         Set(box, "dumperBrakes", parking);
-        engine = new CombustionEngine(CombustionEngineParameters.CarterpillarBullDozer());
-        Set(train, "_combustionEngine", engine);
-        box.Initialize();
+        Host.Step(); // the vehicle starts its drive train, which builds its engine and starts the gearbox
+        engine = Get<CombustionEngine>(train, "_combustionEngine");
         driveTrain = train;
         brakes = parking;
         return box;

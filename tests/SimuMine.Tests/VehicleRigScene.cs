@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using AGXUnity;
+using AGXUnity.Model;
+using TellaDor.SimulatorModes;
 using TellaDor.Services;
 using UnityEngine;
 using VehicleDynamics;
@@ -42,13 +44,19 @@ public abstract class VehicleRigScene : TestScene
         return point;
     }
 
-    protected GraderController Grader(out TestDriveTrain driveTrain, out AGXCollisionWithTerrain contact, FakeTerrainService terrains = null)
+    /// <summary>The chassis moves forward (negative: in reverse) at a speed in km/h.</summary>
+    protected static void Drive(DumperDrivetrain driveTrain, float speed)
+    {
+        driveTrain.GetComponent<AGXUnity.RigidBody>().LinearVelocity = driveTrain.transform.forward * speed / 3.6f;
+    }
+
+    protected GraderController Grader(out GraderDriveTrain driveTrain, out AGXCollisionWithTerrain contact, FakeTerrainService terrains = null)
     {
         var vehicle = new GameObject("Grader");
         vehicle.SetActive(false);
         vehicle.AddComponent<ConfigurableVehicle>();
-        driveTrain = vehicle.AddComponent<TestDriveTrain>();
-        driveTrain.Run(700);
+        driveTrain = vehicle.AddComponent<GraderDriveTrain>();
+        Set(driveTrain, "chassis", vehicle.AddComponent<AGXUnity.RigidBody>());
         contact = vehicle.AddComponent<AGXCollisionWithTerrain>();
         var groups = vehicle.AddComponent<CollisionGroups>();
         groups.Groups.Add(new CollisionGroupEntry { Tag = "Bucket" });
@@ -70,7 +78,24 @@ public abstract class VehicleRigScene : TestScene
         container.Inject(contact);
         vehicle.SetActive(true);
         Host.Step();
+        Get<agxDriveTrain.CombustionEngine>(driveTrain, "_combustionEngine").RPM = 700; // idle: the hydraulics at their rated speed
         return grader;
+    }
+
+    /// <summary>
+    /// The host's solver: the shovel holds soil in its terrain, or none. Without the terrain service the shovel is first
+    /// handed a terrain, as the service hands it the scene's.
+    /// </summary>
+    protected static void Soil(ShovelManager shovel, bool digging)
+    {
+        if (!shovel.IsInitialized())
+        {
+            var parameters = new ShovelParameters { deformableTerrainShovel = new GameObject("Shovel").AddComponent<DeformableTerrainShovel>() };
+            shovel.InitializedByService(parameters, new List<DeformableTerrain> { new GameObject("Terrain").AddComponent<DeformableTerrain>() }, false, Mode.Simulator);
+        }
+        var soil = shovel.terrains[0].Native.getToolCollection(Get<agxTerrain.Shovel>(shovel, "_shovel")).getSoilParticleAggregate().InnerBodyParticles;
+        soil.Clear();
+        if (digging) soil.Add(shovel.terrains[0].GetSoilSimulationInterface().createSoilParticle());
     }
 
     protected ExcavatorController Excavator(out HydraulicLock hydraulicLock, out ShovelManager shovel, bool backhoe = false)
