@@ -52,7 +52,7 @@ namespace TellaDor
             Container.Bind<IVehicleConfigurationParserService>().To<VehicleConfigurationParserService>().AsSingle();
             Container.BindInterfacesTo<DummyInfractionService>().AsSingle();
             Container.BindInterfacesTo<SceneEnvironmentService>().AsSingle();
-            Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable)).To<TelemetryService>().AsSingle();
+            Container.Bind(typeof(ITelemetryService), typeof(TelemetryService), typeof(IInitializable), typeof(ITickable)).To<TelemetryService>().AsSingle();
             Container.BindInterfacesTo<PlayMakerActionsInjector>().AsSingle();
             SignalBusInstaller.Install(Container);
             Container.DeclareSignal<PlayReplaySignal>();

@@ -1,17 +1,47 @@
 using System.Collections.Generic;
 using AGXUnity.Model;
+using TellaDor.Configuration;
+using UnityEngine;
 using VehicleDynamics.ComponentBasedModel;
+using Zenject;
 
 namespace VehicleDynamics
 {
-    /// <summary>The blade's soil detector: the terrain service hands it the terrains it measures in.</summary>
+    /// <summary>
+    /// The blade's soil detector: the terrain service hands it the terrains it measures in; the soil on the blade is the
+    /// particles its shovel holds in each of them, at the settings' particle weight.
+    /// </summary>
     public class BladeMassDetector : BaseVehicleComponent
     {
+        [SerializeField] private DeformableTerrainShovel shovel;
+
+        private float _particleWeight;
+
         public List<DeformableTerrain> Terrains { get; private set; }
+
+        [Inject]
+        private void Resolve(IConfiguration configuration)
+        {
+            configuration.TryGetValue("Configuration_ParticleWeight", out _particleWeight);
+        }
 
         public void InitializedByService(List<DeformableTerrain> terrains)
         {
             Terrains = terrains;
+        }
+
+        /// <summary>The soil mass on the blade (kg).</summary>
+        public float GetMass()
+        {
+            int particles = 0;
+            if (Terrains != null)
+            {
+                foreach (DeformableTerrain terrain in Terrains)
+                {
+                    particles += terrain.Native.getToolCollection(shovel.Native).getSoilParticleAggregate().getInnerBodyParticles().Count;
+                }
+            }
+            return particles * _particleWeight;
         }
     }
 }

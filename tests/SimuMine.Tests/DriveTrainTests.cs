@@ -129,7 +129,8 @@ public class DriveTrainTests : TestScene
 
     // ---------------------------------------------------------------- dozer
 
-    private DozerDriveTrain Dozer(out DozerWheelsSteering steering)
+    /// <summary>A dozer, which the next frame builds.</summary>
+    internal static DozerDriveTrain Dozer(out DozerWheelsSteering steering)
     {
         var go = new GameObject("Dozer");
         go.SetActive(false);
@@ -151,7 +152,6 @@ public class DriveTrainTests : TestScene
         train.leftTrackAnim = new GameObject("Left").AddComponent<Animator>();
         train.rightTrackAnim = new GameObject("Right").AddComponent<Animator>();
         go.SetActive(true);
-        Host.Step();
         return train;
     }
 
@@ -161,6 +161,7 @@ public class DriveTrainTests : TestScene
     public void DozerIsBuiltOnSpawnRebuiltOnEngineStopAndBrakes()
     {
         var train = Dozer(out _);
+        Host.Step();
         var firstLine = Sim.Contents[0];
         var firstEngine = Get<CombustionEngine>(train, "_combustionEngine");
         Assert.Equal(12, Sim.Contents.OfType<agx.Hinge>().Count());
@@ -190,6 +191,7 @@ public class DriveTrainTests : TestScene
     public void DozerTurnsLeverThrottleAndSidewaysInputIntoTrackGears()
     {
         var train = Dozer(out var steering);
+        Host.Step();
         var engine = Get<CombustionEngine>(train, "_combustionEngine");
         train.StartEngine(true);
         train.GetComponent<DozerGearBox>().SetFMode();

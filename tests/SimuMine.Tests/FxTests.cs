@@ -17,7 +17,6 @@ public class FxTests : VehicleRigScene
     private static TelemetryService Telemetry(params (TelemetryId, float)[] values)
     {
         var telemetry = new TelemetryService();
-        telemetry.Initialize();
         foreach (var (id, value) in values) telemetry.SetValue(id, value);
         return telemetry;
     }
@@ -77,9 +76,9 @@ public class FxTests : VehicleRigScene
         Assert.False(loading.isEmitting);
 
         var orphan = new GameObject("Orphan").AddComponent<ShovelFXParticlesManager>();
-        orphan.InitializeByServicePI(Telemetry()); // this vehicle sends no telemetry
+        orphan.InitializeByServicePI(Telemetry()); // no telemetry has arrived: the effects wait for it
         Host.Step();
-        Assert.True(orphan == null);
+        Assert.True(orphan != null);
     }
 
     [Fact]

@@ -1,22 +1,24 @@
 using TellaDor.HUD;
 using TellaDor.Services.Telemetry;
+using TellaDor.Vehicles;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using VehicleDatabase;
+using VehicleDynamics;
 using Xunit;
 
 public class HudTests : TestScene
 {
-    private readonly Transform screen;
+    private Transform screen;
 
-    public HudTests()
-    {
-        screen = new GameObject("Screen").AddComponent<HScreen>().transform;
-    }
-
-    /// <summary>A HUD component with its descriptor, on its own GameObject on the screen.</summary>
+    /// <summary>A HUD component with its descriptor, on its own GameObject on the screen (made with the first one).</summary>
     private TDescriptor Piece<TComponent, TDescriptor>() where TComponent : AbstractHComponent where TDescriptor : Component
     {
+        if (screen == null)
+        {
+            screen = new GameObject("Screen").AddComponent<HScreen>().transform;
+        }
         var piece = new GameObject(typeof(TComponent).Name);
         piece.transform.SetParent(screen);
         piece.AddComponent<TComponent>();
@@ -25,79 +27,67 @@ public class HudTests : TestScene
 
     private static T Widget<T>() where T : Component { return new GameObject(typeof(T).Name).AddComponent<T>(); }
 
-    /// <summary>Starts the instructor seat; the simulation seat has published these values when the screen starts.</summary>
-    private static TelemetryService Instructor(string settings, params (TelemetryId, float)[] values)
+    /// <summary>Starts the instructor seat and its first frame.</summary>
+    private static void Instructor(string settings)
     {
-        var telemetry = StartContext("SimMode=Instructor\nAlgorix_Enabled=false\n" + settings).Container.Resolve<TelemetryService>();
-        foreach (var (id, value) in values) telemetry.SetValue(id, value);
+        StartContext("SimMode=Instructor\nAlgorix_Enabled=false\n" + settings);
         Host.Step();
-        return telemetry;
     }
 
+    /// <summary>
+    /// Both seats, as the loopback network joins them. The simulation seat: a dozer with the part that publishes its
+    /// telemetry. The instructor seat: its vehicle, whose HUD data show the XE gearbox's gear, and its screen's panels.
+    /// </summary>
     [Fact]
-    public void DashboardShowsTheRunningEnginesTelemetryAndBlanksOnceItStops()
+    public void InstructorPanelsShowTheSimulatorsRunningDozer()
     {
+        var dozer = DriveTrainTests.Dozer(out _);
+        dozer.gameObject.AddComponent<TelemetryProducer>();
+        StartContext("SimMode=Simulator\nAlgorix_Enabled=false\n");
+
+        new GameObject("InstructorVehicle").AddComponent<UserVehicle>().gameObject.AddComponent<UserVehicleHelper>().HudData.usesXEGear = true;
         var dashboard = Piece<HCOM_PI_BasicDashboard, HDES_IG_BasicDashboard>();
         Text[] readouts = { dashboard.gears = Widget<Text>(), dashboard.littleGear = Widget<Text>(), dashboard.retarder = Widget<Text>(), dashboard.rpm = Widget<Text>(), dashboard.velocity = Widget<Text>() };
-        var telemetry = Instructor("Product_Has_ObserverPanel=true\n", (TelemetryId.MotorStatus, 1), (TelemetryId.IsAutomatic, 1), (TelemetryId.AutomaticGear, 3),
-            (TelemetryId.GearShift, -1), (TelemetryId.Retarder, 2), (TelemetryId.RPM, 1500.4f), (TelemetryId.Velocity, 23.6f));
-
-        Assert.Equal(new[] { "D", "R", "2", "1500", "24" }, System.Array.ConvertAll(readouts, readout => readout.text));
-        telemetry.SetValue(TelemetryId.MotorStatus, 0);
-        Host.Step();
-        Assert.All(readouts, readout => Assert.Equal("", readout.text));
-    }
-
-    [Fact]
-    public void DashboardIsRemovedWhereTheSettingsHaveNoObserverPanel()
-    {
-        var dashboard = Piece<HCOM_PI_BasicDashboard, HDES_IG_BasicDashboard>();
-        Instructor("", (TelemetryId.MotorStatus, 1));
-        Assert.False(dashboard.gameObject.activeSelf);
-    }
-
-    [Fact]
-    public void SpeedReadoutShowsTheRoundedSpeedWhileTheEngineRuns()
-    {
         var speed = Piece<HCOM_PI_SpeedNumbers, HDES_GP_SpeedNumbers>();
         speed.speedNumbers = Widget<Text>();
-        var telemetry = Instructor("", (TelemetryId.MotorStatus, 1), (TelemetryId.Velocity, 12.6f));
-        Assert.Equal("13", speed.speedNumbers.text);
-
-        telemetry.SetValue(TelemetryId.MotorStatus, 0);
-        Host.Step();
-        Assert.Equal("", speed.speedNumbers.text);
-    }
-
-    [Fact]
-    public void EngineTemperatureShowsWhileTheEngineRunsAndDropsWhenTheKeyIsOff()
-    {
         var heating = Piece<HCOM_PI_HeatingSlider, HDES_GP_HeatingSlider>();
         heating.heatingSlider = Widget<Slider>();
-        heating.heatingSlider.maxValue = 120;
-        var telemetry = Instructor("", (TelemetryId.MotorStatus, 1), (TelemetryId.IgnitionKey, 1), (TelemetryId.EngineTemperature, 90));
-        Assert.Equal(90, heating.heatingSlider.value);
-
-        telemetry.SetValue(TelemetryId.IgnitionKey, -1);
-        Host.Step();
-        Assert.Equal(0, heating.heatingSlider.value);
-    }
-
-    [Fact]
-    public void PedalsPanelShowsBrakesAndGasAsPercentages()
-    {
         var pedals = Piece<HCOM_PI_Minesim_Pedals, HDES_PI_Minesim_Pedals>();
-        pedals.manualRetarderSlider = Widget<Slider>();
         pedals.brakeMecSlider = Widget<Slider>();
         pedals.brakesSlider = Widget<Slider>();
         pedals.gasSlider = Widget<Slider>();
         pedals.eBrakesPercentageText = Widget<TextMeshProUGUI>();
         pedals.brakesPercentageText = Widget<TextMeshProUGUI>();
         pedals.gasPercentageText = Widget<TextMeshProUGUI>();
-        Instructor("", (TelemetryId.BrakeMec, 0.5f), (TelemetryId.ManualRetarder, 0.25f), (TelemetryId.BrakePedal, 0.3f), (TelemetryId.GasPedal, 0.756f));
+        StartContext("SimMode=Instructor\nAlgorix_Enabled=true\nProduct_Has_ObserverPanel=true\n");
 
-        Assert.Equal(new[] { "30%", "30%", "76%" }, new[] { pedals.eBrakesPercentageText.text, pedals.brakesPercentageText.text, pedals.gasPercentageText.text });
-        Assert.Equal(0.756f, pedals.gasSlider.value);
+        Host.Step(); // the dozer is built; the instructor's request reaches the simulator
+        dozer.StartEngine(true);
+        Get<agxDriveTrain.CombustionEngine>(dozer, "_combustionEngine").RPM = 1500;
+        dozer.GetComponent<DozerGearBox>().SetFMode();
+        dozer.GetComponent<AGXUnity.RigidBody>().LinearVelocity = new Vector3(2, 0, 0);
+        dozer.NormalizedThrotle = 0.6f;
+        dozer.GetComponent<XEBrakes>().NormalizedBrake = 0.4f;
+        Host.Step(2); // the simulator's telemetry arrives at the frame's end; the panels show it the next frame
+
+        Assert.Equal(new[] { "D", "1", "", "1500", "7" }, System.Array.ConvertAll(readouts, readout => readout.text));
+        Assert.Equal("7", speed.speedNumbers.text);
+        Assert.Equal(new[] { "40%", "60%" }, new[] { pedals.brakesPercentageText.text, pedals.gasPercentageText.text });
+        Assert.Equal(0.6f, pedals.gasSlider.value);
+        Assert.Equal(0, heating.heatingSlider.value); // no part computes the engine temperature
+
+        dozer.StartEngine(false);
+        Host.Step(2);
+        Assert.All(readouts, readout => Assert.Equal("", readout.text));
+        Assert.Equal("", speed.speedNumbers.text);
+    }
+
+    [Fact]
+    public void DashboardIsRemovedWhereTheSettingsHaveNoObserverPanel()
+    {
+        var dashboard = Piece<HCOM_PI_BasicDashboard, HDES_IG_BasicDashboard>();
+        Instructor("");
+        Assert.False(dashboard.gameObject.activeSelf);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using VehicleDynamics;
 using VehicleDynamics.AGX;
+using VehicleDynamics.Common.Interfaces;
 using VehicleDynamics.ComponentBasedModel;
 using Zenject;
 
@@ -7,7 +8,8 @@ namespace TellaDor.Services.Telemetry
 {
     /// <summary>
     /// The simulation seat's vehicle part that publishes what the vehicle's parts compute (digging flags, the load, the
-    /// speed, the engine) to the telemetry service each frame; the parts a vehicle lacks publish nothing.
+    /// speed, the engine and its key, the pedals, the gear, the retarder) to the telemetry service each frame; the parts
+    /// a vehicle lacks publish nothing.
     /// </summary>
     public class TelemetryProducer : BaseVehicleComponent
     {
@@ -19,7 +21,14 @@ namespace TellaDor.Services.Telemetry
         private ExcavatorController _excavator;
         private ShovelManager _shovel;
         private BucketManager _bucket;
+        private BladeMassDetector _bladeMass;
         private DriveTrainController _driveTrain;
+        private IThrotle _throttle;
+        private IXEBrakes _brakes;
+        private IGearbox _gearbox;
+        private XEGearBox _xeGearBox;
+        private IGearboxExtended _gearShift;
+        private IRetarder _retarder;
 
         public override void InjectDependencies(IContainer container)
         {
@@ -29,7 +38,14 @@ namespace TellaDor.Services.Telemetry
             _excavator = container.GetVehicleComponent<ExcavatorController>();
             _shovel = container.GetVehicleComponent<ShovelManager>();
             _bucket = container.GetVehicleComponent<BucketManager>();
+            _bladeMass = container.GetVehicleComponent<BladeMassDetector>();
             _driveTrain = container.GetVehicleComponent<DriveTrainController>();
+            _throttle = container.GetVehicleComponent<IThrotle>();
+            _brakes = container.GetVehicleComponent<IXEBrakes>();
+            _gearbox = container.GetVehicleComponent<IGearbox>();
+            _xeGearBox = container.GetVehicleComponent<XEGearBox>();
+            _gearShift = container.GetVehicleComponent<IGearboxExtended>();
+            _retarder = container.GetVehicleComponent<IRetarder>();
         }
 
         public override void OnUpdate()
@@ -40,12 +56,28 @@ namespace TellaDor.Services.Telemetry
             if (_excavator != null) Publish(TelemetryId.IsExcavatorDigging, _excavator.IsExcavatorDigging);
             if (_shovel != null) Publish(TelemetryId.IsShovelDigging, _shovel._isDigging);
             if (_bucket != null) _telemetry.SetValue(TelemetryId.MassLoaded, _bucket.GetCurrentLoad());
+            else if (_bladeMass != null) _telemetry.SetValue(TelemetryId.MassLoaded, _bladeMass.GetMass());
             if (_driveTrain != null)
             {
                 _telemetry.SetValue(TelemetryId.Velocity, _driveTrain.GetCurrentSpeed());
                 _telemetry.SetValue(TelemetryId.RPM, _driveTrain.GetRPMCombustionEngineAGX());
                 Publish(TelemetryId.MotorStatus, _driveTrain.IsEngineStarted());
+                _telemetry.SetValue(TelemetryId.IgnitionKey, _driveTrain.IsEngineStarted() ? 1 : -1);
             }
+            if (_throttle != null) _telemetry.SetValue(TelemetryId.GasPedal, _throttle.NormalizedThrotle);
+            if (_brakes != null)
+            {
+                _telemetry.SetValue(TelemetryId.BrakePedal, _brakes.NormalizedBrake);
+                Publish(TelemetryId.EmergencyBrake, _brakes.ParkingBrake);
+            }
+            if (_gearbox != null)
+            {
+                Publish(TelemetryId.IsAutomatic, true);
+                _telemetry.SetValue(TelemetryId.AutomaticGear, (int)_gearbox.GetAutomaticMode());
+            }
+            if (_xeGearBox != null) _telemetry.SetValue(TelemetryId.XEGear, _xeGearBox.XEGear);
+            if (_gearShift != null) _telemetry.SetValue(TelemetryId.GearShift, _gearShift.Gear());
+            if (_retarder != null && _retarder.HasSettings) _telemetry.SetValue(TelemetryId.Retarder, _retarder.MaxTorque);
         }
 
         private void Publish(TelemetryId id, bool flag)

@@ -1,12 +1,22 @@
 using System.Collections.Generic;
+using TellaDor.Services.Network.Messages;
+using TellaDor.SimulatorModes;
+using UnityEngine.Networking;
 using Zenject;
 
 namespace TellaDor.Services.Telemetry
 {
-    /// <summary>Holds the latest value of each telemetry id; ready once the scene has started it.</summary>
-    public class TelemetryService : ITelemetryService, IInitializable
+    /// <summary>
+    /// Holds the latest value of each telemetry id; ready once it holds one. The simulation seat sends its values each
+    /// frame to the instructor seat that asked for them (TELEMETRY_REQUEST); the instructor seat keeps what arrives (TELEMETRY).
+    /// </summary>
+    public class TelemetryService : ITelemetryService, IInitializable, ITickable
     {
+        [Inject] private ISimulatorModes _simulatorModes;
+        [Inject] private INetworkMessageService _netService;
+
         private readonly Dictionary<TelemetryId, float> _values = new Dictionary<TelemetryId, float>();
+        private NetworkConnection _instructor;
 
         public string ServiceName
         {
@@ -19,13 +29,47 @@ namespace TellaDor.Services.Telemetry
 
         public void Initialize()
         {
-            IsServiceReady = true;
-            OnServiceReady?.Invoke(this);
+            if (_simulatorModes.IsSimulationMode())
+            {
+                _netService.RegisterServerMessageHandler(NetMessageType.TELEMETRY_REQUEST, message => _instructor = message.conn);
+            }
+            else if (_simulatorModes.IsInstructorMode())
+            {
+                _netService.RegisterClientMessageHandler<TelemetryNetMessage>(NetMessageType.TELEMETRY, TelemetryReceived);
+                _netService.ClientSendMessageToServer(NetMessageType.TELEMETRY_REQUEST, new EmptyNetMessage());
+            }
+        }
+
+        public void Tick()
+        {
+            if (_instructor != null && ExistsTelemetryInfo())
+            {
+                _netService.ServerSendMessageToClient(_instructor, NetMessageType.TELEMETRY, new TelemetryNetMessage(_values));
+            }
         }
 
         public void SetValue(TelemetryId id, float value)
         {
             _values[id] = value;
+            Ready();
+        }
+
+        private void TelemetryReceived(BaseNetMessage message)
+        {
+            foreach (KeyValuePair<TelemetryId, float> value in ((TelemetryNetMessage)message).values)
+            {
+                _values[value.Key] = value.Value;
+            }
+            Ready();
+        }
+
+        private void Ready()
+        {
+            if (!IsServiceReady && ExistsTelemetryInfo())
+            {
+                IsServiceReady = true;
+                OnServiceReady?.Invoke(this);
+            }
         }
 
         public bool ExistsTelemetryInfo()

@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using TellaDor.Services.Telemetry;
+using UnityEngine.Networking;
+
+namespace TellaDor.Services.Network.Messages
+{
+    /// <summary>The simulation seat's telemetry: each id it publishes with its value.</summary>
+    public class TelemetryNetMessage : BaseNetMessage
+    {
+        public Dictionary<TelemetryId, float> values = new Dictionary<TelemetryId, float>();
+
+        public TelemetryNetMessage()
+        {
+        }
+
+        public TelemetryNetMessage(Dictionary<TelemetryId, float> values)
+        {
+            this.values = values;
+        }
+
+        public override void Serialize(NetworkWriter writer)
+        {
+            writer.Write(values.Count);
+            foreach (KeyValuePair<TelemetryId, float> value in values)
+            {
+                writer.Write((int)value.Key);
+                writer.Write(value.Value);
+            }
+        }
+
+        public override void Deserialize(NetworkReader reader)
+        {
+            int count = reader.ReadInt32();
+            for (int i = 0; i < count; i++)
+            {
+                values[(TelemetryId)reader.ReadInt32()] = reader.ReadSingle();
+            }
+        }
+    }
+}
