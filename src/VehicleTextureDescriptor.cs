@@ -9,8 +9,14 @@ public class VehicleTextureDescriptor : MonoBehaviour
     public class TransformPivot
     {
         public Transform Pivot;
+        private int? _objectPositionY;
 
-        public int ObjectPositionY { get; set; }
+        /// <summary>The height its settings chose; until they choose one, the height the pivot stands at.</summary>
+        public int ObjectPositionY
+        {
+            get { return _objectPositionY ?? (Pivot != null ? Mathf.RoundToInt(Pivot.localPosition.y) : 0); }
+            set { _objectPositionY = value; }
+        }
     }
 
     public List<TransformPivot> TransformPivots = new List<TransformPivot>();

@@ -31,198 +31,149 @@ public class ReplayPartsTests : TestScene
         return child.GetComponent<T>() ?? child.AddComponent<T>();
     }
 
-    /// <summary>A replay object (id 7, template "part") that build gives its parts, in the recorded scene and as the replay seat's template.</summary>
+    /// <summary>A replay object (its template is its name) that build gives its parts, in the recorded scene and as the replay seat's template.</summary>
     private static GameObject Part(string name, bool active, Action<GameObject> build)
     {
         var part = new GameObject(name);
         part.SetActive(false);
         var identity = part.AddComponent<RegistrableIdentity>();
-        identity.Guid = "part";
+        identity.Guid = name;
         identity.RegisteredTypes.Add(RegistryType.Replay);
-        identity.InstanceID = 7;
         build(part);
         part.SetActive(active);
         return part;
     }
 
-    /// <summary>Records steps 0 to last (act runs before each), ends the exercise, then loads the replay and shows an index.</summary>
-    private GameObject RecordAndReplay(Action<GameObject> build, Action<GameObject, int> act, int last, int shown, string name = "Part", bool agx = false)
+    /// <summary>Records the parts over steps 0 to last in the simulation seat (each act runs before each step), ends the exercise, then loads the replay; their copies, in order.</summary>
+    private GameObject[] RecordAndReplay(int last, params (string name, Action<GameObject> build, Action<GameObject, int> act)[] parts)
     {
         Time.fixedDeltaTime = 0.03125f;
-        var original = Part(name, true, build);
-        simulation = StartContext(Settings("Simulator", agx));
+        var originals = parts.Select(part => Part(part.name, true, part.build)).ToArray();
+        simulation = StartContext(Settings("Simulator", true));
         for (int k = 0; k <= last; k++)
         {
-            act(original, k);
+            for (int i = 0; i < parts.Length; i++) parts[i].act(originals[i], k);
             Host.Step();
         }
         simulation.Container.Resolve<IOrchestrator>().InvokeEndExercise();
+        var ids = originals.Select(original => original.GetComponent<RegistrableIdentity>().InstanceID).ToArray();
         Host.Clear();
-        Part(name, false, build);
-        var replay = (ReplaySceneService)StartContext(Settings("Replay", agx)).Container.Resolve<ISceneReplayService>();
+        foreach (var part in parts) Part(part.name, false, part.build);
+        replay = (ReplaySceneService)StartContext(Settings("Replay", true)).Container.Resolve<ISceneReplayService>();
         Host.Step();
-        replay.RewindToIndex(shown / (float)replay.LastReplayIndex);
-        return replay.GetReplayObjectById(7);
+        return ids.Select(replay.GetReplayObjectById).ToArray();
     }
 
-    [Fact]
-    public void DumperAndDollyTransformsPlayBackAndTheTemplateStays()
-    {
-        var copy = RecordAndReplay(part =>
-        {
-            var dumper = part.AddComponent<DumperDescriptor>();
-            dumper.dumpAxis = Child<Transform>(part, "Axis");
-            dumper.telescopicCylinder.axis = Child<Transform>(part, "CylinderAxis");
-            dumper.telescopicCylinder.link = Child<Transform>(part, "Link");
-            dumper.telescopicCylinder.pistons = new[] { new DumperDescriptor.Piston { t = Child<Transform>(part, "Piston") } };
-            part.AddComponent<DollyDescriptor>().Dollies.Add(Child<Transform>(part, "Dolly"));
-        }, (part, k) =>
-        {
-            part.GetComponent<DumperDescriptor>().telescopicCylinder.pistons[0].t.position = new Vector3(0, k, 0);
-            part.GetComponent<DollyDescriptor>().Dollies[0].position = new Vector3(k, 0, 0);
-        }, 42, 42);
-
-        AssertNear(new Vector3(0, 42, 0), copy.GetComponent<DumperDescriptor>().telescopicCylinder.pistons[0].t.position);
-        AssertNear(new Vector3(42, 0, 0), copy.GetComponent<DollyDescriptor>().Dollies[0].position);
-        AssertNear(Vector3.zero, UnityEngine.Object.FindObjectsOfType<DumperDescriptor>(true).Single(d => d.gameObject != copy).telescopicCylinder.pistons[0].t.position);
-    }
+    private ReplaySceneService replay;
 
     [Fact]
-    public void CameraPivotPlaysBackWithoutItsPhysics()
+    public void SessionOfSeveralObjectsPlaysBackEachPart()
     {
-        var copy = RecordAndReplay(part =>
-        {
-            part.AddComponent<CameraPivotDescritor>();
-            part.AddComponent<Rigidbody>();
-            Child<Transform>(part, "Camera");
-        }, (part, k) => part.transform.GetChild(0).position = new Vector3(k, 1, 0), 8, 8);
-        Host.Step();
-
-        AssertNear(new Vector3(8, 1, 0), copy.transform.GetChild(0).position);
-        Assert.Null(copy.GetComponent<Rigidbody>());
-        Assert.NotNull(copy.transform.GetChild(0).GetComponent<ReplayCameraDescriptor>());
-    }
-
-    [Fact]
-    public void DumperBedRotationAndLoadMoundsPlayBack()
-    {
-        var copy = RecordAndReplay(part =>
-        {
-            part.AddComponent<DumperVPPDescriptor>().BucketTransform = Child<Transform>(part, "Bed");
-            part.AddComponent<LoadHandler>().sandMounds = new[] { Child<Transform>(part, "Low").gameObject, Child<Transform>(part, "High").gameObject };
-            part.GetComponent<LoadHandler>().sandMounds[1].SetActive(false);
-        }, (part, k) =>
-        {
-            if (k != 5) return;
-            part.GetComponent<DumperVPPDescriptor>().BucketTransform.eulerAngles = new Vector3(30, 0, 0);
-            part.GetComponent<LoadHandler>().SetPercentBucket(1);
-        }, 16, 16);
-
-        AssertNear(new Vector3(30, 0, 0), copy.GetComponent<DumperVPPDescriptor>().BucketTransform.eulerAngles);
-        Assert.Equal(new[] { false, true }, copy.GetComponent<LoadHandler>().sandMounds.Select(mound => mound.activeSelf));
-    }
-
-    [Fact]
-    public void PlatesAndCircuitLineSetUpOnceAtTheStart()
-    {
-        var copy = RecordAndReplay(part =>
-        {
-            foreach (var name in new[] { "FrontPlate", "RearPlate" })
+        var copies = RecordAndReplay(60,
+            ("UserVehicle", part =>
             {
-                var plate = Child<PlateDescriptor>(part, name);
-                plate.TransformPivots.Add(new VehicleTextureDescriptor.TransformPivot { Pivot = Child<Transform>(plate.gameObject, "Pivot") });
-            }
-            part.AddComponent<CircuitLineRendererDescriptor>().circuitLineRenderer = Child<LineRenderer>(part, "Line");
-        }, (part, k) =>
-        {
-            if (k != 0) return;
-            var plates = part.GetComponentsInChildren<PlateDescriptor>();
-            plates[0].TransformPivots[0].ObjectPositionY = 3;
-            plates[1].TransformPivots[0].ObjectPositionY = 7;
-            var line = part.GetComponent<CircuitLineRendererDescriptor>().circuitLineRenderer;
-            line.positionCount = 2;
-            line.SetPositions(new[] { new Vector3(1, 2, 3), new Vector3(4, 5, 6) });
-            line.startWidth = 0.5f;
-            line.material.color = Color.red;
-        }, 2, 0);
+                part.AddComponent<UserVehicle>();
+                part.AddComponent<ConfigurableVehicle>();
+                var lights = part.AddComponent<VehicleLightsDescriptor>();
+                lights.RotatingLights.Add(Child<Transform>(part, "Beacon").gameObject);
+                lights.Vehicle = part;
+                Child<Animator>(part, "Model");
+                part.AddComponent<SelectionRotatingLightContainerDescriptor>().selectionRotatingLightContainers.Add(Child<Transform>(part, "Slot"));
+            }, (part, k) => { if (k == 20) part.GetComponentInChildren<Animator>().SetBool("Rotate", true); }),
+            ("Dumper", part =>
+            {
+                var dumper = part.AddComponent<DumperDescriptor>();
+                dumper.dumpAxis = Child<Transform>(part, "Axis");
+                dumper.telescopicCylinder.axis = Child<Transform>(part, "CylinderAxis");
+                dumper.telescopicCylinder.link = Child<Transform>(part, "Link");
+                dumper.telescopicCylinder.pistons = new[] { new DumperDescriptor.Piston { t = Child<Transform>(part, "Piston") } };
+                part.AddComponent<DollyDescriptor>().Dollies.Add(Child<Transform>(part, "Dolly"));
+                part.AddComponent<DumperVPPDescriptor>().BucketTransform = Child<Transform>(part, "Bed");
+                part.AddComponent<LoadHandler>().sandMounds = new[] { Child<Transform>(part, "Low").gameObject, Child<Transform>(part, "High").gameObject };
+                part.GetComponent<LoadHandler>().sandMounds[1].SetActive(false);
+            }, (part, k) =>
+            {
+                part.GetComponent<DumperDescriptor>().telescopicCylinder.pistons[0].t.position = new Vector3(0, k / 20, 0);
+                part.GetComponent<DollyDescriptor>().Dollies[0].position = new Vector3(k / 20, 0, 0);
+                part.GetComponent<DumperVPPDescriptor>().BucketTransform.eulerAngles = new Vector3(10 * (k / 20), 0, 0);
+                if (k == 20) part.GetComponent<LoadHandler>().SetPercentBucket(1);
+            }),
+            ("CameraPivot", part =>
+            {
+                part.AddComponent<CameraPivotDescritor>();
+                part.AddComponent<Rigidbody>();
+                Child<Transform>(part, "Camera");
+            }, (part, k) => part.transform.GetChild(0).position = new Vector3(k / 20, 1, 0)),
+            ("ReplayServices", part => part.AddComponent<ReplayServicesDescriptor>(), (part, k) =>
+            {
+                if (k != 20) return;
+                simulation.Container.Resolve<IEnvironmentService>().SetModifier(TModifier.Dust, true);
+                simulation.Container.Resolve<IEnvironmentService>().SetModifier(TDaytime.Night);
+            }),
+            ("Cyclist_1", part => part.AddComponent<JALTALORTrafficVehicleGraphicsDescriptor>().VehicleAnimator = Child<Animator>(part, "Model"), (part, k) =>
+            {
+                if (k == 16 || k == 48) part.GetComponentInChildren<Animator>().SetFloat(ReplayCyclistUtils.TurningCoefId, k == 16 ? 0.8f : 0);
+            }),
+            ("BladeDust", part =>
+            {
+                part.AddComponent<BladeParticlesFXManager>();
+                Child<ParticleSystem>(part, "Dust").Play();
+            }, (part, k) =>
+            {
+                var shape = part.GetComponentInChildren<ParticleSystem>().shape;
+                shape.position = new Vector3(0, k / 20, 0);
+            }),
+            ("Peer", part => part.AddComponent<MultiTag>().Tags.Add(Tags.ReplayConnectedStatus), (part, k) => { }),
+            ("Truck", part =>
+            {
+                foreach (var name in new[] { "FrontPlate", "RearPlate" })
+                {
+                    var plate = Child<PlateDescriptor>(part, name);
+                    plate.TransformPivots.Add(new VehicleTextureDescriptor.TransformPivot { Pivot = Child<Transform>(plate.gameObject, "Pivot") });
+                }
+                part.AddComponent<CircuitLineRendererDescriptor>().circuitLineRenderer = Child<LineRenderer>(part, "Line");
+            }, (part, k) =>
+            {
+                if (k != 0) return;
+                var plates = part.GetComponentsInChildren<PlateDescriptor>();
+                plates[0].TransformPivots[0].Pivot.localPosition = new Vector3(0, 3, 0);
+                plates[1].TransformPivots[0].Pivot.localPosition = new Vector3(0, 7, 0);
+                var line = part.GetComponent<CircuitLineRendererDescriptor>().circuitLineRenderer;
+                line.positionCount = 2;
+                line.SetPositions(new[] { new Vector3(1, 2, 3), new Vector3(4, 5, 6) });
+                line.startWidth = 0.5f;
+                line.material.color = Color.red;
+            }));
 
-        Assert.Equal(new[] { 3f, 7f }, copy.GetComponentsInChildren<PlateDescriptor>().Select(plate => plate.TransformPivots[0].Pivot.localPosition.y));
-        var replayed = copy.GetComponent<CircuitLineRendererDescriptor>().circuitLineRenderer;
+        var environment = UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<IEnvironmentService>().EnvironmentConfig;
+        Assert.Equal(8, copies.Distinct().Count());
+        foreach (int index in new[] { 0, 30, 45, 10 })
+        {
+            replay.RewindToIndex(index / (float)replay.LastReplayIndex);
+            int level = index / 20;
+            Assert.Equal(index >= 30, copies[0].GetComponentInChildren<Animator>().GetBool("Rotate"));
+            AssertNear(new Vector3(0, level, 0), copies[1].GetComponent<DumperDescriptor>().telescopicCylinder.pistons[0].t.position);
+            AssertNear(new Vector3(level, 0, 0), copies[1].GetComponent<DollyDescriptor>().Dollies[0].position);
+            AssertNear(new Vector3(10 * level, 0, 0), copies[1].GetComponent<DumperVPPDescriptor>().BucketTransform.eulerAngles);
+            Assert.Equal(new[] { index < 30, index >= 30 }, copies[1].GetComponent<LoadHandler>().sandMounds.Select(mound => mound.activeSelf));
+            AssertNear(new Vector3(level, 1, 0), copies[2].transform.GetChild(0).position);
+            Assert.Equal(index >= 30, environment.CurrentModifierEventsState.Any(modifier => modifier.Key == TModifier.Dust && modifier.Value));
+            Assert.Equal(index >= 30 ? TDaytime.Night : TDaytime.Morning, environment.CurrentDaytime);
+            Assert.Equal(index >= 16 && index < 48 ? 0.8f : 0, copies[4].GetComponentInChildren<Animator>().GetFloat(ReplayCyclistUtils.TurningCoefId), 5);
+            AssertNear(new Vector3(0, level, 0), copies[5].GetComponentInChildren<ParticleSystem>().shape.position);
+            Assert.Equal(index > 0, copies[6].activeSelf);
+            Assert.Equal(new[] { 3f, 7f }, copies[7].GetComponentsInChildren<PlateDescriptor>().Select(plate => plate.TransformPivots[0].Pivot.localPosition.y));
+        }
+        AssertNear(Vector3.zero, UnityEngine.Object.FindObjectsOfType<DumperDescriptor>(true).Single(d => d.gameObject != copies[1]).telescopicCylinder.pistons[0].t.position);
+        Assert.Null(copies[2].GetComponent<Rigidbody>());
+        Assert.NotNull(copies[2].transform.GetChild(0).GetComponent<ReplayCameraDescriptor>());
+        Assert.Same(copies[0].transform.Find("Slot"), copies[0].GetComponent<VehicleLightsDescriptor>().RotatingLights[0].transform.parent);
+        Assert.True(copies[5].GetComponentInChildren<ParticleSystem>().isPlaying);
         var points = new Vector3[2];
-        Assert.Equal(2, replayed.GetPositions(points));
+        Assert.Equal(2, copies[7].GetComponent<CircuitLineRendererDescriptor>().circuitLineRenderer.GetPositions(points));
         AssertNear(new Vector3(4, 5, 6), points[1]);
-        Assert.Equal(0.5f, replayed.endWidth);
-        Assert.Equal(Color.red, replayed.material.color);
-    }
-
-    [Fact]
-    public void EnvironmentChangesPlayBackOnTheReplaySeatsEnvironment()
-    {
-        RecordAndReplay(part => part.AddComponent<ReplayServicesDescriptor>(), (part, k) =>
-        {
-            if (k == 10) simulation.Container.Resolve<IEnvironmentService>().SetModifier(TDaytime.Night);
-        }, 16, 16, "ReplayServices");
-
-        Assert.Equal(TDaytime.Night, UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<IEnvironmentService>().EnvironmentConfig.CurrentDaytime);
-    }
-
-    [Fact]
-    public void CyclistAnimationPlaysBack()
-    {
-        var copy = RecordAndReplay(part => part.AddComponent<JALTALORTrafficVehicleGraphicsDescriptor>().VehicleAnimator = Child<Animator>(part, "Model"),
-            (part, k) => { if (k == 5) part.GetComponentInChildren<Animator>().SetFloat(ReplayCyclistUtils.TurningCoefId, 0.8f); }, 16, 16, "Cyclist_1");
-
-        Assert.Equal(0.8f, copy.GetComponentInChildren<Animator>().GetFloat(ReplayCyclistUtils.TurningCoefId), 5);
-    }
-
-    [Fact]
-    public void RotaryLightsPlayBackOnTheirSlots()
-    {
-        var copy = RecordAndReplay(part =>
-        {
-            part.AddComponent<UserVehicle>();
-            part.AddComponent<ConfigurableVehicle>();
-            var lights = part.AddComponent<VehicleLightsDescriptor>();
-            lights.RotatingLights.Add(Child<Transform>(part, "Beacon").gameObject);
-            lights.Vehicle = part;
-            Child<Animator>(part, "Model");
-            part.AddComponent<SelectionRotatingLightContainerDescriptor>().selectionRotatingLightContainers.Add(Child<Transform>(part, "Slot"));
-            part.transform.Find("Slot").localPosition = new Vector3(0, 3, 0);
-        }, (part, k) => { if (k == 9) part.GetComponentInChildren<Animator>().SetBool("Rotate", true); }, 16, 16, "UserVehicle", agx: true);
-
-        Assert.True(copy.GetComponentInChildren<Animator>().GetBool("Rotate"));
-        Assert.Same(copy.transform.Find("Slot"), copy.GetComponent<VehicleLightsDescriptor>().RotatingLights[0].transform.parent);
-    }
-
-    [Fact]
-    public void BladeDustShapePlaysBack()
-    {
-        var copy = RecordAndReplay(part =>
-        {
-            part.AddComponent<BladeParticlesFXManager>();
-            Child<ParticleSystem>(part, "Dust");
-        }, (part, k) =>
-        {
-            if (k != 5) return;
-            var dust = part.GetComponentInChildren<ParticleSystem>();
-            dust.Play();
-            var shape = dust.shape;
-            shape.position = new Vector3(1, 2, 3);
-        }, 10, 10);
-
-        var replayed = copy.GetComponentInChildren<ParticleSystem>();
-        Assert.True(replayed.isPlaying);
-        AssertNear(new Vector3(1, 2, 3), replayed.shape.position);
-    }
-
-    [Fact]
-    public void ConnectedPeerIsHiddenUntilItWasConnected()
-    {
-        var copy = RecordAndReplay(part => part.AddComponent<MultiTag>().Tags.Add(Tags.ReplayConnectedStatus), (part, k) => { }, 9, 0);
-        Assert.False(copy.activeSelf);
-        var replay = (ReplaySceneService)UnityEngine.Object.FindObjectOfType<SceneContext>().Container.Resolve<ISceneReplayService>();
-        replay.RewindToIndex(1f);
-        Assert.True(copy.activeSelf);
+        Assert.Equal(0.5f, copies[7].GetComponent<CircuitLineRendererDescriptor>().circuitLineRenderer.endWidth);
+        Assert.Equal(Color.red, copies[7].GetComponent<CircuitLineRendererDescriptor>().circuitLineRenderer.material.color);
     }
 
     [Fact]

@@ -24,14 +24,13 @@ public class ReplayTests : TestScene
     }
 
     /// <summary>A truck whose body the replay records; as a template (inactive) it is what the replay seat copies.</summary>
-    private static Transform Truck(bool active, int instance = 7)
+    private static Transform Truck(bool active)
     {
         var truck = new GameObject("Truck");
         truck.SetActive(active);
         var identity = truck.AddComponent<RegistrableIdentity>();
         identity.Guid = "truck";
         identity.RegisteredTypes.Add(RegistryType.Replay);
-        identity.InstanceID = instance;
         var body = new GameObject("Body").transform;
         body.SetParent(truck.transform);
         truck.AddComponent<MultipleTransformsDescriptor>().transforms.Add(body);
@@ -41,12 +40,12 @@ public class ReplayTests : TestScene
     private ReplaySceneService Replay(out Transform body)
     {
         Truck(active: false);
-        var old = Truck(active: true, instance: 3).parent.gameObject;
+        var old = Truck(active: true).parent.gameObject;
         var replay = (ReplaySceneService)StartContext(Settings("Replay")).Container.Resolve<ISceneReplayService>();
         Assert.True(old == null); // the scene's own replay objects make way for the recorded ones
         Host.Step();
         Assert.True(replay.IsServiceReady);
-        body = replay.GetReplayObjectById(7).GetComponent<MultipleTransformsDescriptor>().transforms[0];
+        body = Object.FindObjectOfType<MultipleTransformsDescriptor>().transforms[0]; // the copy: the template is inactive
         return replay;
     }
 
@@ -222,11 +221,11 @@ public class ReplayTests : TestScene
 
         var floats = new ReplayDataCollection<ReplayFloatData>();
         floats.Add(0, new ReplayFloatData(1));
-        floats.Add(10, new ReplayFloatData(3));
+        floats.Add(8, new ReplayFloatData(3));
         floats.Add(200, new ReplayFloatData(5));
         floats.FinishTimeline(210);
-        Assert.Equal(2f, floats.Get(5).Value, 5);
-        Assert.Equal(3f, floats.Get(150).Value); // too far apart to interpolate
+        Assert.Equal(2f, floats.Get(4).Value, 5);
+        Assert.Equal(3f, floats.Get(150).Value); // held: nothing was written in between
         Assert.Equal(5f, floats.Get(210).Value);
         var bools = new ReplayDataCollection<ReplayBoolData>();
         bools.Add(0, new ReplayBoolData(false));

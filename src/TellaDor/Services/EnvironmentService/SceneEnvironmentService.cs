@@ -1,13 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TellaDor.Services.EnvironmentService.EnvironmentParams;
 
 namespace TellaDor.Services.EnvironmentService
 {
-    /// <summary>Keeps the scene's environment (it starts at the defaults) and tells each change.</summary>
+    /// <summary>Keeps the scene's environment (it starts at the defaults, every modifier off) and tells each change.</summary>
     public class SceneEnvironmentService : IEnvironmentService, IEnvironmentConfiguration
     {
-        private readonly Dictionary<TModifier, bool> _modifiers = new Dictionary<TModifier, bool>();
+        private readonly Dictionary<TModifier, bool> _modifiers =
+            Enum.GetValues(typeof(TModifier)).Cast<TModifier>().ToDictionary(modifier => modifier, modifier => false);
 
         public IEnvironmentConfiguration EnvironmentConfig
         {
