@@ -32,6 +32,7 @@ public abstract class NetAuthorityBehaviour : NetworkBehaviour
     /// <summary>Adds to a networked object each part that it needs.</summary>
     public static void AddBehaviours(GameObject networkedObject)
     {
+        NetworkIdentity identity = networkedObject.GetComponent<NetworkIdentity>();
         foreach (Type type in Behaviours)
         {
             NetAuthorityBehaviour behaviour = (NetAuthorityBehaviour)networkedObject.AddComponent(type);
@@ -42,6 +43,16 @@ public abstract class NetAuthorityBehaviour : NetworkBehaviour
             }
             behaviour.AddBehaviourToGameObject();
             behaviour.DefaultConfiguration();
+            // A copy already spawned starts the part as its spawn would have
+            if (identity.isClient)
+            {
+                behaviour.PreStartClient();
+                behaviour.OnStartClient();
+            }
+            if (identity.hasAuthority)
+            {
+                behaviour.OnStartAuthority();
+            }
         }
     }
 

@@ -4,8 +4,9 @@ using UnityEngine.Networking;
 using Zenject;
 
 /// <summary>
-/// Switches off the physics of the remote copies of networked objects: once each remote copy (a client copy without
-/// authority) is spawned, each of its physics pieces is configured; the copy with authority keeps its physics.
+/// Readies the spawned copies of networked objects at the first physics step after their spawn: gives each copy that has
+/// none its net parts (NetAuthorityBehaviour.AddBehaviours), and configures each physics piece of each remote copy (a
+/// client copy without authority); the copy with authority keeps its physics.
 /// </summary>
 public class NetworkPhysicsManager : MonoBehaviour, IInitializable
 {
@@ -16,11 +17,20 @@ public class NetworkPhysicsManager : MonoBehaviour, IInitializable
         _configured.Clear();
     }
 
-    private void Update()
+    private void FixedUpdate()
     {
         foreach (NetworkIdentity copy in FindObjectsOfType<NetworkIdentity>())
         {
-            if (!copy.isClient || copy.hasAuthority || !_configured.Add(copy))
+            if (!(copy.isServer || copy.isClient) || !_configured.Add(copy))
+            {
+                continue;
+            }
+            // A spawned copy that the vehicle factory has not given its net parts gets them here
+            if (copy.GetComponent<NetAuthorityBehaviour>() == null)
+            {
+                NetAuthorityBehaviour.AddBehaviours(copy.gameObject);
+            }
+            if (!copy.isClient || copy.hasAuthority)
             {
                 continue;
             }

@@ -37,7 +37,12 @@ namespace TellaDor
 
             Container.Bind<IConfiguration>().FromInstance(Configuration);
             Container.Bind<ISimulatorModes>().FromInstance(SimMode);
-            Container.Bind<IContextService>().To<ContextService>().AsSingle();
+            // Whether the simulator runs AGX, which the instructor's terrain service reads in the context: the seat's setting
+            ContextService context = new ContextService();
+            bool algorixEnabled;
+            Configuration.TryGetValue("Algorix_Enabled", out algorixEnabled);
+            context.SetVariable("Simulator_Algorix_Enabled", algorixEnabled);
+            Container.Bind<IContextService>().FromInstance(context);
             Container.Bind(typeof(ITrainingManagerGlobalService), typeof(ITrainingManagerSceneService)).To<TrainingManagerGlobalService>().AsSingle();
             // The main vehicle is there before the orchestrator starts the scene's services
             Container.BindInterfacesTo<VehicleService>().AsSingle();

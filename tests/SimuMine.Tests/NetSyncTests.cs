@@ -25,19 +25,19 @@ public class NetSyncTests : TestScene
         public int GetParamID() { return 2; }
     }
 
-    /// <summary>One copy of a networked object, built by build and given the net parts it needs, as a spawned prefab.</summary>
+    /// <summary>One copy of a networked object, built by build, as a spawned prefab: the program gives it its net parts.</summary>
     private static GameObject Copy(string name, Action<GameObject> build)
     {
         var copy = new GameObject(name);
         copy.AddComponent<NetworkIdentity>();
         build(copy);
-        NetAuthorityBehaviour.AddBehaviours(copy);
         return copy;
     }
 
     /// <summary>Copies A, the trainee's (a client with authority), and B, the host's (server and client), of object 7.</summary>
     private static (GameObject, GameObject) Copies(Action<GameObject> build)
     {
+        StartContext("SimMode=Instructor\nAlgorix_Enabled=true\n");
         var a = Copy("A", build);
         var b = Copy("B", build);
         a.GetComponent<NetworkIdentity>().Spawn(7, false, true, true);
@@ -185,7 +185,6 @@ public class NetSyncTests : TestScene
     [Fact]
     public void AgxSeatSwitchesOffThePhysicsPiecesOfRemoteCopiesOnly()
     {
-        StartContext("SimMode=Instructor\nAlgorix_Enabled=true\n");
         var (a, b) = Copies(go =>
         {
             Child(go, "Agx").AddComponent<AlgoryxInternalInterfaces>();

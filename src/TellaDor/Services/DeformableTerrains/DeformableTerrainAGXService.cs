@@ -102,6 +102,7 @@ namespace TellaDor.Services.DeformableTerrains
             bool createParticles = bool.Parse(_configuration.GetValue("Configuration_Create_Particles_Enabled"));
 
             SetDeformableTerrainProperties(particleSize, createParticles);
+            InitializeDitches();
 
 
             if (_simulatorMode == SimulatorModes.Mode.Simulator)
@@ -182,6 +183,23 @@ namespace TellaDor.Services.DeformableTerrains
         }
 
 
+
+        // Each excavation of the scene starts on the terrain whose area holds it
+        private void InitializeDitches()
+        {
+            foreach (MonoBehaviour ditch in FindObjectsOfType<MonoBehaviour>().Where(behaviour => behaviour is IDitch))
+            {
+                AGXUnity.Model.DeformableTerrain holder = _deformableTerrains.FirstOrDefault(dterrain =>
+                {
+                    Vector3 local = ditch.transform.position - dterrain.transform.position;
+                    return local.x >= 0 && local.z >= 0 && local.x <= dterrain.TerrainData.size.x && local.z <= dterrain.TerrainData.size.z;
+                });
+                if (holder != null)
+                {
+                    ((IDitch)ditch).InitializeDitch(holder);
+                }
+            }
+        }
 
         public void ClearAllParticlesFromDeformableTerrain()
         {
