@@ -48,7 +48,7 @@ public class ControllerTests : VehicleRigScene
         Assert.Equal(0.4f, Lock("StickPrismatic").Position, 5);
         Assert.False(excavator.IsStickActive);
 
-        ((TestDriveTrain)excavator.GetComponent<DriveTrainController>()).Run(1400); // twice the idle rpm
+        Rpm(excavator.GetComponent<DriveTrainController>(), 1400); // twice the idle rpm
         excavator.NormalizedSwingSpeedCmd = 0;
         Host.Step();
         Assert.True(Lock("SwingHinge").Enable);

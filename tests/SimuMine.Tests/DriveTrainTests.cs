@@ -9,18 +9,8 @@ using VehicleDynamics.ComponentBasedModel;
 using VehicleDynamics.ComponentBasedModel.UserInterface;
 using Xunit;
 
-public class DriveTrainTests : TestScene
+public class DriveTrainTests : VehicleRigScene
 {
-    private static Constraint Joint(ConstraintType type = ConstraintType.Hinge)
-    {
-        return Constraint.Create(new GameObject("Joint"), type);
-    }
-
-    private static Constraint[] Joints(int count, ConstraintType type = ConstraintType.Hinge)
-    {
-        return Enumerable.Range(0, count).Select(i => Joint(type)).ToArray();
-    }
-
     private static double Brake(Constraint wheel)
     {
         var motor = wheel.Native.asHinge().getMotor1D();
@@ -135,22 +125,10 @@ public class DriveTrainTests : TestScene
         var go = new GameObject("Dozer");
         go.SetActive(false);
         go.AddComponent<ConfigurableVehicle>();
-        go.AddComponent<AGXUnity.RigidBody>();
-        go.AddComponent<XEBrakes>();
-        go.AddComponent<RabbitTurtleComponent>().IsRabbitModeActive = true;
-        var gearBox = go.AddComponent<DozerGearBox>();
-        Set(gearBox, "fGearRatios", new float[] { 3, 2, 1 });
-        Set(gearBox, "rGearRatios", new float[] { 3, 2 });
-        Set(gearBox, "gears", new float[] { 1, 2, 3 });
         steering = go.AddComponent<DozerWheelsSteering>();
         steering.leftSide = new WheelSide { frontJoints = Joints(1, ConstraintType.CylindricalJoint), backJoints = Joints(1, ConstraintType.CylindricalJoint) };
         steering.rightSide = new WheelSide { frontJoints = Joints(1, ConstraintType.CylindricalJoint), backJoints = Joints(1, ConstraintType.CylindricalJoint) };
-        var train = go.AddComponent<DozerDriveTrain>();
-        Set(train, "leftWheels", Joints(6));
-        Set(train, "rightWheels", Joints(6));
-        Set(train, "_bodyRigidbody", go.GetComponent<AGXUnity.RigidBody>());
-        train.leftTrackAnim = new GameObject("Left").AddComponent<Animator>();
-        train.rightTrackAnim = new GameObject("Right").AddComponent<Animator>();
+        var train = Dozer(go);
         go.SetActive(true);
         return train;
     }
@@ -225,38 +203,10 @@ public class DriveTrainTests : TestScene
 
     // ---------------------------------------------------------------- excavator tracks
 
-    private ExcavatorDriveTrainWheels ExcavatorTracks(out HydraulicLock hydraulicLock)
-    {
-        var go = new GameObject("Excavator");
-        go.SetActive(false);
-        go.AddComponent<ConfigurableVehicle>();
-        go.AddComponent<AGXUnity.RigidBody>();
-        hydraulicLock = go.AddComponent<HydraulicLock>();
-        go.AddComponent<ShovelManager>();
-        var gearBox = go.AddComponent<ExcavatorGearBox>();
-        gearBox.minGearRatio = 1;
-        gearBox.maxGearRatio = 5;
-        var train = go.AddComponent<ExcavatorDriveTrainWheels>();
-        Set(train, "leftWheels", Joints(9));
-        Set(train, "rightWheels", Joints(9));
-        Set(train, "_bodyRigidbody", go.GetComponent<AGXUnity.RigidBody>());
-        train.minThrottleReference = 0.2f;
-        train.maxThrottleReference = 0.8f;
-        train.leftTrackAnim = new GameObject("Left").AddComponent<Animator>();
-        train.rightTrackAnim = new GameObject("Right").AddComponent<Animator>();
-        var excavator = go.AddComponent<ExcavatorController>();
-        foreach (var joint in new[] { "SwingHinge", "_boomHinge", "_stickHinge", "_bucketHinge" }) Set(excavator, joint, Joint());
-        foreach (var joint in new[] { "BoomPrismatic", "StickPrismatic", "BucketPrismatic" }) Set(excavator, joint, Joint(ConstraintType.Prismatic));
-        Set(excavator, "bucketRB", go.GetComponent<AGXUnity.RigidBody>());
-        go.SetActive(true);
-        Host.Step();
-        return train;
-    }
-
     [Fact]
     public void ExcavatorTracksFollowTheEngineTheLockAndTheTrackCommands()
     {
-        var train = ExcavatorTracks(out var hydraulicLock);
+        var train = Excavator(out var hydraulicLock, out _).GetComponent<ExcavatorDriveTrainWheels>();
         var engine = Get<CombustionEngine>(train, "_combustionEngine");
         var line = (agxPowerLine.PowerLine)Sim.Contents[0];
         Assert.Equal(18, Sim.Contents.OfType<agx.Hinge>().Count());

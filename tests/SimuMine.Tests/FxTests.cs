@@ -29,11 +29,11 @@ public class FxTests : VehicleRigScene
         return descriptor;
     }
 
-    /// <summary>A vehicle whose tool touches the terrain under the given tag once the terrain service is ready.</summary>
-    private (FakeTerrainService, CollisionGroups, TestDriveTrain) Dozer(GameObject go, string tag)
+    /// <summary>A dozer whose tool touches the terrain under the given tag once the terrain service is ready.</summary>
+    private (FakeTerrainService, CollisionGroups, DozerDriveTrain) Dozer(GameObject go, string tag)
     {
         go.AddComponent<ConfigurableVehicle>();
-        var driveTrain = go.AddComponent<TestDriveTrain>();
+        var driveTrain = Dozer(go);
         var contact = go.AddComponent<AGXCollisionWithTerrain>();
         var groups = go.AddComponent<CollisionGroups>();
         groups.Groups.Add(new CollisionGroupEntry { Tag = tag });
@@ -57,7 +57,9 @@ public class FxTests : VehicleRigScene
     {
         var vehicle = new GameObject("Loader");
         vehicle.AddComponent<ConfigurableVehicle>();
-        vehicle.AddComponent<TestDriveTrain>().Speed = 12;
+        var driveTrain = vehicle.AddComponent<DumperDrivetrain>(); // the smallest of the program's drive trains
+        Set(driveTrain, "chassis", vehicle.AddComponent<AGXUnity.RigidBody>());
+        Drive(driveTrain, 12);
         var shovel = vehicle.AddComponent<ShovelManager>();
         Soil(shovel, true);
         vehicle.AddComponent<TelemetryProducer>();
@@ -100,9 +102,10 @@ public class FxTests : VehicleRigScene
         Host.Step();
         effects.InitializeByServiceSIM();
         Touch(terrains, blade);
+        go.GetComponent<DozerGearBox>().SetFMode();
         Host.Step();
         Assert.False(descriptor.stonesSmoke.isEmitting); // standing still
-        driveTrain.Speed = 5;
+        Drive(driveTrain, 5);
         Host.Step();
         Assert.True(descriptor.stonesSmoke.isEmitting);
         Assert.True(descriptor.ambiental.isEmitting);
@@ -208,9 +211,6 @@ public class FxTests : VehicleRigScene
         var go = new GameObject("Dozer");
         go.SetActive(false);
         var (terrains, ripperTool, driveTrain) = Dozer(go, "Ripper");
-        var gearBox = go.AddComponent<XEGearBox>();
-        Set(gearBox, "fGearRatios", new float[] { 1 });
-        Set(gearBox, "rGearRatios", new float[] { 1 });
         go.AddComponent<SensorControllerComponent>();
         var descriptor = Descriptor<RipperParticlesFXDescriptor>(-0.85f);
         descriptor.referenceObject = new GameObject("Ground").transform;
@@ -222,10 +222,11 @@ public class FxTests : VehicleRigScene
         Set(effect, "collisionWithTerrain", go.GetComponent<AGXCollisionWithTerrain>());
         Set(effect, "sensorControllerComponent", go.GetComponent<SensorControllerComponent>());
         go.SetActive(true);
-        gearBox.Initialize();
+        Host.Step(); // the vehicle starts: its drive train starts the gearbox, in N
+        var gearBox = go.GetComponent<DozerGearBox>();
         gearBox.SetFMode();
         Touch(terrains, ripperTool);
-        driveTrain.Speed = 2;
+        Drive(driveTrain, 2);
         Host.Step();
         Assert.True(descriptor.stones.isEmitting);
         Assert.True(descriptor.stonesSmoke.isEmitting);

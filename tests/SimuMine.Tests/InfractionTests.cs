@@ -33,15 +33,6 @@ public class InfractionTests : VehicleRigScene
         new GameObject(typeof(T).Name).AddComponent<T>().OnInfraction += infraction => infractions.Add(infraction.LocutionKey + " " + infraction.Count);
     }
 
-    private static XEGearBox Gearbox(GameObject vehicle)
-    {
-        var gearbox = vehicle.AddComponent<XEGearBox>();
-        Set(gearbox, "fGearRatios", new float[] { 3, 2, 1 });
-        Set(gearbox, "rGearRatios", new float[] { 3, 2 });
-        gearbox.Initialize();
-        return gearbox;
-    }
-
     private static SceneContext Start(GameObject vehicle, string settings = "")
     {
         vehicle.SetActive(true);
@@ -75,9 +66,7 @@ public class InfractionTests : VehicleRigScene
     public void DozerMovingOffWithALoweredToolIsAnInfractionOnceAMoveOff()
     {
         var vehicle = Vehicle();
-        var driveTrain = vehicle.AddComponent<TestDriveTrain>();
-        driveTrain.Run(700);
-        var gearbox = Gearbox(vehicle);
+        var driveTrain = Dozer(vehicle);
         Joints(vehicle.AddComponent<RipperController>(), ConstraintType.Hinge, "liftHinge");
         joints["liftHinge"].Native.Angle = -0.2; // raised 11.5°, above the rippers' 10°
         Joints(vehicle.AddComponent<DozerBladeController>(), ConstraintType.Hinge, "liftHinge");
@@ -85,11 +74,14 @@ public class InfractionTests : VehicleRigScene
         Detector<StartOperationWithoutRaisingRippersAGXInfraction>();
         Detector<StartOperationWithoutRaisingShovelAGXInfraction>();
         Start(vehicle);
+        Host.Step(); // the vehicle starts: its drive train builds the engine and starts the gearbox
+        driveTrain.StartEngine(true);
 
+        var gearbox = vehicle.GetComponent<DozerGearBox>();
         gearbox.SetFMode();
-        driveTrain.Speed = 0.39f;
+        Drive(driveTrain, 0.3f); // the speed is read to a tenth of a km/h: the last below the 0.4 limit
         Host.Step();
-        driveTrain.Speed = 0.4f;
+        Drive(driveTrain, 0.4f);
         Host.Step(3);
         gearbox.SetRMode();
         Host.Step();
@@ -103,9 +95,12 @@ public class InfractionTests : VehicleRigScene
         var driveTrain = vehicle.AddComponent<GraderDriveTrain>();
         var chassis = vehicle.AddComponent<AGXUnity.RigidBody>();
         Set(driveTrain, "chassis", chassis);
-        var gearbox = Gearbox(vehicle);
+        var gearbox = vehicle.AddComponent<XEGearBox>();
+        Set(gearbox, "fGearRatios", new float[] { 3, 2, 1 });
+        Set(gearbox, "rGearRatios", new float[] { 3, 2 });
         Detector<UnsafeGearShiftInfraction>();
         Start(vehicle);
+        Host.Step(); // the vehicle starts: its drive train starts the gearbox, in N
 
         driveTrain.NormalizedClutch = 1;
         gearbox.SetFMode(); // stopped, clutch pressed

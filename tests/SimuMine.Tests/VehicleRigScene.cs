@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AGXUnity;
 using AGXUnity.Model;
 using TellaDor.SimulatorModes;
@@ -9,20 +10,9 @@ using VehicleDynamics.AGX;
 using VehicleDynamics.ComponentBasedModel;
 using Zenject;
 
-/// <summary>Scenes with vehicles whose joints the tests set: a drive train to drive, the joints by name, and a grader.</summary>
+/// <summary>Scenes with vehicles whose joints the tests set: the program's drive trains to drive, the joints by name, a grader, a dozer and an excavator.</summary>
 public abstract class VehicleRigScene : TestScene
 {
-    protected class TestDriveTrain : DriveTrainController
-    {
-        public float Speed;
-        public void Run(double rpm)
-        {
-            _combustionEngine = new agxDriveTrain.CombustionEngine(agxDriveTrain.CombustionEngineParameters.CarterpillarBullDozer()) { RPM = rpm };
-            StartEngine(true);
-        }
-        public override float GetCurrentSpeed() { return Speed; }
-    }
-
     protected readonly Dictionary<string, Constraint> joints = new Dictionary<string, Constraint>();
 
     protected void Joints(Component controller, ConstraintType type, params string[] names)
@@ -36,6 +26,16 @@ public abstract class VehicleRigScene : TestScene
         }
     }
 
+    protected static Constraint Joint(ConstraintType type = ConstraintType.Hinge)
+    {
+        return Constraint.Create(new GameObject("Joint"), type);
+    }
+
+    protected static Constraint[] Joints(int count, ConstraintType type = ConstraintType.Hinge)
+    {
+        return Enumerable.Range(0, count).Select(i => Joint(type)).ToArray();
+    }
+
     protected Transform Point(Component controller, string field, Vector3 position)
     {
         var point = new GameObject(field).transform;
@@ -44,10 +44,35 @@ public abstract class VehicleRigScene : TestScene
         return point;
     }
 
-    /// <summary>The chassis moves forward (negative: in reverse) at a speed in km/h.</summary>
-    protected static void Drive(DumperDrivetrain driveTrain, float speed)
+    /// <summary>The drive train's body moves forward (negative: in reverse) at a speed in km/h.</summary>
+    protected static void Drive(DriveTrainController driveTrain, float speed)
     {
         driveTrain.GetComponent<AGXUnity.RigidBody>().LinearVelocity = driveTrain.transform.forward * speed / 3.6f;
+    }
+
+    /// <summary>The built drive train's engine turns at an rpm: at idle (700) the hydraulics move at their rated speed.</summary>
+    protected static void Rpm(DriveTrainController driveTrain, double rpm)
+    {
+        Get<agxDriveTrain.CombustionEngine>(driveTrain, "_combustionEngine").RPM = rpm;
+    }
+
+    /// <summary>The dozer's drive train on a vehicle built inactive: body, brakes, rabbit mode, its gearbox and 6 wheels a side.</summary>
+    protected static DozerDriveTrain Dozer(GameObject vehicle)
+    {
+        var body = vehicle.AddComponent<AGXUnity.RigidBody>();
+        vehicle.AddComponent<XEBrakes>();
+        vehicle.AddComponent<RabbitTurtleComponent>().IsRabbitModeActive = true;
+        var gearBox = vehicle.AddComponent<DozerGearBox>();
+        Set(gearBox, "fGearRatios", new float[] { 3, 2, 1 });
+        Set(gearBox, "rGearRatios", new float[] { 3, 2 });
+        Set(gearBox, "gears", new float[] { 1, 2, 3 });
+        var train = vehicle.AddComponent<DozerDriveTrain>();
+        Set(train, "leftWheels", Joints(6));
+        Set(train, "rightWheels", Joints(6));
+        Set(train, "_bodyRigidbody", body);
+        train.leftTrackAnim = new GameObject("Left").AddComponent<Animator>();
+        train.rightTrackAnim = new GameObject("Right").AddComponent<Animator>();
+        return train;
     }
 
     protected GraderController Grader(out GraderDriveTrain driveTrain, out AGXCollisionWithTerrain contact, FakeTerrainService terrains = null)
@@ -78,7 +103,7 @@ public abstract class VehicleRigScene : TestScene
         container.Inject(contact);
         vehicle.SetActive(true);
         Host.Step();
-        Get<agxDriveTrain.CombustionEngine>(driveTrain, "_combustionEngine").RPM = 700; // idle: the hydraulics at their rated speed
+        Rpm(driveTrain, 700);
         return grader;
     }
 
@@ -103,9 +128,20 @@ public abstract class VehicleRigScene : TestScene
         var vehicle = new GameObject("Excavator");
         vehicle.SetActive(false);
         vehicle.AddComponent<ConfigurableVehicle>();
-        vehicle.AddComponent<TestDriveTrain>().Run(700);
+        var body = vehicle.AddComponent<AGXUnity.RigidBody>();
         hydraulicLock = vehicle.AddComponent<HydraulicLock>();
         shovel = vehicle.AddComponent<ShovelManager>();
+        var gearBox = vehicle.AddComponent<ExcavatorGearBox>();
+        gearBox.minGearRatio = 1;
+        gearBox.maxGearRatio = 5;
+        var train = vehicle.AddComponent<ExcavatorDriveTrainWheels>();
+        Set(train, "leftWheels", Joints(9));
+        Set(train, "rightWheels", Joints(9));
+        Set(train, "_bodyRigidbody", body);
+        train.minThrottleReference = 0.2f;
+        train.maxThrottleReference = 0.8f;
+        train.leftTrackAnim = new GameObject("Left").AddComponent<Animator>();
+        train.rightTrackAnim = new GameObject("Right").AddComponent<Animator>();
         var excavator = vehicle.AddComponent<ExcavatorController>();
         Joints(excavator, ConstraintType.Hinge, "SwingHinge", "_boomHinge", "_stickHinge", "_bucketHinge");
         Joints(excavator, ConstraintType.Prismatic, "BoomPrismatic", "StickPrismatic", "BucketPrismatic");
@@ -113,6 +149,7 @@ public abstract class VehicleRigScene : TestScene
         Set(excavator, "_isBackhoeLoader", backhoe);
         vehicle.SetActive(true);
         Host.Step();
+        Rpm(train, 700);
         return excavator;
     }
 }
