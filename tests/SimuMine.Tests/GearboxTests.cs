@@ -6,20 +6,8 @@ using VehicleDynamics.AGX;
 using VehicleDynamics.ComponentBasedModel;
 using Xunit;
 
-public class GearboxTests : TestScene
+public class GearboxTests : VehicleRigScene
 {
-    /// <summary>A drive train whose engine the test starts, as a vehicle's drive train would once built.</summary>
-    private class RunningDriveTrain : DriveTrainController
-    {
-        public void Run()
-        {
-            _combustionEngine = new CombustionEngine(CombustionEngineParameters.CarterpillarBullDozer());
-            StartEngine(true);
-        }
-
-        public override float GetCurrentSpeed() { return 0; }
-    }
-
     /// <summary>Builds the vehicle's GameObject inactive, adds its parts, then activates it, as a prefab spawns.</summary>
     private static T Spawn<T>(System.Action<GameObject> addParts, params (string, object)[] fields) where T : Component
     {
@@ -35,13 +23,11 @@ public class GearboxTests : TestScene
     [Fact]
     public void DozerLeverChoosesTheGearAndReportsIt()
     {
-        RabbitTurtleComponent mode = null;
-        RunningDriveTrain driveTrain = null;
-        var box = Spawn<DozerGearBox>(go => { driveTrain = go.AddComponent<RunningDriveTrain>(); mode = go.AddComponent<RabbitTurtleComponent>(); },
-            ("fGearRatios", new float[] { 3, 2, 1 }), ("rGearRatios", new float[] { 3, 2 }), ("gears", new float[] { 1, 2, 3 }));
-        mode.IsRabbitModeActive = true;
-        box.Initialize();
-        driveTrain.Run();
+        var driveTrain = DriveTrainTests.Dozer(out _);
+        var mode = driveTrain.GetComponent<RabbitTurtleComponent>();
+        var box = driveTrain.GetComponent<DozerGearBox>();
+        Host.Step(); // the dozer's drive train builds itself and starts its gearbox
+        driveTrain.StartEngine(true);
 
         box.SetFMode();
         Host.Step();
@@ -112,10 +98,7 @@ public class GearboxTests : TestScene
     [Fact]
     public void ExcavatorSpeedWheelSetsTheRatioByMode()
     {
-        var box = Spawn<ExcavatorGearBox>(null);
-        box.minGearRatio = 1;
-        box.maxGearRatio = 5;
-        box.Initialize();
+        var box = Excavator(out _, out _).GetComponent<ExcavatorGearBox>(); // ratios 1 to 5, started by the drive train
         Assert.True(box.IsTurtleModeActive());
 
         box.SetGearWheelValue(0.5f);
