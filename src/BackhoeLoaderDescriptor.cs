@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>A backhoe loader's moving model: its axes, bellcranks and cylinders.</summary>
 public class BackhoeLoaderDescriptor : MonoBehaviour
 {
     public Transform ExcavatorBoomAxis;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>Something that holds cargo up to a maximum: a vehicle's bed or bucket, or an unload zone.</summary>
 public class CCargoContainer : MonoBehaviour
 {
     protected float cargo;
@@ -18,7 +17,6 @@ public class CCargoContainer : MonoBehaviour
         ratio = maxCargo > 0 && !float.IsInfinity(maxCargo) ? cargo / maxCargo : 0;
     }
 
-    /// <summary>Adds (or, negative, takes) cargo, never below empty nor, unless allowed, above full; returns what changed.</summary>
     public float AddCargo(float addCargo, bool canBeLoadedWhenFull = false)
     {
         float newCargo = Mathf.Max(0, cargo + addCargo);

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>The parts of a cargo that a crane hooks: its ropes, body, hook trigger and base, and the crane's state of it.</summary>
 public class CraneCargoDescriptor : MonoBehaviour
 {
     public GameObject RopesGO;
@@ -13,7 +12,6 @@ public class CraneCargoDescriptor : MonoBehaviour
 
     public bool IsInitialized { get; private set; }
     public bool IsHooked { get; set; }
-    /// <summary>How high the cargo's base is above the ground.</summary>
     public float Height { get; set; }
 
     private void Awake()

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>A zone where a crane puts cargo down: its collider, and its highlight.</summary>
 public class DownloadCargoZoneDescriptor : MonoBehaviour
 {
     public Collider DownloadZoneCollider;

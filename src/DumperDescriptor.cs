@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>A dumper's moving model: the bed's axis and its telescopic cylinder.</summary>
 public class DumperDescriptor : MonoBehaviour
 {
     [Serializable]

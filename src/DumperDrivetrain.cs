@@ -45,7 +45,6 @@ public class DumperDrivetrain : DriveTrainController, IThrotle
         return GetSpeedMeterPerSecond() * 3.6f;
     }
 
-    /// <summary>The slope the vehicle faces, in percent (rise over run), positive uphill.</summary>
     public float GetInclinationPercent()
     {
         Vector3 forward = transform.forward;

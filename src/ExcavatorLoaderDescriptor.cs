@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>An excavator loader's moving model: its axes and cylinders.</summary>
 public class ExcavatorLoaderDescriptor : MonoBehaviour
 {
     public Transform boomAxis;

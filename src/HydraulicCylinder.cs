@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 
-/// <summary>A hydraulic cylinder of a vehicle's model: its body's axis, its piston and the link it pushes.</summary>
 [Serializable]
 public class HydraulicCylinder
 {

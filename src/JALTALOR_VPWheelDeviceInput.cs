@@ -1,6 +1,5 @@
 using VehiclePhysics;
 
-/// <summary>The steering wheel's force-feedback device input, with the Simucube settings that SimucubeFileSettingsUtils loads.</summary>
 public class JALTALOR_VPWheelDeviceInput : VPWheelDeviceInput
 {
     public float configuredWheelRange;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>The bucket's load shown as sand mounds, one for each step of fill (the older way of showing a load).</summary>
 public class LoadHandler : MonoBehaviour
 {
     public GameObject[] sandMounds = new GameObject[0];

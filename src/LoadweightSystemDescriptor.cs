@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>The load-weight lights of a vehicle.</summary>
 public class LoadweightSystemDescriptor : MonoBehaviour
 {
     public GameObject GreenLight;

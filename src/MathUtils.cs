@@ -1,6 +1,5 @@
 public static class MathUtils
 {
-    /// <summary>Maps value linearly from [inMin, inMax] to [outMin, outMax], unclamped.</summary>
     public static float Scale(float value, float inMin, float inMax, float outMin, float outMax)
     {
         return outMin + (value - inMin) * (outMax - outMin) / (inMax - inMin);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-/// <summary>The tags of an object (more than Unity's one).</summary>
 public class MultiTag : MonoBehaviour
 {
     public List<Tags> Tags = new List<Tags>();

@@ -3,11 +3,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 
-/// <summary>
-/// Base of the parts that keep a networked object's copies in step. AddBehaviours puts every part that the object needs
-/// on it (ShouldAddBehaviour, then AddBehaviourToGameObject and DefaultConfiguration); when the copy is spawned it is
-/// authorized and NetStart runs; the copy with authority then runs NetUpdate sendRate times a second.
-/// </summary>
 public abstract class NetAuthorityBehaviour : NetworkBehaviour
 {
     private static readonly Type[] Behaviours = typeof(NetAuthorityBehaviour).Assembly.GetTypes()
@@ -29,7 +24,6 @@ public abstract class NetAuthorityBehaviour : NetworkBehaviour
     {
     }
 
-    /// <summary>Adds to a networked object each part that it needs.</summary>
     public static void AddBehaviours(GameObject networkedObject)
     {
         NetworkIdentity identity = networkedObject.GetComponent<NetworkIdentity>();

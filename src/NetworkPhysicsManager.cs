@@ -3,18 +3,13 @@ using UnityEngine;
 using UnityEngine.Networking;
 using Zenject;
 
-/// <summary>
-/// Readies the spawned copies of networked objects at the first physics step after their spawn: gives each copy that has
-/// none its net parts (NetAuthorityBehaviour.AddBehaviours), and configures each physics piece of each remote copy (a
-/// client copy without authority); the copy with authority keeps its physics.
-/// </summary>
+/// <summary>Readies the spawned copies of networked objects: their net parts, and no physics on the remote copies.</summary>
 public class NetworkPhysicsManager : MonoBehaviour, IInitializable
 {
     private readonly HashSet<NetworkIdentity> _configured = new HashSet<NetworkIdentity>();
 
     public void Initialize()
     {
-        _configured.Clear();
     }
 
     private void FixedUpdate()

@@ -1,4 +1,3 @@
-/// <summary>Null checks that also see a destroyed Unity object as null.</summary>
 public static class ObjectUtil
 {
     public static bool IsNull(this object obj)

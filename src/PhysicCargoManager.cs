@@ -1,6 +1,5 @@
 using UnityEngine;
 
-/// <summary>Cargo carried as physical bodies: its mass is the mass of the bodies in the vehicle's cargo trigger.</summary>
 public class PhysicCargoManager : MonoBehaviour
 {
     private readonly System.Collections.Generic.HashSet<Rigidbody> _bodies = new System.Collections.Generic.HashSet<Rigidbody>();

@@ -1,4 +1,3 @@
-/// <summary>A vehicle's plates.</summary>
 public class PlateDescriptor : VehicleTextureDescriptor
 {
 }

@@ -1,4 +1,3 @@
-/// <summary>The Rewired action ids of the simulator's controls.</summary>
 public static class RewiredActions
 {
     public const int SetCargo0 = 154;

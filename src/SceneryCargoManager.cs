@@ -21,7 +21,6 @@ public class SceneryCargoManager : MonoBehaviour, ISceneryCargoManager
         }
     }
 
-    /// <summary>The instructor's vehicle brings its own unload zone into the simulation.</summary>
     public void AddedInstructorUnloadZoneContainerToSIM(UnloadZoneContainer unloadZone)
     {
         AddUnloadZone(unloadZone);

@@ -16,7 +16,6 @@ public class ShovelManager : BaseVehicleComponent
         return terrains != null;
     }
 
-    /// <summary>The terrain service hands the shovel the terrains it digs in.</summary>
     public void InitializedByService(ShovelParameters shovel, List<DeformableTerrain> deformableTerrains, bool isRemote, Mode simulatorMode)
     {
         terrains = deformableTerrains;
@@ -30,7 +29,6 @@ public class ShovelManager : BaseVehicleComponent
         _isDigging = terrains != null && terrains.Exists(terrain => terrain.Native.getToolCollection(_shovel).getSoilParticleAggregate().getInnerBodyParticles().Count > 0);
     }
 
-    /// <summary>Without AGX the shovel digs in no terrain.</summary>
     public void InitializedByService(ShovelParameters shovel, bool isRemote, Mode simulatorMode)
     {
         terrains = new List<DeformableTerrain>();

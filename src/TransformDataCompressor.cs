@@ -1,9 +1,5 @@
 using UnityEngine;
 
-/// <summary>
-/// The particle transforms sent over the network or stored in a replay, compressed (deltas and rotations in bytes, with
-/// full positions now and then to correct them); whoever decodes them hands the results on through OnDataUpdated.
-/// </summary>
 public class TransformDataCompressor
 {
     public enum transformState
@@ -47,7 +43,6 @@ public class TransformDataCompressor
 
     public event DataUpdated OnDataUpdated;
 
-    /// <summary>Hands on the transforms decoded for a time stamp.</summary>
     public void SetProcessedData(ProcessedTransformData[] data, float timeStamp)
     {
         OnDataUpdated?.Invoke(data, timeStamp);

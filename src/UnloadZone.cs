@@ -1,4 +1,3 @@
-/// <summary>The kind of zone where cargo is unloaded.</summary>
 public enum UnloadZone
 {
     SandDumper,

@@ -1,7 +1,6 @@
 using TellaDor.SimulatorModes;
 using UnityEngine;
 
-/// <summary>Sets a descriptor's pivots at the heights its settings choose.</summary>
 public class VehicleTextureCreator<TDescriptor> : IDescriptorCreator<TDescriptor> where TDescriptor : VehicleTextureDescriptor
 {
     public TDescriptor Descriptor { get; set; }

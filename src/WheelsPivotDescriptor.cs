@@ -1,4 +1,3 @@
-/// <summary>A vehicle's wheel pivots.</summary>
 public class WheelsPivotDescriptor : VehicleTextureDescriptor
 {
 }

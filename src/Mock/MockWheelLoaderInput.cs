@@ -3,10 +3,6 @@ using VehicleDynamics;
 
 namespace Mock
 {
-    /// <summary>
-    /// The wheel loader's input device: the values the operator holds (read each frame by WheelLoaderInputManager)
-    /// and the buttons, raised as events by the Press methods.
-    /// </summary>
     public class MockWheelLoaderInput : MonoBehaviour
     {
         public delegate void GearUp();

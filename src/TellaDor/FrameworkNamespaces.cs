@@ -1,5 +1,5 @@
-// Namespaces that SimuMineProductInstaller, LaunchUpdateAction and the terrain services import and whose types are not part of this
-// program: each holds one empty marker so that the imports resolve.
+// Namespaces that SimuMineProductInstaller, LaunchUpdateAction, the terrain services, AGXWheelSync, BucketBase and
+// ExcavatorDriveTrainWheels import and whose types are not part of this program: each holds one empty marker so that the imports resolve.
 namespace TellaDor.Analysis { internal static class NamespaceMarker { } }
 namespace TellaDor.Penalties { internal static class NamespaceMarker { } }
 namespace TellaDor.Tasks.CustomEvents { internal static class NamespaceMarker { } }
@@ -14,3 +14,6 @@ namespace TellaDor.Exercises { internal static class NamespaceMarker { } }
 namespace TellaDor.Utils { internal static class NamespaceMarker { } }
 namespace TellaDor.Common { internal static class NamespaceMarker { } }
 namespace TellaDor.Customizations.ApiMessages._2016_1 { internal static class NamespaceMarker { } }
+namespace VehicleDynamics.Input { internal static class NamespaceMarker { } }
+namespace Assets.Tractor.Scripts { internal static class NamespaceMarker { } }
+namespace Tracked_Excavator.Utilities { internal static class NamespaceMarker { } }

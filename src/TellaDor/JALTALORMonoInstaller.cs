@@ -18,10 +18,6 @@ using Zenject;
 
 namespace TellaDor
 {
-    /// <summary>
-    /// The framework's installer: reads the settings file, sets the seat (SimMode), binds the framework services,
-    /// then runs the product's installer found on the same GameObject.
-    /// </summary>
     public class JALTALORMonoInstaller : MonoInstaller
     {
         public static IConfiguration Configuration { get; private set; }

@@ -6,10 +6,6 @@ using TellaDor.Exceptions;
 
 namespace TellaDor
 {
-    /// <summary>
-    /// Asks the system-check web service (settings key "SystemCheck_URL") whether this installation is valid. It answers
-    /// JSON {"returnCode": n, "message": "..."}. Anything else (no address, no answer, a bad answer) is a refusal.
-    /// </summary>
     public class SystemCheckWS
     {
         private const int Refused = 2;

@@ -1,6 +1,5 @@
 namespace TellaDor
 {
-    /// <summary>A web service's answer: its return code (0 success, 1 warning, above 1 refused) and messages.</summary>
     public class WSResult
     {
         private readonly int _returnCode;

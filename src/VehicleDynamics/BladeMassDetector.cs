@@ -7,10 +7,6 @@ using Zenject;
 
 namespace VehicleDynamics
 {
-    /// <summary>
-    /// The blade's soil detector: the terrain service hands it the terrains it measures in; the soil on the blade is the
-    /// particles its shovel holds in each of them, at the settings' particle weight.
-    /// </summary>
     public class BladeMassDetector : BaseVehicleComponent
     {
         [SerializeField] private DeformableTerrainShovel shovel;
@@ -30,7 +26,6 @@ namespace VehicleDynamics
             Terrains = terrains;
         }
 
-        /// <summary>The soil mass on the blade (kg).</summary>
         public float GetMass()
         {
             int particles = 0;

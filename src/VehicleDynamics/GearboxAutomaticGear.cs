@@ -1,6 +1,5 @@
 namespace VehicleDynamics
 {
-    /// <summary>The positions of an automatic gearbox lever.</summary>
     public enum GearboxAutomaticGear
     {
         P,

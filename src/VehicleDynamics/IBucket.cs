@@ -1,6 +1,5 @@
 namespace VehicleDynamics
 {
-    /// <summary>A machine with a bucket.</summary>
     public interface IBucket
     {
     }

@@ -1,6 +1,5 @@
 namespace VehicleDynamics
 {
-    /// <summary>A load whose fill can be read and set (over the network).</summary>
     public interface ILoad
     {
         float LoadValueNormalized { get; }

@@ -1,6 +1,5 @@
 namespace VehicleDynamics
 {
-    /// <summary>The retarder that brakes the drive line on descents.</summary>
     public interface IRetarder
     {
         bool HasSettings { get; }

@@ -1,6 +1,5 @@
 namespace VehicleDynamics
 {
-    /// <summary>A vehicle's wheels.</summary>
     public interface IWheels
     {
     }

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace VehicleDynamics
 {
-    /// <summary>The root of a vehicle's graphic copy, which shows the trainee's vehicle in the instructor seat.</summary>
     public class MotorVehicle : MonoBehaviour, IRemoteVehicleHelper
     {
         public MotorVehicle GraphicVehicle

@@ -3,7 +3,6 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics
 {
-    /// <summary>The retarder's torques (N·m); it has settings when a maximum torque is set.</summary>
     public class Retarder : BaseVehicleComponent, IRetarder
     {
         [SerializeField] private float maxTorque;

@@ -5,8 +5,6 @@ using Zenject;
 
 namespace VehicleDynamics
 {
-    /// <summary>The start settings come from the settings file ("MotorVehicleParsedSettings.loadPercentage"); the AGX
-    /// parameters from the main vehicle's kind (its UserVehicleHelper).</summary>
     public class VehicleConfigurationParserService : IVehicleConfigurationParserService
     {
         [Inject] private IConfiguration _configuration;

@@ -8,10 +8,7 @@ using Zenject;
 
 namespace VehicleDynamics
 {
-    /// <summary>
-    /// Creates the main vehicle through the bound factory and tells the subscribers when it is ready, then that its spawn
-    /// is complete; it enumerates the user vehicles.
-    /// </summary>
+    /// <summary>Creates the main vehicle through the bound factory and tells the subscribers when it is ready.</summary>
     public class VehicleService : IVehicleService, IVehicleLightsController, IInitializable, IEnumerable<IUserVehicle>
     {
         private const int MainVehicleId = 0;
@@ -81,7 +78,6 @@ namespace VehicleDynamics
             CompleteSpawn();
         }
 
-        /// <summary>The vehicle has (re)spawned.</summary>
         public void CompleteSpawn()
         {
             OnCompletedSpawn?.Invoke();

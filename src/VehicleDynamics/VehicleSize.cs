@@ -3,7 +3,6 @@ using VehiclePhysics;
 
 namespace VehicleDynamics
 {
-    /// <summary>The box that holds a vehicle's box colliders on one layer, in the vehicle's own space.</summary>
     public class VehicleSize
     {
         private readonly Transform _vehicle;

@@ -4,10 +4,6 @@ using VehicleDynamics.AGX;
 using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics {
-    /// <summary>
-    /// The XE lever gearbox: the lever (R, N, F) and a forward and a reverse gear index choose a gear ratio, which each
-    /// Update moves toward, by at most gearRInc a frame, and puts on the AGX gear.
-    /// </summary>
     public class XEGearBox : BaseVehicleComponent, IGearbox {
         public enum LeverGears {
             R,
@@ -44,14 +40,6 @@ namespace VehicleDynamics {
 
         public float XEGear {
             get { return GetCurrentGear(); }
-        }
-
-        public float AVGGear {
-            get { return _avgGear; }
-        }
-
-        public float RGearTimePerc {
-            get { return GetReverseGearPercentage(); }
         }
 
         private void Awake() {

@@ -2,7 +2,6 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics
 {
-    /// <summary>The hand or foot throttle; locked, it holds the value it had when it was locked.</summary>
     public class XEThrottle : BaseVehicleComponent
     {
         private float _throttle;

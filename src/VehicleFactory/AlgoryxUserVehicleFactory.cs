@@ -6,7 +6,6 @@ using Zenject;
 
 namespace VehicleFactory
 {
-    /// <summary>Spawns the AGX user vehicle of an id: takes its layout from the scene, injects it and hands it to the callback.</summary>
     public class AlgoryxUserVehicleFactory : IFactory<int, Action<IUserVehicle>, IUserVehicle>
     {
         [Inject] private DiContainer _container;

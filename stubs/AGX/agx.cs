@@ -193,7 +193,6 @@ namespace agx
         public void setEnable(bool enable) { _enable = enable; }
         public bool getEnable() { return _enable; }
         public void setSpeed(double speed) { _speed = speed; }
-        public double getSpeed() { return _speed; }
         public void setForceRange(RangeReal range) { _forceRange = range; }
         public RangeReal getForceRange() { return _forceRange; }
     }

@@ -16,7 +16,6 @@ namespace agxDriveTrain
         private int _gear;
 
         public void setGearRatios(agx.RealVector ratios) { _ratios = ratios; }
-        public agx.RealVector getGearRatios() { return _ratios; }
         public void setGear(int gear) { _gear = gear; }
         public int getGear() { return _gear; }
     }
@@ -34,15 +33,10 @@ namespace agxDriveTrain
         public void setTorqueCapacity(double capacity) { _torqueCapacity = capacity; }
         public double getTorqueCapacity() { return _torqueCapacity; }
         public void setTimeConstant(double timeConstant) { _timeConstant = timeConstant; }
-        public double getTimeConstant() { return _timeConstant; }
         public void setFraction(double fraction) { _fraction = fraction; }
-        public double getFraction() { return _fraction; }
         public void setManualMode(bool manual) { _manualMode = manual; }
-        public bool getManualMode() { return _manualMode; }
         public void setAutoLock(bool autoLock) { _autoLock = autoLock; }
-        public bool getAutoLock() { return _autoLock; }
         public void setLock(bool locked) { _lock = locked; }
-        public bool isLocked() { return _lock; }
         public void setEngage(bool engage) { _engage = engage; }
         public bool isEngaged() { return _engage; }
     }
@@ -106,6 +100,5 @@ namespace agxDriveTrain
         private bool _lock;
 
         public void setLock(bool locked) { _lock = locked; }
-        public bool getLock() { return _lock; }
     }
 }

@@ -36,7 +36,6 @@ namespace HutongGames.PlayMaker
         public FsmString[] StringVariables { get; set; } = new FsmString[0];
 
         public FsmObject GetFsmObject(string name) { return ObjectVariables.FirstOrDefault(v => v.Name == name); }
-        public FsmString GetFsmString(string name) { return StringVariables.FirstOrDefault(v => v.Name == name); }
     }
 
     public class FsmTransition

@@ -14,7 +14,6 @@ namespace UnityEngine
         public static void LogWarning(object message) { Write(LogType.Warning, message); }
         public static void LogError(object message) { Write(LogType.Error, message); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 
         private static void Write(LogType type, object message)
         {
@@ -31,7 +30,6 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static bool isPlaying { get { return true; } }
         public static string dataPath { get; set; } = AppContext.BaseDirectory;
-        public static string streamingAssetsPath { get { return System.IO.Path.Combine(dataPath, "StreamingAssets"); } }
         public static string persistentDataPath { get; set; } = System.IO.Path.GetTempPath();
         /// <summary>What the program asked of the host: set by Quit and OpenURL, read by the host.</summary>
         public static bool QuitRequested { get; private set; }
@@ -57,7 +55,6 @@ namespace UnityEngine
         private static readonly JsonSerializerOptions options = new JsonSerializerOptions { IncludeFields = true };
 
         public static T FromJson<T>(string json) { return JsonSerializer.Deserialize<T>(json, options); }
-        public static string ToJson(object obj) { return JsonSerializer.Serialize(obj, obj.GetType(), options); }
     }
 
     public enum KeyCode

@@ -12,12 +12,9 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledDeltaTime { get; internal set; }
-        public static float fixedUnscaledDeltaTime { get { return fixedDeltaTime; } }
         public static float time { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float timeSinceLevelLoad { get { return time; } }
-        public static float realtimeSinceStartup { get { return time; } }
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
     }
 
@@ -47,28 +44,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return !_predicate(); } }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-        public override bool keepWaiting { get { return _predicate(); } }
-    }
 
     public static class Host
     {
@@ -191,8 +166,6 @@ namespace UnityEngine
             throw new MissingMethodException(target.GetType().Name, method);
         }
 
-        public static bool Has(object target, string message) { return Find(target.GetType(), message) != null; }
-
         private static MethodInfo Find(Type type, string message)
         {
             if (messageCache.TryGetValue((type, message), out var cached)) return cached;
@@ -222,7 +195,7 @@ namespace UnityEngine
             Time.frameCount++;
             Time.unscaledDeltaTime = frameTime;
             RunStarts();
-            Time.deltaTime = Time.fixedDeltaTime;
+            Time.deltaTime = Time.unscaledDeltaTime = Time.fixedDeltaTime;
             for (fixedAccumulator += frameTime; fixedAccumulator >= Time.fixedDeltaTime - 1e-6f; fixedAccumulator -= Time.fixedDeltaTime)
             {
                 Time.fixedTime += Time.fixedDeltaTime;
@@ -230,7 +203,7 @@ namespace UnityEngine
                 PhysicsStep?.Invoke();
                 AdvanceCoroutines(w => w is WaitForFixedUpdate);
             }
-            Time.deltaTime = frameTime;
+            Time.deltaTime = Time.unscaledDeltaTime = frameTime;
             Time.time += frameTime;
             RunStarts();
             foreach (var b in Live()) if (b.isActiveAndEnabled) Send(b, "Update");
@@ -281,9 +254,7 @@ namespace UnityEngine
             {
                 if (co.done) continue;
                 if (co.owner == null || !co.owner.gameObject.activeInHierarchy) { StopCoroutine(co); continue; }
-                var w = co.waitingOn;
-                if (w is CustomYieldInstruction custom) { if (!custom.keepWaiting && ready(null)) Resume(co); }
-                else if (ready(w)) Resume(co);
+                if (ready(co.waitingOn)) Resume(co);
             }
         }
 
@@ -295,7 +266,7 @@ namespace UnityEngine
                 if (!top.MoveNext()) { co.stack.Pop(); continue; }
                 var current = top.Current;
                 if (current is WaitForSeconds s) s.until = Time.time + s.seconds;
-                if (current is IEnumerator nested && !(current is CustomYieldInstruction)) { co.stack.Push(nested); continue; }
+                if (current is IEnumerator nested) { co.stack.Push(nested); continue; }
                 co.waitingOn = current;
                 return;
             }
@@ -307,9 +278,6 @@ namespace UnityEngine
         {
             timers.Add(new Timer { target = target, method = method, at = Time.time + delay, repeat = repeat });
         }
-
-        internal static void CancelInvoke(MonoBehaviour target, string method) { timers.RemoveAll(t => t.target == target && (method == null || t.method == method)); }
-        internal static bool IsInvoking(MonoBehaviour target, string method) { return timers.Any(t => t.target == target && t.method == method); }
 
         /// <summary>Instantiate: copies a GameObject (or a component's GameObject) with its children and components; the
         /// copy's fields that point into the original point into the copy.</summary>

@@ -100,7 +100,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() { return transform.GetComponentInParent<T>(); }
         public T[] GetComponents<T>() { return transform.GetComponents<T>(); }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public bool CompareTag(string value) { return tag == value; }
     }
 
     public class Component : Object
@@ -144,15 +143,6 @@ namespace UnityEngine
             }
             return default(T);
         }
-
-        public T[] GetComponentsInParent<T>()
-        {
-            var found = new List<T>();
-            for (var t = transform; t != null; t = t.parent) found.AddRange(t.GetComponents<T>());
-            return found.ToArray();
-        }
-
-        public bool CompareTag(string value) { return gameObject.tag == value; }
     }
 
     public class Behaviour : Component
@@ -185,9 +175,6 @@ namespace UnityEngine
         public void StopAllCoroutines() { Host.StopCoroutines(this); }
         public void Invoke(string methodName, float time) { Host.Invoke(this, methodName, time, -1); }
         public void InvokeRepeating(string methodName, float time, float repeatRate) { Host.Invoke(this, methodName, time, repeatRate); }
-        public void CancelInvoke() { Host.CancelInvoke(this, null); }
-        public void CancelInvoke(string methodName) { Host.CancelInvoke(this, methodName); }
-        public bool IsInvoking(string methodName) { return Host.IsInvoking(this, methodName); }
     }
 
     public class ScriptableObject : Object

@@ -32,8 +32,6 @@ namespace UnityEngine
     public struct SoftJointLimit
     {
         public float limit;
-        public float bounciness;
-        public float contactDistance;
     }
 
     public enum JointProjectionMode { None, PositionAndRotation }

@@ -15,7 +15,6 @@ namespace UnityEngine
 
         public bool hasChanged { get; set; } = true;
         public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-        public int childCount { get { return children.Count; } }
         public Transform root { get { return _parent == null ? this : _parent.root; } }
 
         public void SetParent(Transform newParent) { SetParent(newParent, true); }
@@ -75,13 +74,8 @@ namespace UnityEngine
         public Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
-        public Vector3 TransformVector(Vector3 v) { return localToWorldMatrix.MultiplyVector(v); }
-        public Vector3 InverseTransformVector(Vector3 v) { return worldToLocalMatrix.MultiplyVector(v); }
 
         public void Rotate(Vector3 eulers) { localRotation = localRotation * Quaternion.Euler(eulers); }
         public void Translate(Vector3 translation) { position = position + rotation * translation; }
-        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
     }
 }

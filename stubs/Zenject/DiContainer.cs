@@ -125,9 +125,6 @@ namespace Zenject
             return found[0].Get();
         }
 
-        public TContract TryResolve<TContract>() where TContract : class { return TryResolve(typeof(TContract)) as TContract; }
-        public object TryResolve(Type contract) { return HasBinding(contract) ? Resolve(contract) : null; }
-
         public List<TContract> ResolveAll<TContract>()
         {
             return bindings.Where(b => b.contracts.Contains(typeof(TContract))).Select(b => (TContract)b.Get()).Distinct().ToList();

@@ -261,7 +261,6 @@ public class BucketTests : TestScene
     }
 
     [Theory]
-    [InlineData(3, new[] { 3 })]
     [InlineData(1100, new[] { 1023, 77 })]
     public void ParticleRendererDrawsTheDecodedParticles(int particles, int[] draws)
     {

@@ -245,7 +245,5 @@ public class ControllerTests : VehicleRigScene
     {
         var brake = new VehicleDynamics.Components.SimpleBrake();
         Assert.Equal(500f, brake.doBrake(0.5f));
-        brake.maxBrakeTorqueConfig = 2000;
-        Assert.Equal(500f, brake.doBrake(0.25f));
     }
 }

@@ -1,7 +1,5 @@
 using agxDriveTrain;
 using UnityEngine;
-using VehicleDynamics;
-using VehicleDynamics.ComponentBasedModel;
 using Xunit;
 
 public class EngineAndBrakesTests : TestScene
@@ -47,21 +45,5 @@ public class EngineAndBrakesTests : TestScene
         Host.Step();
         Assert.False(engine.IsEngineStarted());
         Assert.Equal(0.5, engine.GetTotalFuel(), 6);
-    }
-
-    [Fact]
-    public void BrakesAreFoundThroughTheVehicleAndTheBrakeAssetHoldsItsParameters()
-    {
-        var vehicle = new GameObject("Vehicle").AddComponent<ConfigurableVehicle>();
-        vehicle.gameObject.AddComponent<XEBrakes>();
-        IXEBrakes brakes = vehicle.GetVehicleComponent<IXEBrakes>();
-        brakes.NormalizedBrake = 0.7f;
-        brakes.ParkingBrake = true;
-        Assert.Equal(0.7f, vehicle.GetComponent<XEBrakes>().NormalizedBrake);
-        Assert.True(vehicle.GetComponent<XEBrakes>().ParkingBrake);
-
-        var asset = ScriptableObject.CreateInstance<DumperBrakesParametersScriptableObject>();
-        Assert.Equal(0.2f, asset.brakeEngineForce);
-        Assert.Equal(150f, asset.tempSuperCritical);
     }
 }

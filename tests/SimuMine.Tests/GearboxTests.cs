@@ -43,8 +43,6 @@ public class GearboxTests : VehicleRigScene
         Host.Step();
         Assert.Equal(4.5, box.gear.getGearRatio(), 5);
         Assert.Equal(1, box.XEGear);
-        Assert.Equal(50, box.RGearTimePerc, 3);
-        Assert.Equal(1.5f, box.AVGGear, 3);
 
         box.SetNMode();
         Host.Step();

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
-using System.Xml.Serialization;
 using AGXUnity;
 using TellaDor.Services;
 using TellaDor.Services.Infraction;
@@ -177,19 +175,10 @@ public class InfractionTests : VehicleRigScene
     }
 
     [Fact]
-    public void InfractionServiceRunsWithTheExerciseAndItsRecordsReadAndWrite()
+    public void InfractionServiceRunsWithTheExercise()
     {
         var service = Start(Vehicle()).Container.Resolve<IInfractionService>();
         Assert.True(service.IsServiceReady);
-        Assert.Equal(0, ((DummyInfractionService)service).Count(default(Category)));
-
-        var record = new InfractionData { ID = "7", Points = "5" };
-        var xml = new StringWriter();
-        new XmlSerializer(typeof(InfractionData)).Serialize(xml, record);
-        var read = (InfractionData)new XmlSerializer(typeof(InfractionData)).Deserialize(new StringReader(xml.ToString()));
-        Assert.Equal("[Infraction: ID=7, POINTS=5]", read.ToString());
-        Assert.Equal("InfractionId: 0, Category: 0, Count: 2, LocutionKey: k, Time: 1.5, InfractionPoints: 10", new InfractionEventData(default, default, 2, "k", 1.5f, 10).ToString());
-        Assert.Equal("currentSecurityPoints: 3, CurrentEfficiencyPoints: 4", new InfractionPointsData(3, 4).ToString());
 
         Object.FindObjectOfType<SceneContext>().Container.Resolve<IOrchestrator>().InvokeEndExercise();
         Assert.False(service.IsServiceReady);

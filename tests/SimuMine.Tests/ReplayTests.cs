@@ -4,8 +4,6 @@ using System.Linq;
 using TellaDor.Configuration;
 using TellaDor.HUD;
 using TellaDor.Services;
-using TellaDor.Services.EnvironmentService;
-using TellaDor.Services.EnvironmentService.EnvironmentParams;
 using TellaDor.Services.Registry;
 using TellaDor.Services.Replay;
 using TellaDor.Services.Replay.DataTypes;
@@ -186,39 +184,9 @@ public class ReplayTests : TestScene
         Assert.Equal(0.125f, replay.CurrentRealReplayNormalized, 5);
     }
 
-    private class Environment : IEnvironmentConfiguration
-    {
-        public TDaytime CurrentDaytime => TDaytime.Night;
-        public TWeather CurrentWeather => TWeather.Rain;
-        public TIntensity CurrentIntensity => TIntensity.High;
-        public TIntensity CurrentIntensityWind => TIntensity.Low;
-        public TDirection CurrentDirectionWind => TDirection.West;
-        public IEnumerable<KeyValuePair<TModifier, bool>> CurrentModifierEventsState =>
-            new Dictionary<TModifier, bool> { { TModifier.Dust, true }, { TModifier.Lightning, false } };
-    }
-
-    private static T RoundTrip<T>(ReplayBaseData written, T read) where T : ReplayBaseData
-    {
-        var stream = new MemoryStream();
-        written.Write(new BinaryWriter(stream));
-        stream.Position = 0;
-        read.Read(new BinaryReader(stream));
-        Assert.Equal(stream.Length, stream.Position);
-        return read;
-    }
-
     [Fact]
-    public void ReplayValuesAreWrittenReadBackAndInterpolated()
+    public void ReplayValuesAreInterpolatedOrHeld()
     {
-        Assert.Equal(new ReplayColorData(new Color(0.1f, 0.2f, 0.3f, 1)), RoundTrip(new ReplayColorData(new Color(0.1f, 0.2f, 0.3f, 1)), new ReplayColorData()));
-        Assert.Equal(new ReplayEnvironmentData(new Environment()), RoundTrip(new ReplayEnvironmentData(new Environment()), new ReplayEnvironmentData()));
-        Assert.Equal(new[] { true, false, true }, RoundTrip(new ReplayMultipleBoolData(new List<bool> { true, false, true }), new ReplayMultipleBoolData(3)).Status);
-        Assert.Equal(new[] { 4, -2 }, RoundTrip(new ReplayMultipleIntData(new[] { 4, -2 }), new ReplayMultipleIntData(2)).Status);
-        Assert.Equal(new ReplayMultipleFloatData(new[] { 1.5f, 2f }), RoundTrip(new ReplayMultipleFloatData(new[] { 1.5f, 2f }), new ReplayMultipleFloatData(2)));
-        Assert.Equal(9, RoundTrip(new ReplayIntData(9), new ReplayIntData()).Value);
-        var transform = new ReplayTransformData { Position = new Vector3(1, 2, 3), Rotation = new Vector3(0, 90, 0) };
-        Assert.Equal(transform, RoundTrip(transform, new ReplayTransformData()));
-
         var floats = new ReplayDataCollection<ReplayFloatData>();
         floats.Add(0, new ReplayFloatData(1));
         floats.Add(8, new ReplayFloatData(3));

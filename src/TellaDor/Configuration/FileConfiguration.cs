@@ -7,7 +7,6 @@ using UnityEngine;
 
 namespace TellaDor.Configuration
 {
-    /// <summary>The settings file: one "key=value" a line; blank lines and lines starting with # are skipped.</summary>
     public class FileConfiguration : IConfiguration
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
@@ -51,7 +50,6 @@ namespace TellaDor.Configuration
             return _values.TryGetValue(key, out text) ? text : null;
         }
 
-        /// <summary>A settings object whose public fields come from the keys "Type.field" (a Vector3 as "x,y,z").</summary>
         public T GetSetting<T>() where T : new()
         {
             T setting = new T();

@@ -1,6 +1,5 @@
 namespace TellaDor.Exceptions
 {
-    /// <summary>The messages of the return codes that the simulator's web services answer.</summary>
     public class ErrorResolver
     {
         public string Resolve(int returnCode)

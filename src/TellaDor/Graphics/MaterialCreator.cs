@@ -2,7 +2,6 @@ using TellaDor.SimulatorModes;
 
 namespace TellaDor.Graphics
 {
-    /// <summary>Gives a descriptor's renderer the block colour the descriptor chooses.</summary>
     public class MaterialCreator : IDescriptorCreator<MaterialDescriptor>
     {
         public MaterialDescriptor Descriptor { get; set; }

@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace TellaDor.Graphics
 {
-    /// <summary>A renderer whose colour is chosen from its block colours.</summary>
     public class MaterialDescriptor : MonoBehaviour
     {
         public Renderer Renderer;

@@ -2,7 +2,6 @@ using TellaDor.SimulatorModes;
 
 namespace TellaDor.Graphics
 {
-    /// <summary>Shifts a descriptor's texture by its offset.</summary>
     public class OffsetTextureCreator : IDescriptorCreator<OffsetTextureDescriptor>
     {
         public OffsetTextureDescriptor Descriptor { get; set; }

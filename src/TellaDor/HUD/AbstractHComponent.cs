@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace TellaDor.HUD
 {
-    /// <summary>A piece of a HUD screen: the screen initializes it with its descriptor, then shows it.</summary>
     public abstract class AbstractHComponent : MonoBehaviour
     {
         public virtual string ComponentID => GetType().Name;

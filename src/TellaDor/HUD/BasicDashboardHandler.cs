@@ -5,7 +5,6 @@ using VehicleDynamics;
 
 namespace TellaDor.HUD
 {
-    /// <summary>Writes the basic dashboard's readouts.</summary>
     public class BasicDashboardHandler
     {
         private readonly HDES_IG_BasicDashboard _descriptor;
@@ -17,20 +16,16 @@ namespace TellaDor.HUD
             _descriptor = descriptor;
         }
 
-        /// <summary>Shows or hides the dashboard.</summary>
         public void RemoveController(bool active, GameObject controller)
         {
             controller.SetActive(active);
         }
 
-        /// <summary>The automatic gearbox's position (P, R, N, D...), or nothing for a gear that is not one.</summary>
         public void SetAutomaticGear(Text gears, int gear)
         {
             gears.text = Enum.IsDefined(typeof(GearboxAutomaticGear), gear) ? ((GearboxAutomaticGear)gear).ToString() : string.Empty;
         }
 
-        /// <summary>The gear: N for neutral, R for reverse, else its number, times the vehicle's multiplier where it has one.
-        /// The low-gear flags are not shown on this dashboard.</summary>
         public void SetGear(Text littleGear, float gear, bool hasHelper, float multiplier, bool logear, bool loPreviousGear)
         {
             int shown = Mathf.RoundToInt(hasHelper && multiplier != 0 ? gear * multiplier : gear);
@@ -53,7 +48,6 @@ namespace TellaDor.HUD
             _descriptor.velocity.text = Mathf.RoundToInt(velocity).ToString();
         }
 
-        /// <summary>Blanks every readout, as the display does with the engine off.</summary>
         public void ShutOffDisplay()
         {
             foreach (Text readout in new[] { _descriptor.gears, _descriptor.littleGear, _descriptor.retarder, _descriptor.rpm, _descriptor.velocity })

@@ -3,10 +3,6 @@ using Zenject;
 
 namespace TellaDor.HUD
 {
-    /// <summary>
-    /// An instructor panel fed by the simulation seat's telemetry: each frame it tells its subclass when the ignition key
-    /// or the engine's running state changes.
-    /// </summary>
     public abstract class GenericPanelHandlerPI : AbstractHComponent
     {
         [Inject] protected ITelemetryService _telemetryService;
@@ -49,7 +45,6 @@ namespace TellaDor.HUD
             }
         }
 
-        /// <summary>A telemetry value as a whole number, or defaultValue if it has not been published.</summary>
         protected int GetValue(TelemetryId id, int defaultValue)
         {
             return _telemetryService.TryGetValue(id, out float value) ? (int)value : defaultValue;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 namespace TellaDor.HUD
 {
-    /// <summary>The basic dashboard's readouts: automatic gear, gear, retarder, rpm and speed.</summary>
     public class HDES_IG_BasicDashboard : MonoBehaviour, IHComponentDescriptor
     {
         public Text gears;

@@ -3,7 +3,6 @@ using UnityEngine.UI;
 
 namespace TellaDor.HUD
 {
-    /// <summary>A slider that tells when the user presses it and when the user drags it to a new value (not when code sets it).</summary>
     public class HSlider : Slider
     {
         public event Action OnClick;

@@ -4,7 +4,6 @@ namespace TellaDor.HUD
 {
     public static class TimeUtils
     {
-        /// <summary>A time in seconds as minutes and whole seconds, "mm:ss".</summary>
         public static string GetTimeAsMMSString(float seconds)
         {
             int wholeSeconds = Mathf.FloorToInt(seconds);

@@ -4,7 +4,6 @@ using Zenject;
 
 namespace TellaDor.PlayMaker
 {
-    /// <summary>Hands every action of the scene's FSMs to the container, before the FSMs enter their first state.</summary>
     public class PlayMakerActionsInjector : IInitializable
     {
         [Inject] private DiContainer _container;

@@ -8,7 +8,6 @@ namespace TellaDor.Services
 {
     public static class AppQuit
     {
-        /// <summary>At the end of the frame, launches the player again (the executable beside its "_Data" folder) and quits.</summary>
         public static void RestartApp(ICoroutineService coroutineService)
         {
             coroutineService.StartCoroutine(Restart());

@@ -3,13 +3,11 @@ using UnityEngine;
 
 namespace TellaDor.Services
 {
-    /// <summary>Shows one popup at a time: the message shown and until when.</summary>
     public class GUIService : IGUIService
     {
         private float _shownUntil;
         private PopUpData _popUp;
 
-        /// <summary>The popup on screen, or null.</summary>
         public PopUpData PopUp
         {
             get { return Time.time < _shownUntil ? _popUp : null; }

@@ -3,7 +3,6 @@ using Zenject;
 
 namespace TellaDor.Services
 {
-    /// <summary>Creates an active, injected copy of a template.</summary>
     public class GameObjectCreationService : IGameObjectCreationService
     {
         [Inject] private DiContainer _container;

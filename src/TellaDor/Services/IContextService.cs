@@ -3,7 +3,6 @@ using TellaDor.Services.Infraction;
 
 namespace TellaDor.Services
 {
-    /// <summary>The exercise context: the student, the exercise and its results, and variables shared by the program's parts.</summary>
     public interface IContextService
     {
         Student CurrentStudent { get; }

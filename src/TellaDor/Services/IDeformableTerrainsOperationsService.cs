@@ -4,12 +4,10 @@ using AGXUnity.Model;
 
 namespace TellaDor.Services
 {
-    /// <summary>The deformable terrains of the scene and the operations on them; the orchestrator starts and ends it.</summary>
     public interface IDeformableTerrainsOperationsService : IService, ISceneService
     {
         List<DeformableTerrain> GetDeformableTerrains();
         List<HeightField> GetHeightFields();
-        /// <summary>The heights a small mound starts with in the instructor and replay seats.</summary>
         UnityEngine.TerrainData SmallMoundTerrainData { get; }
         void RegisterTerrain(DynamicTerrain.Components.DeformableTerrain terrain);
         void UnregisterTerrain(DynamicTerrain.Components.DeformableTerrain terrain);

@@ -1,6 +1,5 @@
 namespace TellaDor.Services
 {
-    /// <summary>The configuration of the exercise to run, as the training manager hands it to the scene.</summary>
     public interface IExerciseConfiguration
     {
     }

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace TellaDor.Services
 {
-    /// <summary>Plays a recorded session back in the replay seat.</summary>
     public interface ISceneReplayService : IService, ISceneService
     {
         event ReplayProgress OnReplayProgress;

@@ -1,6 +1,5 @@
 namespace TellaDor.Services
 {
-    /// <summary>A service that the orchestrator starts with the exercise, tells when the exercise ends, and ends.</summary>
     public interface ISceneService
     {
         void InitializeInScene(IExerciseConfiguration exerciseConfiguration);

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace TellaDor.Services
 {
-    /// <summary>Base of the scene services that live on a GameObject.</summary>
     public abstract class MonoService : MonoBehaviour, IService
     {
         public virtual string ServiceName

@@ -4,10 +4,7 @@ using Zenject;
 
 namespace TellaDor.Services
 {
-    /// <summary>
-    /// Runs the exercise in the scene: once it is loaded, starts the subscribed parts and the bound scene services with the
-    /// context's exercise; when the exercise ends, tells the scene services and ends them and the subscribed parts.
-    /// </summary>
+    /// <summary>Runs the exercise in the scene: starts and ends the subscribed parts and the bound scene services with it.</summary>
     public class OrchestratorService : IOrchestrator, IInitializable
     {
         [Inject] private DiContainer _container;

@@ -4,7 +4,6 @@ using UnityEngine;
 
 namespace TellaDor.Services
 {
-    /// <summary>Finds the template (a prefab: an object of the scene, inactive ones included) registered under a GUID for a use.</summary>
     public class RegistryService : IRegistryService
     {
         public GameObject GetGameObjectByGUID(string guid, RegistryType type)

@@ -3,7 +3,6 @@ using TellaDor.Configuration;
 
 namespace TellaDor.SimulatorModes
 {
-    /// <summary>The seat named by the settings key "SimMode" (Simulator when the key is missing).</summary>
     public class SimulatorModeService : ISimulatorModes
     {
         public Mode Mode { get; private set; }

@@ -3,7 +3,6 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace TellaDor.Vehicles
 {
-    /// <summary>The root component of a user vehicle's layout (what the vehicle prefab holds).</summary>
     public class UserVehicle : MonoBehaviour, IUserVehicle
     {
         [SerializeField] private int vehicleId;

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>An object's AGX bodies; on a remote copy they follow the network, in a replay the recording, not the solver.</summary>
     public class AlgoryxRigidBodies : MonoBehaviour
     {
         public void SetNetPhysics()

@@ -3,10 +3,7 @@ using UnityEngine;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>
-    /// A dozer's tool: how high it is lifted (degrees of its lift hinge) and whether it digs, which it does while the
-    /// vehicle drives forward with the tool in contact with the terrain (under its contact tag).
-    /// </summary>
+    /// <summary>A dozer's tool: how high it is lifted and whether it digs.</summary>
     public abstract class DozerToolController : MachineryAGXController
     {
         [SerializeField] private Constraint liftHinge;

@@ -5,10 +5,7 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>
-    /// Base of the AGX drive trains. The vehicle's container starts it (Init → OnFinishSpawn → Initialize, where a
-    /// subclass builds its engine and power line); each frame Update animates the engine rpm (CalculateCustomRPM).
-    /// </summary>
+    /// <summary>Base of the AGX drive trains: a subclass builds its engine and power line in Initialize.</summary>
     public abstract class DriveTrainController : BaseVehicleComponent
     {
         [SerializeField]
@@ -97,7 +94,6 @@ namespace VehicleDynamics.AGX
             return _combustionEngine != null && _combustionEngine.getEnable();
         }
 
-        /// <summary>The drive train is working while its engine runs.</summary>
         public bool IsWorking()
         {
             return IsEngineStarted();
@@ -132,7 +128,6 @@ namespace VehicleDynamics.AGX
             return GetCurrentSpeed() > 0;
         }
 
-        /// <summary>Speed in km/h.</summary>
         public abstract float GetCurrentSpeed();
 
         public float GetNormalizedSpeed()

@@ -2,6 +2,5 @@ namespace VehicleDynamics.AGX
 {
     public interface ISteer
     {
-        float NormalizedSteer { get; set; }
     }
 }

@@ -5,10 +5,7 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>
-    /// Base of the machines' tool controllers: drives AGX joints by target speed, locks them in place, and keeps them in
-    /// their ranges. The hydraulics follow the engine: RPMmod is the engine's rpm over its idle rpm (1 without a drive train).
-    /// </summary>
+    /// <summary>Base of the machines' tool controllers: drives AGX joints by target speed, locks them and keeps them in their ranges.</summary>
     public abstract class MachineryAGXController : BaseVehicleComponent
     {
         [SerializeField] protected float idleRPM = 700f;

@@ -2,7 +2,6 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>The power train of an AGX vehicle. AGXWheelSync looks it up; its work is not part of this program.</summary>
     public class PowerTrainAGX : BaseVehicleComponent
     {
     }

@@ -1,6 +1,5 @@
 namespace VehicleDynamics.AGX
 {
-    /// <summary>The dozer's rippers; its contact with the terrain is tagged "Ripper".</summary>
     public class RipperController : DozerToolController
     {
         protected override string ContactTag

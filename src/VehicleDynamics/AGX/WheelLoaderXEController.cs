@@ -3,11 +3,7 @@ using UnityEngine;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>
-    /// The XE wheel loader's joystick functions: steer, boom and bucket commands, boom floating, and the kickouts that
-    /// drive the boom or the bucket by themselves to a saved position (top) or to the end of their range (bottom).
-    /// A manual command cancels a running kickout.
-    /// </summary>
+    /// <summary>The XE wheel loader's joystick functions: steer, boom and bucket commands, boom floating and kickouts.</summary>
     public class WheelLoaderXEController : WheelLoaderController
     {
         // Distance from the target at which a kickout stops

@@ -4,7 +4,6 @@ using AGXUnity;
 
 namespace VehicleDynamics.AGX
 {
-    /// <summary>An AGX vehicle's wheels by axle: each wheel's steering and rotation joints.</summary>
     [Serializable]
     public class WheelsAGX
     {

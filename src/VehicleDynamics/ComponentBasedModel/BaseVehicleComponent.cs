@@ -2,7 +2,6 @@ using UnityEngine;
 
 namespace VehicleDynamics.ComponentBasedModel
 {
-    /// <summary>A part of a vehicle, run by its container: InjectDependencies, then Init, then OnUpdate each frame.</summary>
     public abstract class BaseVehicleComponent : MonoBehaviour
     {
         public virtual void InjectDependencies(IContainer container)
@@ -17,7 +16,6 @@ namespace VehicleDynamics.ComponentBasedModel
         {
         }
 
-        /// <summary>The part's session ends.</summary>
         public virtual void Shutdown()
         {
         }

@@ -4,7 +4,6 @@ using VehiclePhysics;
 
 namespace VehicleDynamics.ComponentBasedModel
 {
-    /// <summary>The vehicle's container: hands itself to each of its components, initializes them, then updates them each frame.</summary>
     public class ConfigurableVehicle : MonoBehaviour, IContainer
     {
         private BaseVehicleComponent[] _components;
@@ -19,7 +18,6 @@ namespace VehicleDynamics.ComponentBasedModel
             return GetComponentInChildren<T>(true);
         }
 
-        /// <summary>A part of the vehicle's inside (load, retarder, wheels ...), found as the components find each other.</summary>
         public T GetInteriorComponent<T>()
         {
             return GetVehicleComponent<T>();

@@ -4,7 +4,6 @@ using VehicleDynamics.ComponentBasedModel;
 
 namespace VehicleDynamics.Sensor
 {
-    /// <summary>The vehicle's sensors: its speed, as the drive train measures it, and its tilt.</summary>
     public class SensorControllerComponent : BaseVehicleComponent, IInclinometer
     {
         public float Pitching

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 namespace TellaDor.Services.Algoryx
 {
-    /// <summary>Keeps the dynamic AGX bodies registered for the scene's collisions, with their tags.</summary>
     public class AlgoryxCollisionsService : IAlgoryxCollisionsService
     {
         public Dictionary<AGXUnity.RigidBody, MultiTag> DynamicRigidBodies { get; } = new Dictionary<AGXUnity.RigidBody, MultiTag>();

@@ -1,6 +1,5 @@
 namespace TellaDor.Services.Contracts
 {
-    /// <summary>The kind of ground a detector touches.</summary>
     public enum TerrainType
     {
         NONE,

@@ -3,7 +3,6 @@ using TellaDor.Services.EnvironmentService.EnvironmentParams;
 
 namespace TellaDor.Services.EnvironmentService
 {
-    /// <summary>The scene's environment: daytime, weather, wind and the modifier events that are on.</summary>
     public interface IEnvironmentConfiguration
     {
         TDaytime CurrentDaytime { get; }

@@ -3,7 +3,6 @@ using TellaDor.Services.EnvironmentService.EnvironmentParams;
 
 namespace TellaDor.Services.EnvironmentService
 {
-    /// <summary>The scene's environment, which each seat shows: it tells every change of its configuration.</summary>
     public interface IEnvironmentService
     {
         IEnvironmentConfiguration EnvironmentConfig { get; }

@@ -3,10 +3,6 @@ using UnityEngine;
 
 namespace TellaDor.Services.Infraction
 {
-    /// <summary>
-    /// A detector of one infraction: Init once the main vehicle is there, then it watches the vehicle; each infraction it
-    /// sees is told to whoever subscribes to OnInfraction, with its count so far.
-    /// </summary>
     public abstract class InfractionMonobehaviour : MonoBehaviour
     {
         protected bool _initialized;
@@ -18,7 +14,6 @@ namespace TellaDor.Services.Infraction
 
         public abstract bool IsInfringing();
 
-        /// <summary>The detector stops watching.</summary>
         public virtual void Dispose()
         {
             _initialized = false;

@@ -8,11 +8,7 @@ using Zenject;
 
 namespace TellaDor.Services.Network
 {
-    /// <summary>
-    /// The seat's network messages over UNet: its client's connection to the server, and the server's handlers. The
-    /// simulation seat hosts the session: the other seats are clients only, and their server handlers go nowhere. A client
-    /// may have several handlers of one type; each is registered and unregistered on its own.
-    /// </summary>
+    /// <summary>The seat's network messages over UNet; the simulation seat hosts the session.</summary>
     public class NetworkMessageService : INetworkMessageService
     {
         [Inject] private ISimulatorModes _simulatorModes;

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace TellaDor.Services.Registry
 {
-    /// <summary>Who an object is: the GUID of its template, its instance id in the session, and the uses it is registered for.</summary>
     public class RegistrableIdentity : MonoBehaviour
     {
         private static int _lastInstanceID;

@@ -4,10 +4,6 @@ using TellaDor.Services.Replay.DataTypes;
 
 namespace TellaDor.Services.Replay
 {
-    /// <summary>
-    /// The recorded values of a player, by step index. FinishTimeline fills every step up to the last index: between two
-    /// recorded steps a value is interpolated where its type interpolates, and held otherwise.
-    /// </summary>
     public class ReplayDataCollection<T> where T : ReplayBaseData, new()
     {
         private readonly SortedDictionary<int, T> _recorded = new SortedDictionary<int, T>();
@@ -47,13 +43,11 @@ namespace TellaDor.Services.Replay
             }
         }
 
-        /// <summary>The value recorded at exactly that index, if one was.</summary>
         public bool TryGet(int index, out T data)
         {
             return _recorded.TryGetValue(index, out data);
         }
 
-        /// <summary>The first value recorded after an index, and its index (-1, and no value, when there is none).</summary>
         public T GetNextValid(int index, out int nextIndex)
         {
             foreach (KeyValuePair<int, T> recorded in _recorded)

@@ -4,7 +4,6 @@ using TellaDor.Services.Replay.DataTypes;
 
 namespace TellaDor.Services.Replay
 {
-    /// <summary>A terrain's heights as the replay keeps them: its id (-1: all terrains) and its modified vertices (none: reset).</summary>
     public class ReplayDeformableTerrainAGXData : ReplayBaseData
     {
         public int terrainId = -1;

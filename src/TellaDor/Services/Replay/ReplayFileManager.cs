@@ -6,17 +6,13 @@ using UnityEngine;
 
 namespace TellaDor.Services.Replay
 {
-    /// <summary>
-    /// The replay file named by the settings key "Replay_File": its header (a mark, the version and the session) is
-    /// written by CreateFile; in the replay seat the file is opened and Reader stands after the header.
-    /// </summary>
+    /// <summary>The replay file named by the settings key "Replay_File", with its header.</summary>
     public class ReplayFileManager
     {
         private const string Mark = "SimuMineReplay";
 
         private readonly string _path;
 
-        /// <summary>Whether the settings name a replay file.</summary>
         public bool HasFile
         {
             get { return _path != null; }
@@ -51,7 +47,6 @@ namespace TellaDor.Services.Replay
             IsOpen = true;
         }
 
-        /// <summary>Creates the replay file with its header; the caller writes the rest and closes the writer.</summary>
         public BinaryWriter CreateFile(ReplayVersion version, SessionInfo session)
         {
             BinaryWriter writer = new BinaryWriter(File.Create(_path));

@@ -6,10 +6,8 @@ using UnityEngine;
 
 namespace TellaDor.Services.Replay
 {
-    /// <summary>A particle system's state with its emitting shape: emission, whether it emits, the shape's position and scale.</summary>
     public class ReplayParticleShapeSystemData
     {
-        /// <summary>The states of several particle systems, in order (their count is written apart).</summary>
         public class ReplayMultipleParticleShapeSystemsData : ReplayBaseData
         {
             public ReplayMultipleParticleShapeSystemsData()

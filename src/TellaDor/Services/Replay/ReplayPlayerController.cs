@@ -7,10 +7,7 @@ using Object = UnityEngine.Object;
 
 namespace TellaDor.Services.Replay
 {
-    /// <summary>
-    /// The players of one replayed object. It reads the object's body of the replay file: an int count of recorder
-    /// blocks, each an int16 RecorderID followed by what the matching player reads.
-    /// </summary>
+    /// <summary>The players of one replayed object, read from its body of the replay file.</summary>
     public class ReplayPlayerController
     {
         private static readonly Dictionary<RecorderID, Type> PlayerTypes = new Dictionary<RecorderID, Type>

@@ -10,12 +10,7 @@ using Object = UnityEngine.Object;
 
 namespace TellaDor.Services.Replay
 {
-    /// <summary>
-    /// Records the session in the simulation seat: when the exercise starts it adds the recorders to the objects
-    /// registered for replay, each fixed step it has them record at their rate, and when the exercise ends it writes
-    /// the replay file that ReplaySceneService plays: the step and the last index, then per object its template GUID,
-    /// its instance id and its recorder blocks (each ended by -1), then "@EF".
-    /// </summary>
+    /// <summary>Records the session in the simulation seat and writes the replay file that ReplaySceneService plays.</summary>
     public class ReplayRecordingService : MonoBehaviour, ISceneService
     {
         // Each recorder that has a player (the excavator loader's has none: a file holding its block could not be read)

@@ -464,7 +464,7 @@ namespace TellaDor.Services.Replay
             {
                 // la version uno la simulacion tiene un tiempo real configurado y no genera informacion a 25 Hz fijos
                 // ni tampoco tiene el deltatime debe rapasar su velocidad de simulacion
-                _currentRealReplayTime += Time.fixedUnscaledDeltaTime;
+                _currentRealReplayTime += Time.unscaledDeltaTime;
                 CurrentReplayIndex = RealTimeToIndex(_currentRealReplayTime);
                 if (_currentRealReplayTime >= _totalSimuRealTime)
                 {

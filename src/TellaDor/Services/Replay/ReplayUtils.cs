@@ -6,8 +6,6 @@ namespace TellaDor.Services.Replay
 {
     public static class ReplayUtils
     {
-        /// <summary>Whether any of the transforms moved since the last call; every one's change flag is reset.</summary>
-        /// <summary>Whether the transform moved since the last call; its change flag is reset.</summary>
         public static bool HasMoved(Transform transform)
         {
             bool moved = transform.hasChanged;
@@ -15,7 +13,6 @@ namespace TellaDor.Services.Replay
             return moved;
         }
 
-        /// <summary>Destroys the components, but the transforms and the replay players; returns those it left.</summary>
         public static List<Component> DestroyComponents(List<Component> components)
         {
             List<Component> kept = components.Where(component => component is Transform || component is IReplayPlayer).ToList();

@@ -1,6 +1,5 @@
 namespace TellaDor.Services.Telemetry
 {
-    /// <summary>The values the simulation seat publishes for the instructor seat.</summary>
     public enum TelemetryId
     {
         IsBladeDigging,

@@ -6,11 +6,6 @@ using Zenject;
 
 namespace TellaDor.Services.Telemetry
 {
-    /// <summary>
-    /// The simulation seat's vehicle part that publishes what the vehicle's parts compute (digging flags, the load, the
-    /// speed, the engine and its key, the pedals, the gear, the retarder) to the telemetry service each frame; the parts
-    /// a vehicle lacks publish nothing.
-    /// </summary>
     public class TelemetryProducer : BaseVehicleComponent
     {
         [Inject] private TelemetryService _telemetry;

@@ -6,10 +6,7 @@ using Zenject;
 
 namespace TellaDor.Services.Telemetry
 {
-    /// <summary>
-    /// Holds the latest value of each telemetry id; ready once it holds one. The simulation seat sends its values each
-    /// frame to the instructor seat that asked for them (TELEMETRY_REQUEST); the instructor seat keeps what arrives (TELEMETRY).
-    /// </summary>
+    /// <summary>Holds the latest value of each telemetry id; the simulation seat sends its values to the instructor seat that asked.</summary>
     public class TelemetryService : ITelemetryService, IInitializable, ITickable
     {
         [Inject] private ISimulatorModes _simulatorModes;

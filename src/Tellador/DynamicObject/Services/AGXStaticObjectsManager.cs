@@ -1,6 +1,5 @@
 namespace Tellador.DynamicObject.Services
 {
-    /// <summary>Part of the TellaDor dynamic-objects framework that SimuMineProductInstaller binds; its work is not part of this program.</summary>
     public class AGXStaticObjectsManager
     {
     }

@@ -2,6 +2,5 @@ namespace VehicleDynamics.ComponentBasedModel.UserInterface
 {
     public interface ITractionControl
     {
-        void SetTractionMode(TractionMode mode);
     }
 }

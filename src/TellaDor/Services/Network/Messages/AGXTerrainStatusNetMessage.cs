@@ -2,7 +2,6 @@ using UnityEngine.Networking;
 
 namespace TellaDor.Services.Network.Messages
 {
-    /// <summary>A terrain's id and its modified vertices (compressed).</summary>
     public class AGXTerrainStatusNetMessage : BaseNetMessage
     {
         public AGXTerrainStatusData Data;

@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 
 namespace TellaDor.Services.Network.Messages
 {
-    /// <summary>The simulation seat's telemetry: each id it publishes with its value.</summary>
     public class TelemetryNetMessage : BaseNetMessage
     {
         public Dictionary<TelemetryId, float> values = new Dictionary<TelemetryId, float>();

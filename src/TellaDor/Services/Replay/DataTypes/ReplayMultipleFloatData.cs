@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace TellaDor.Services.Replay.DataTypes
 {
-    /// <summary>A fixed number of floats; the count is the recorder's default data, not written with each value.</summary>
     public class ReplayMultipleFloatData : ReplayBaseData
     {
         public List<float> Status { get; private set; } = new List<float>();

@@ -3,7 +3,6 @@ using System.Linq;
 
 namespace TellaDor.Services.Replay.DataTypes
 {
-    /// <summary>A fixed number of ints; the count is the recorder's default data, not written with each value.</summary>
     public class ReplayMultipleIntData : ReplayBaseData
     {
         public int[] Status { get; private set; } = new int[0];

@@ -4,7 +4,6 @@ using System.Linq;
 
 namespace TellaDor.Services.Replay.DataTypes
 {
-    /// <summary>The states of several particle systems, in order (their count is written apart).</summary>
     public class ReplayMultipleParticleSystemsData : ReplayBaseData
     {
         public ReplayMultipleParticleSystemsData()

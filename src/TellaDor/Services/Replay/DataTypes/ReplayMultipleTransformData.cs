@@ -5,7 +5,6 @@ using UnityEngine;
 
 namespace TellaDor.Services.Replay.DataTypes
 {
-    /// <summary>A fixed number of transforms; the count is the recorder's default data, not written with each value.</summary>
     public class ReplayMultipleTransformData : ReplayBaseData
     {
         public List<ReplayTransformData> Transforms { get; private set; } = new List<ReplayTransformData>();

@@ -1,6 +1,5 @@
 namespace TellaDor.Services.Replay.DataTypes
 {
-    /// <summary>A particle system's state: emission, lifetime, whether its GameObject is on and whether it emits.</summary>
     public class ReplayParticleSystemData
     {
         public ReplayParticleSystemData()

@@ -3,7 +3,6 @@ using UnityEngine;
 
 namespace TellaDor.Services.Replay.DataTypes
 {
-    /// <summary>A transform's world position and rotation (Euler angles).</summary>
     public class ReplayTransformData : ReplayBaseData
     {
         public Vector3 Position;
