@@ -83,6 +83,22 @@ public class HudTests : TestScene
     }
 
     [Fact]
+    public void InstructorPanelsAreRemovedWhenTheSimulatorsVehiclePublishesNothing()
+    {
+        new GameObject("SimulatorVehicle").AddComponent<UserVehicle>();
+        StartContext("SimMode=Simulator\nAlgorix_Enabled=false\n");
+        new GameObject("InstructorVehicle").AddComponent<UserVehicle>().gameObject.AddComponent<UserVehicleHelper>();
+        var dashboard = Piece<HCOM_PI_BasicDashboard, HDES_IG_BasicDashboard>();
+        var speed = Piece<HCOM_PI_SpeedNumbers, HDES_GP_SpeedNumbers>();
+        speed.speedNumbers = Widget<Text>();
+        StartContext("SimMode=Instructor\nAlgorix_Enabled=true\nProduct_Has_ObserverPanel=true\n");
+
+        Host.Step(3); // the request reaches the simulator; its empty answer arrives at the second frame's end; the readout goes at the next
+        Assert.False(dashboard.gameObject.activeSelf);
+        Assert.True(speed == null);
+    }
+
+    [Fact]
     public void DashboardIsRemovedWhereTheSettingsHaveNoObserverPanel()
     {
         var dashboard = Piece<HCOM_PI_BasicDashboard, HDES_IG_BasicDashboard>();

@@ -159,7 +159,7 @@ public class ReplayPartsTests : TestScene
             AssertNear(new Vector3(level, 1, 0), copies[2].transform.GetChild(0).position);
             Assert.Equal(index >= 30, environment.CurrentModifierEventsState.Any(modifier => modifier.Key == TModifier.Dust && modifier.Value));
             Assert.Equal(index >= 30 ? TDaytime.Night : TDaytime.Morning, environment.CurrentDaytime);
-            Assert.Equal(index >= 16 && index < 48 ? 0.8f : 0, copies[4].GetComponentInChildren<Animator>().GetFloat(ReplayCyclistUtils.TurningCoefId), 5);
+            Assert.Equal(index < 16 ? 0.8f * index / 16 : 0.8f * (48 - index) / 32, copies[4].GetComponentInChildren<Animator>().GetFloat(ReplayCyclistUtils.TurningCoefId), 5); // written at 0, 16 and 48, interpolated between
             AssertNear(new Vector3(0, level, 0), copies[5].GetComponentInChildren<ParticleSystem>().shape.position);
             Assert.Equal(index > 0, copies[6].activeSelf);
             Assert.Equal(new[] { 3f, 7f }, copies[7].GetComponentsInChildren<PlateDescriptor>().Select(plate => plate.TransformPivots[0].Pivot.localPosition.y));

@@ -39,7 +39,7 @@ namespace TellaDor.Services.Telemetry
 
         public void Tick()
         {
-            if (_instructor != null && ExistsTelemetryInfo())
+            if (_instructor != null)
             {
                 _netService.ServerSendMessageToClient(_instructor, NetMessageType.TELEMETRY, new TelemetryNetMessage(_values));
             }
@@ -62,7 +62,7 @@ namespace TellaDor.Services.Telemetry
 
         private void Ready()
         {
-            if (!IsServiceReady && ExistsTelemetryInfo())
+            if (!IsServiceReady)
             {
                 IsServiceReady = true;
                 OnServiceReady?.Invoke(this);

@@ -5,7 +5,7 @@ namespace TellaDor.Services.Replay.DataTypes
 {
     public abstract class ReplayBaseData
     {
-        protected int interpolationLimit = 8; // the cyclist recorder's rate: it writes only on change, so a longer gap is a held value
+        protected int interpolationLimit = 120;
         
         public abstract void Read(BinaryReader reader);
         public abstract void Write(BinaryWriter writer);
