@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using AGXUnity;
 using AGXUnity.Model;
 using TellaDor.Services;
@@ -12,6 +13,7 @@ public class AGXCollisionWithTerrain : MonoBehaviour
     private ScriptComponent[] objectToCheckCollision;
     public bool inContact;
     private HashSet<string> tagList;
+    private HashSet<KeyValuePair<ScriptComponent, ScriptComponent>> contacts;
 
     private IDeformableTerrainsOperationsService _deformableMeshesOperations;
 
@@ -28,6 +30,7 @@ public class AGXCollisionWithTerrain : MonoBehaviour
     {
         InitList();
         tagList = new HashSet<string>();
+        contacts = new HashSet<KeyValuePair<ScriptComponent, ScriptComponent>>();
         _deformableMeshesOperations = deformableMeshesOperations;
         _deformableMeshesOperations.OnServiceReady += OnDeformableMeshesOperationsServiceReady;
     }
@@ -42,6 +45,7 @@ public class AGXCollisionWithTerrain : MonoBehaviour
     public virtual bool OnContact(ref ContactData contactData)
     {
         tagList.Add(contactData.Component1.GetComponentInParent<CollisionGroups>().Groups[0].Tag);
+        contacts.Add(new KeyValuePair<ScriptComponent, ScriptComponent>(contactData.Component1, contactData.Component2));
         inContact = true;
         return false;
     }
@@ -49,8 +53,10 @@ public class AGXCollisionWithTerrain : MonoBehaviour
     public virtual void OnSeparation(SeparationData separationData)
     {
         string tag = separationData.Component1.GetComponentInParent<CollisionGroups>().Groups[0].Tag;
-        tagList.Remove(tag);
-        inContact = false;
+        contacts.Remove(new KeyValuePair<ScriptComponent, ScriptComponent>(separationData.Component1, separationData.Component2));
+        if (!contacts.Any(contact => contact.Key.GetComponentInParent<CollisionGroups>().Groups[0].Tag == tag))
+            tagList.Remove(tag);
+        inContact = contacts.Count > 0;
     }
 
 

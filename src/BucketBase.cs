@@ -46,4 +46,9 @@ public class BucketBase : ScriptComponent
             }
         }
     }
+
+    private void OnDestroy()
+    {
+        Simulation.Instance.StepCallbacks.PostStepForward -= Post;
+    }
 }

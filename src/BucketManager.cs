@@ -736,7 +736,7 @@ public class BucketManager : BaseVehicleComponent, ILoadManager, ILoad
 
     public float GetOptimalLoadPercent()
     {
-        return (OptimalLoad) / currentLoad * 100f;
+        return currentLoad / OptimalLoad * 100f;
     }
 
     public int GetCurrentNumOfParticles()

@@ -188,7 +188,7 @@ public class DeformableTerrainManager : MonoBehaviour
                 terrain.ResetHeights();
                 if (terrain.Native == null)
                 {
-                    return;
+                    continue;
                 }
 
                 terrain.GetProperties().setSoilParticleSizeScaling(_particleSize);
@@ -220,14 +220,16 @@ public class DeformableTerrainManager : MonoBehaviour
     /// </summary>
     public void SubscribeToTerrainUpdates(Action<int, List<TerrainVertex>> modifiedVerticesHandler, Action<int> resetHandler)
     {
-        Simulation.Instance.StepCallbacks.SimulationPost += OnSimulationPost;
+        if (OnTerrainModified == null)
+            Simulation.Instance.StepCallbacks.SimulationPost += OnSimulationPost;
         OnTerrainModified += modifiedVerticesHandler;
         OnTerrainReset += resetHandler;
     }
 
     public void SubscribeToTerrainUpdates(Action<int, List<TerrainVertex>> modifiedVerticesHandler, Action<int> resetHandler, Action<int> modificationsStoppedHandler)
     {
-        Simulation.Instance.StepCallbacks.SimulationPost += OnSimulationPost;
+        if (OnTerrainModified == null)
+            Simulation.Instance.StepCallbacks.SimulationPost += OnSimulationPost;
         OnTerrainModified += modifiedVerticesHandler;
         OnTerrainModificationsStopped += modificationsStoppedHandler;
         OnTerrainReset += resetHandler;
@@ -238,17 +240,19 @@ public class DeformableTerrainManager : MonoBehaviour
     /// </summary>
     public void UnsubscribeFromTerrainUpdates(Action<int, List<TerrainVertex>> modifiedVerticesHandler, Action<int> resetHandler)
     {
-        Simulation.Instance.StepCallbacks.SimulationPost -= OnSimulationPost;
         OnTerrainModified -= modifiedVerticesHandler;
         OnTerrainReset -= resetHandler;
+        if (OnTerrainModified == null)
+            Simulation.Instance.StepCallbacks.SimulationPost -= OnSimulationPost;
     }
 
     public void UnsubscribeFromTerrainUpdates(Action<int, List<TerrainVertex>> modifiedVerticesHandler, Action<int> resetHandler, Action<int> modificationsStoppedHandler)
     {
-        Simulation.Instance.StepCallbacks.SimulationPost -= OnSimulationPost;
         OnTerrainModified -= modifiedVerticesHandler;
         OnTerrainModificationsStopped -= modificationsStoppedHandler;
         OnTerrainReset -= resetHandler;
+        if (OnTerrainModified == null)
+            Simulation.Instance.StepCallbacks.SimulationPost -= OnSimulationPost;
     }
 
     private void OnSimulationPost()

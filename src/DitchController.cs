@@ -96,13 +96,13 @@ public class DitchController : ScriptComponent, IDitch
     public double GetMovedMass()
     {
         CalculateCurrentValues();
-        return System.Math.Round(initialSubmergedMass - currentSubmergedMass >= 0 ? initialSubmergedMass - currentSubmergedMass : initialSubmergedMass, 3);
+        return System.Math.Round(initialSubmergedMass - currentSubmergedMass >= 0 ? initialSubmergedMass - currentSubmergedMass : 0, 3);
     }
 
     public double GetMovedVolume()
     {
         CalculateCurrentValues();
-        return System.Math.Round(initialSubmergedVolume - currentSubmergedVolume >= 0 ? initialSubmergedVolume - currentSubmergedVolume : initialSubmergedVolume, 3);
+        return System.Math.Round(initialSubmergedVolume - currentSubmergedVolume >= 0 ? initialSubmergedVolume - currentSubmergedVolume : 0, 3);
     }
 
     public double GetUncoveredPercentaje()

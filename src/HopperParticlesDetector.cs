@@ -20,6 +20,7 @@ public class HopperParticlesDetector : AGXParticlesDetector
 	public override void Initialize()
 	{
 		base.Initialize();
+		Simulation.Instance.StepCallbacks.PostStepForward -= CheckParticlesCollisions;
 		Simulation.Instance.StepCallbacks.PostStepForward += CheckParticlesCollisions;
 		geometryUUID = GetComponent<AGXUnity.Collide.Shape>().GetInitialized<AGXUnity.Collide.Shape>().NativeGeometry.getUuid();
 		numOfParticles = 0;
@@ -34,7 +35,7 @@ public class HopperParticlesDetector : AGXParticlesDetector
 			{
 				GranularBodySystem granularBodySystem = terrain.Native.getSoilSimulationInterface().getGranularBodySystem();
 				ParticlePtr particle = granularBodySystem.getParticle(contact.getParticleId());
-				if (contact.getParticleId() == 1u)
+				if (contact.getParticleId() == uint.MaxValue)
 				{
 					granularBodySystem.removeParticle(particle);
 				}
@@ -42,10 +43,15 @@ public class HopperParticlesDetector : AGXParticlesDetector
 				{
 					numOfParticles++;
 					CallOnMassVariation(numOfParticles);
-					contact.setParticleId(1u);
+					contact.setParticleId(uint.MaxValue);
 					granularBodySystem.removeParticle(particle);
 				}
 			}
 		}
+	}
+
+	private void OnDestroy()
+	{
+		Simulation.Instance.StepCallbacks.PostStepForward -= CheckParticlesCollisions;
 	}
 }

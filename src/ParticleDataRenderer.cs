@@ -207,10 +207,11 @@ public class ParticleDataRenderer : MonoBehaviour
 
             if (particlesAlive > 0)
             {
+                int particlesToDraw = particlesAlive;
                 for (int i = 0; i <= matricesArrayIndex; i++)
                 {
-                    Graphics.DrawMeshInstanced(particleMesh, 0, particleMaterial, matrices[i], Math.Min(1023, particlesAlive));
-                    particlesAlive = particlesAlive - RENDERER_LIMIT_SIZE;
+                    Graphics.DrawMeshInstanced(particleMesh, 0, particleMaterial, matrices[i], Math.Min(1023, particlesToDraw));
+                    particlesToDraw = particlesToDraw - RENDERER_LIMIT_SIZE;
                 }
             }
         }

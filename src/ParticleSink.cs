@@ -47,4 +47,9 @@ public class ParticleSink : ScriptComponent
         if (Input.GetKey(KeyCode.P))
             terrain.Native.getSoilSimulationInterface().createSoilParticle().setPosition(new agx.Vec3(UnityEngine.Random.Range(-.4f, .4f), 3, UnityEngine.Random.Range(-.4f, .4f)));
     }
+
+    private void OnDestroy()
+    {
+        Simulation.Instance.StepCallbacks.PostStepForward -= Post;
+    }
 }

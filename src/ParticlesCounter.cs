@@ -55,4 +55,9 @@ public class ParticlesCounter : ScriptComponent
 			}
 		}
 	}
+
+	private void OnDestroy()
+	{
+		Simulation.Instance.StepCallbacks.PostStepForward -= Post;
+	}
 }

@@ -124,13 +124,13 @@ public class PipelineDepthController : ScriptComponent, IDitch
     {
         CalculateCurrentValues();
         return Math.Round((this.initialSubmergedMass - this.currentSubmergedMass) >= 0 ?
-            this.initialSubmergedMass - this.currentSubmergedMass : this.initialSubmergedMass, 3);
+            this.initialSubmergedMass - this.currentSubmergedMass : 0, 3);
     }
 
     public double GetMovedVolume()
     {
         CalculateCurrentValues();
         return Math.Round((this.initialSubmergedVolume - this.currentSubmergedVolume) >= 0 ?
-           this.initialSubmergedVolume - this.currentSubmergedVolume : this.initialSubmergedVolume, 3);
+           this.initialSubmergedVolume - this.currentSubmergedVolume : 0, 3);
     }
 }

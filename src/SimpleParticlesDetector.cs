@@ -59,4 +59,9 @@ public class SimpleParticlesDetector : ScriptComponent
 		    }
 		}
     }
+
+    private void OnDestroy()
+    {
+        Simulation.Instance.StepCallbacks.PostStepForward -= Post;
+    }
 }

@@ -17,7 +17,7 @@ public class BucketTests : TestScene
     public BucketTests()
     {
         terrain = new GameObject("Terrain").AddComponent<DeformableTerrain>();
-        Particle(); // AGX numbers particles from 0; the detectors use id 1 to mark a contact they have counted
+        Particle(); // the terrain holds two particles already (AGX numbers them from 0)
         Particle();
     }
 
@@ -120,6 +120,7 @@ public class BucketTests : TestScene
         var bucket = Bucket();
         Host.Step();
         Assert.Equal(400f, bucket.LoadValue);
+        Assert.Equal(50f, bucket.GetOptimalLoadPercent()); // 400 of the optimal 800 kg
         Assert.Equal(1000f, bucket.GetMaxLoad());
         Assert.Equal(0.8f, bucket.GetOptimalLoadInTons());
         Assert.Equal(0.4f, bucket.LoadValueNormalized);
@@ -136,6 +137,8 @@ public class BucketTests : TestScene
         bucket.ResetContent();
         Assert.True(bucket.IsEmpty());
         Assert.Equal(0f, bucket.LoadValueNormalized);
+        Host.Step();
+        Assert.Equal(0f, bucket.GetOptimalLoadPercent());
     }
 
     [Fact]
@@ -274,5 +277,10 @@ public class BucketTests : TestScene
         Host.Step(26);
         Assert.Equal(draws, Graphics.Drawings.Skip(Graphics.Drawings.Count - draws.Length).Select(d => d.count));
         AssertNear(new Vector3(0, 1, 0), Graphics.Drawings[Graphics.Drawings.Count - draws.Length].matrices[1].MultiplyPoint3x4(Vector3.zero));
+
+        renderer.Pause = true;
+        int drawn = Graphics.Drawings.Count;
+        Host.Step();
+        Assert.Equal(draws, Graphics.Drawings.Skip(drawn).Select(d => d.count)); // paused, the particles stay where they are
     }
 }

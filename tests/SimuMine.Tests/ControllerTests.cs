@@ -170,6 +170,12 @@ public class ControllerTests : VehicleRigScene
         Assert.Equal(-0.3f, Speed("BucketStructureRightPrismatic").Speed, 5);
         Assert.Equal(0.3f, Speed("DrawbarShiftPrismatic").Speed, 5);
         Assert.Equal(0.3f, Speed("RightLiftCylinderPrismatic").Speed, 5);
+
+        Angle("BucketStructureRightPrismatic", 0);
+        Angle("BucketStructureLeftPrismatic", 1);
+        Host.Step(2); // the link bar at its end: the drawbar locks
+        Assert.Equal(1f, grader.LinkBarPosition);
+        Assert.True(Lock("DrawbarShiftPrismatic").Enable);
     }
 
     [Fact]
@@ -202,6 +208,7 @@ public class ControllerTests : VehicleRigScene
     {
         var terrains = new FakeTerrainService();
         terrains.Terrains.Add(new GameObject("Terrain").AddComponent<DeformableTerrain>());
+        terrains.Terrains.Add(new GameObject("Mound").AddComponent<DeformableTerrain>());
         var grader = Grader(out var driveTrain, out var contact, terrains);
         Angle("_moldboardTipHinge", 0.5);
         Angle("LeftWheelLeanHinge", -0.25);
@@ -217,7 +224,11 @@ public class ControllerTests : VehicleRigScene
         Assert.True(grader.IsBladeDigging);
         Assert.True(contact.ContactHasTag("Bucket"));
         Assert.False(contact.ListHasTag("Ripper"));
+        Simulation.Instance.ContactCallbacks.AddContact(blade, terrains.Terrains[1]);
+        Host.Step();
         Simulation.Instance.ContactCallbacks.RemoveContact(blade, terrains.Terrains[0]);
+        Assert.True(grader.IsBladeDigging); // still in the mound
+        Simulation.Instance.ContactCallbacks.RemoveContact(blade, terrains.Terrains[1]);
         Assert.False(contact.inContact);
         Assert.False(grader.IsBladeDigging);
     }

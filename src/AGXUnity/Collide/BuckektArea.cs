@@ -70,13 +70,13 @@ namespace AGXUnity.Collide
                     {
                         ParticlePtr particle = granularBodySystem.getParticle(contact.getParticleId());
 
-                        if (contact.getParticleId() == 1)
+                        if (contact.getParticleId() == uint.MaxValue)
                         {
                             granularBodySystem.removeParticle(particle);
                         }
                         else
                         {
-                            contact.setParticleId(1);
+                            contact.setParticleId(uint.MaxValue);
                         
                             if (!bucketManager.IsFull())
                             {

@@ -1127,11 +1127,11 @@ namespace VehicleDynamics.AGX
                 SetDrawbarShift(NormalizedDrawbarShiftCmd);
             }
             else if (ReleaseLinkBar && HasValue(NormalizedRightLiftCylinderCmd) &&
-                     (_linkBarPostion != 1 || _linkBarPostion != -1))
+                     (_linkBarPostion != 1 && _linkBarPostion != -1))
             {
                 SetDrawbarShift(NormalizedRightLiftCylinderCmd);
             }
-            else if ((!ReleaseLinkBar && HasValue(NormalizedLeftLiftCylinderCmd)) || HasValue(NormalizedRightLiftCylinderCmd))
+            else if (!ReleaseLinkBar && (HasValue(NormalizedLeftLiftCylinderCmd) || HasValue(NormalizedRightLiftCylinderCmd)))
                 return;
             else
                 LockDrawbarShift();
