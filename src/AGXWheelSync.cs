@@ -278,7 +278,7 @@ public class AGXWheelSync : NetAuthorityBehaviour
 
             _toPackage = _timeLine.Pop();
 
-            if (_toPackage.timeStamp - _fromPackage.timeStamp > MaxDelay)
+            if (_toPackage.timeStamp - _fromPackage.timeStamp > MaxDelay && !_timeLine.IsEmpty())
             {
                 _fromPackage = _timeLine.Pop();
                 _syncTime = _fromPackage.timeStamp - _delay;

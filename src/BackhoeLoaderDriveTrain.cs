@@ -395,7 +395,7 @@ public class BackhoeLoaderDriveTrain : DriveTrainController, IThrotle, ITraction
     bool IsOnSteepSlope(float degThreshold)
     {
         // look only at the rigid body, no extra traces
-        float pitch = Vector3.Angle(Vector3.up, _bodyRigidbody.LinearVelocity.normalized);
+        float pitch = Vector3.Angle(Vector3.up, _bodyRigidbody.transform.up);
         return pitch > degThreshold;
     }
 }

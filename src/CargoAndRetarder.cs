@@ -36,9 +36,12 @@ public class CargoAndRetarder : MonoBehaviour
         retarder = vs.MainVehicle.Dynamics.GetInteriorComponent<IRetarder>();
         foreach (var vehicle in (IEnumerable<IUserVehicle>)vs)
         {
-            cargo = vehicle.Dynamics.GetInteriorComponent<ICargo>();
-            if (cargo != null)
+            ICargo vehicleCargo = vehicle.Dynamics.GetInteriorComponent<ICargo>();
+            if (vehicleCargo != null)
+            {
+                cargo = vehicleCargo;
                 break;
+            }
         }
 
         retarder = vs.MainVehicle.Dynamics.GetInteriorComponent<IRetarder>();

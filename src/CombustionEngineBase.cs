@@ -33,7 +33,7 @@ public abstract class CombustionEngineBase : AGXUnity.ScriptComponent
     protected void Update()
     {
         _rpm = (float)_combustionEngine.getRPM();
-        _totalFuel += _combustionEngine.getCylinderAirMassFlow() / _combustionEngine.getAirFuelRatio() * GetSimulation().getTimeStep();
+        _totalFuel += _combustionEngine.getCylinderAirMassFlow() / _combustionEngine.getAirFuelRatio() * Time.deltaTime;
 
         if (!EngineRunning && IgnitionEnabled && IgnitionCmd)
         {

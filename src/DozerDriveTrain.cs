@@ -271,6 +271,8 @@ public class DozerDriveTrain : DriveTrainController, ITracksAGX, IDeceleratorThr
     private void ResetDriveTrain()
     {
         GetSimulation().remove(_powerLine);
+        foreach (Hinge brakeHinge in _lefttBrakeHinges) GetSimulation().remove(brakeHinge);
+        foreach (Hinge brakeHinge in _rightBrakeHinges) GetSimulation().remove(brakeHinge);
         _combustionEngine.Dispose();
         initialized = false;
     }
@@ -514,8 +516,8 @@ public class DozerDriveTrain : DriveTrainController, ITracksAGX, IDeceleratorThr
 
                 //If turn right (turnSign = 1) -> left positive, right negative
                 //If turn left (turnSign = -1) -> left negative, right positive
-                leftTrackRange = Mathf.Lerp(leftTrackRange, turnSign > 0 ? spin : leftCounterRotation, counterRotationLerpSpeed * Time.deltaTime);
-                rightTrackRange = Mathf.Lerp(rightTrackRange, turnSign > 0 ? leftCounterRotation : spin, counterRotationLerpSpeed * Time.deltaTime);
+                leftTrackRange = Mathf.Lerp(_leftGearRange, turnSign > 0 ? spin : leftCounterRotation, counterRotationLerpSpeed * Time.deltaTime);
+                rightTrackRange = Mathf.Lerp(_rightGearRange, turnSign > 0 ? leftCounterRotation : spin, counterRotationLerpSpeed * Time.deltaTime);
             }
         }
         else

@@ -228,6 +228,12 @@ public class ExcavatorDriveTrainWheels : DriveTrainController, ITracksAGX
     {
         _combustionEngine.disconnect(engineTorqueConverterShaft);
         engineTorqueConverterShaft.disconnectAll();
+        torqueConverterGearShaft.disconnectAll();
+        centralGearDifferentialShaft.disconnectAll();
+        differentialRightClutch.disconnectAll();
+        differentialLeftClutch.disconnectAll();
+        leftClutchLeftDifferential.disconnectAll();
+        rightClutchRightDifferential.disconnectAll();
 
         engineTorqueConverterShaft = null;
         torqueConverterGearShaft = null;
@@ -510,8 +516,8 @@ public class ExcavatorDriveTrainWheels : DriveTrainController, ITracksAGX
         {
             _rightGearRange = gearRange;
             _leftGearRange = gearRange;
-            _leftGear.setGearRatio(gearRange);
-            _rightGear.setGearRatio(gearRange);
+            SetGearValueLeft(gearRange);
+            SetGearValueRight(gearRange);
         }
 
         public void SetGearDirectionTracks(float leftGearRange, float rightGearRange)

@@ -24,7 +24,7 @@ public class UserPhysicCargoManager : PhysicCargoManager, DeformableTerrainsCarg
         IsUnloading = false;
         if (mass != prevMass)
         {
-            IsUnloading = true;
+            IsUnloading = mass < prevMass;
             prevMass = this.mass;
         }
     }

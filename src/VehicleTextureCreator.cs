@@ -14,7 +14,7 @@ public class VehicleTextureCreator<TDescriptor> : IDescriptorCreator<TDescriptor
     {
         foreach (VehicleTextureDescriptor.TransformPivot pivot in Descriptor.TransformPivots)
         {
-            if (pivot.Pivot != null)
+            if (pivot.Pivot != null && pivot.HasObjectPositionY)
             {
                 Vector3 position = pivot.Pivot.localPosition;
                 pivot.Pivot.localPosition = new Vector3(position.x, pivot.ObjectPositionY, position.z);

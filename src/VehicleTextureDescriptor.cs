@@ -15,6 +15,8 @@ public class VehicleTextureDescriptor : MonoBehaviour
             get { return _objectPositionY ?? (Pivot != null ? Mathf.RoundToInt(Pivot.localPosition.y) : 0); }
             set { _objectPositionY = value; }
         }
+
+        public bool HasObjectPositionY { get { return _objectPositionY.HasValue; } }
     }
 
     public List<TransformPivot> TransformPivots = new List<TransformPivot>();

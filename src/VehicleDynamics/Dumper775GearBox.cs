@@ -52,8 +52,8 @@ namespace VehicleDynamics {
                 } else if (currentGearLeverGear == GearboxAutomaticGear.D2) {
                     SetCurrentGear(2);
                 }
-                dumperBrakes.SetParkingBrake(currentGearLeverGear == GearboxAutomaticGear.P);
             }
+            dumperBrakes.SetParkingBrake(currentGearLeverGear == GearboxAutomaticGear.P);
         }
 
         void DesiredGearChanged (int desireGear) {
@@ -98,7 +98,7 @@ namespace VehicleDynamics {
 
             if (currentGear > currentDesiredGear) {
                 if (GetCustomRPMs() < rpmsTopRatios[currentGear]) {
-                    currentGear = currentDesiredGear;
+                    SetCurrentGear(currentDesiredGear);
                 }
             }
         }

@@ -134,6 +134,7 @@ namespace VehicleDynamics {
             if (automaticGearsIndex > automaticGears.Count -1) {
                 automaticGearsIndex = automaticGears.Count -1;
             }
+            SetAutomaticMode(automaticGears[automaticGearsIndex]);
         }
 
         public void ShiftManualGear(int shift) {

@@ -8,9 +8,9 @@ namespace VehicleDynamics {
     public class LPR2900GearBox : LowProfileGearBox {
         public enum LeverGears {
             MANUAL = 0,
-            SECOND = 1,
-            THIRD = 2,
-            FOURTH = 3
+            SECOND = 2,
+            THIRD = 3,
+            FOURTH = 4
         }
 
         [SerializeField] Text textCurrentGear;
@@ -55,7 +55,7 @@ namespace VehicleDynamics {
         }
 
         public void DesiredGearDown() {
-            if (currentDesiredGear > Gears.THIRD) {
+            if (currentDesiredGear > Gears.FIRST) {
                 currentDesiredGear = (Gears)currentDesiredGear - 1;
                 DesiredGearChanged(currentDesiredGear);
             }

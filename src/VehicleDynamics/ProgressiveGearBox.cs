@@ -37,7 +37,7 @@ namespace VehicleDynamics {
         // Limits the downshift to the first gear
         public override void GearDown() {
             if (leverGear == LeverGears.R) {
-                CalculateDesiredGearInc(ClampGear(_current.reverseGear ,numOfReverseGears), false);
+                CalculateDesiredGearInc(ClampGear(_current.reverseGear - 1 ,numOfReverseGears), false);
                 _current.reverseGear = ClampGear(_current.reverseGear - 1, numOfReverseGears);
             } else if (leverGear == LeverGears.F) {
                 CalculateDesiredGearInc(ClampGear(_current.forwardGear - 1 ,numOfForwardGears), true);

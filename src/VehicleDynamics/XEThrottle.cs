@@ -41,6 +41,7 @@ namespace VehicleDynamics
         public void UnlockThrottle()
         {
             IsThrottleLocked = false;
+            NormalizedThrottle = _throttle;
         }
     }
 }

@@ -217,6 +217,7 @@ namespace agxSDK
         public double getTimeStep() { return _timeStep; }
         public void setTimeStep(double timeStep) { _timeStep = timeStep; }
         public void add(agx.Constraint constraint) { Contents.Add(constraint); }
+        public bool remove(agx.Constraint constraint) { return Contents.Remove(constraint); }
         public void add(Assembly assembly) { Contents.Add(assembly); }
         public void add(agxCollide.Geometry geometry) { Contents.Add(geometry); }
         public void remove(Assembly assembly) { Contents.Remove(assembly); }

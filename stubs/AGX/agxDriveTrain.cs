@@ -100,5 +100,6 @@ namespace agxDriveTrain
         private bool _lock;
 
         public void setLock(bool locked) { _lock = locked; }
+        public bool getLock() { return _lock; }
     }
 }

@@ -124,7 +124,7 @@ public class CargoTests : TestScene
     }
 
     [Fact]
-    public void PhysicalCargoIsUnloadingWhileItsMassChanges()
+    public void PhysicalCargoIsUnloadingWhileItsMassFalls()
     {
         var manager = new GameObject("Bed").AddComponent<UserPhysicCargoManager>();
         var trigger = manager.gameObject.AddComponent<BoxCollider>();
@@ -135,7 +135,7 @@ public class CargoTests : TestScene
         Assert.False(manager.IsUnloading);
         Host.Trigger("OnTriggerEnter", trigger, rockCollider);
         Host.Step();
-        Assert.True(manager.IsUnloading);
+        Assert.False(manager.IsUnloading); // loading
         Host.Step();
         Assert.False(manager.IsUnloading);
         Host.Trigger("OnTriggerExit", trigger, rockCollider);
@@ -163,6 +163,17 @@ public class CargoTests : TestScene
         Assert.Equal(900f, retarder.MaxTorque, 3);
         Assert.Equal(1350f, retarder.PeakTorque, 3);
         Assert.Equal(0.825f, VPTireFrictionMultiplier.GetFrictionMultiplier(body), 4);
+
+        Host.Clear();
+        vehicle = Dumper();
+        retarder = vehicle.AddComponent<Retarder>();
+        retarder.MaxTorque = 1000;
+        vehicle.AddComponent<VehicleBase>();
+        cargo = new GameObject("SceneCargo").AddComponent<CargoManager>(); // no vehicle carries the cargo: the scene's manager does
+        Set(cargo, "payload", 20000f);
+        cargo.gameObject.AddComponent<CargoAndRetarder>();
+        Start();
+        Assert.Equal(800f, retarder.MaxTorque, 3);
     }
 
     [Fact]

@@ -101,6 +101,16 @@ public class DriveTrainTests : VehicleRigScene
         Assert.Equal(0, Get<Gear>(train, "frontGearComp").getGearRatio());
         Assert.Equal(new Vector2(1f, 1f), materials[1].FrictionCoefficients);
 
+        train.SetTractionMode(TractionMode.FourWD);
+        train.GetComponent<AGXUnity.RigidBody>().LinearVelocity = new Vector3(0, 0, 0.3f); // slowly, on flat ground
+        Host.Step();
+        Assert.False(Get<Differential>(train, "frontDifferential").getLock());
+        train.transform.rotation = Quaternion.Euler(-20, 0, 0); // up a steep slope
+        Host.Step();
+        Assert.True(Get<Differential>(train, "frontDifferential").getLock());
+        train.transform.rotation = Quaternion.identity;
+        train.SetTractionMode(TractionMode.TwoWD);
+
         train.GetComponent<AGXUnity.RigidBody>().LinearVelocity = new Vector3(3, 0, 4);
         Assert.Equal(18f, train.GetCurrentSpeed());
         Assert.False(train.IsGoingForward());
@@ -194,6 +204,11 @@ public class DriveTrainTests : VehicleRigScene
         Assert.Equal(-3.9, Gears(train, "_leftGears")[0].getGearRatio(), 3);
         Assert.Equal(3.9, Gears(train, "_rightGears")[0].getGearRatio(), 3);
         Assert.Equal(1, engine.getThrottle(), 5);
+        Set(train, "counterRotationLerpSpeed", 25f); // half way to the spin's ratio a frame
+        train.NormalizedSidewaysInput = 0.9f;
+        Host.Step(3);
+        Assert.Equal(2.925, Gears(train, "_leftGears")[0].getGearRatio(), 3); // -3.9, 0, 1.95, 2.925
+        Assert.Equal(-2.925, Gears(train, "_rightGears")[0].getGearRatio(), 3);
 
         train.GetComponent<DozerGearBox>().SetNMode();
         Host.Step();
@@ -238,6 +253,10 @@ public class DriveTrainTests : VehicleRigScene
         train.StartEngine(true);
         Assert.Contains(engine, line.Units);
         Assert.Single(engine.Connections);
+        Assert.Equal(2, Get<TorqueConverter>(train, "_torqueConverter").Connections.Count); // its old shafts went with the engine
+
+        train.SetGearDirection(-1);
+        Assert.All(Get<Gear[]>(train, "_leftGears").Concat(Get<Gear[]>(train, "_rightGears")), g => Assert.Equal(-1, g.getGearRatio()));
     }
 
     [Fact]

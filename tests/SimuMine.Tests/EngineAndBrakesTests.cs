@@ -34,16 +34,16 @@ public class EngineAndBrakesTests : TestScene
         engine.Engine.RPM = 1500;
         engine.IgnitionEnabled = true;
         engine.IgnitionCmd = true;
-        Host.Step();
+        Host.Frame(0.1f); // a frame of 0.1 s: the fuel of 0.1 s, whatever the physics step
         Assert.True(engine.IsEngineStarted());
         Assert.True(engine.IsRunning);
-        Assert.Equal(0.25, engine.GetTotalFuel(), 6);
+        Assert.Equal(0.05, engine.GetTotalFuel(), 6);
         Assert.Equal(1500, engine.GetRPM());
         Assert.Equal(0.5f, engine.GetNormalizedSpeed(), 5);
 
         engine.IgnitionEnabled = false;
         Host.Step();
         Assert.False(engine.IsEngineStarted());
-        Assert.Equal(0.5, engine.GetTotalFuel(), 6);
+        Assert.Equal(0.06, engine.GetTotalFuel(), 6);
     }
 }

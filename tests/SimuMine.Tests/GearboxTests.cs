@@ -158,6 +158,9 @@ public class GearboxTests : VehicleRigScene
         Assert.Equal(GearboxAutomaticGear.P, box.GetAutomaticMode());
         Assert.Equal(3, box.PreselectedGear);
 
+        box.SetAutomaticMode(GearboxAutomaticGear.D); // from park straight to drive
+        Assert.False(brakes.ParkingBrake);
+        Assert.Equal(2, box.AGXgearBox.getGear());
         box.SetAutomaticMode(GearboxAutomaticGear.R);
         Assert.Equal(0, box.AGXgearBox.getGear());
         Assert.False(brakes.ParkingBrake);
@@ -186,6 +189,14 @@ public class GearboxTests : VehicleRigScene
         Assert.Equal(3, box.Gear());
         Host.Step(200);
         Assert.Equal(3, box.Gear()); // the preselected top gear
+        box.ShiftSecuencialGear(1);
+        Host.Step(2);
+        Assert.Equal(4, box.Gear());
+        box.ShiftSecuencialGear(-1); // preselected 3 again: below the top rpm of 4th the gearbox takes it
+        engine.RPM = 1500;
+        Host.Step();
+        Assert.Equal(3, box.Gear());
+        Assert.Equal(4, box.AGXgearBox.getGear());
 
         engine.RPM = 900;
         Host.Step();
@@ -234,9 +245,9 @@ public class GearboxTests : VehicleRigScene
         Assert.Equal(3, box.AGXgearBox.getGear());
 
         box.LeverGearChanged(LPR2900GearBox.LeverGears.THIRD);
-        Assert.Equal(LowProfileGearBox.Gears.SECOND, box.currentGear);
+        Assert.Equal(LowProfileGearBox.Gears.THIRD, box.currentGear);
         Host.Step(5);
-        Assert.Equal(2, box.AGXgearBox.getGear()); // no manual shifting off MANUAL
+        Assert.Equal(3, box.AGXgearBox.getGear()); // no manual shifting off MANUAL
 
         var queries = box;
         Assert.Equal(GearboxAutomaticGear.P, queries.GetAutomaticMode());
@@ -247,5 +258,7 @@ public class GearboxTests : VehicleRigScene
         queries.ShiftAutomaticMode(5);
         Assert.Equal(GearboxAutomaticGear.N, queries.GetAutomaticMode());
         Assert.Equal(GearboxType.Manual, queries.Type());
+        box.DesiredGearDown();
+        Assert.Equal(LowProfileGearBox.Gears.SECOND, box.currentDesiredGear);
     }
 }

@@ -72,6 +72,12 @@ public class NetSyncTests : TestScene
 
         Assert.True(Quaternion.Euler(57.29578f, 11.45916f, 0) == remote.transform.Find("Wheel").localRotation);
         Assert.True(Quaternion.identity == vehicle.transform.Find("Wheel").localRotation);
+
+        for (int i = 0; i < 5; i++) Host.Frame(0.15f);
+        Host.Frame(0.5f); // a long frame: the next package comes more than half a second after the last
+        joints.AngularConstraint.Native.Angle = 2.0;
+        Send(6, 12);
+        Assert.True(Quaternion.Euler(114.5916f, 11.45916f, 0) == remote.transform.Find("Wheel").localRotation);
     }
 
     [Fact]
