@@ -1,6 +1,13 @@
-// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events): the components the project uses, keeping what is set on
-// them; the user's gestures (a click, pressing or dragging a slider) are what the host calls on them.
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): the components the project uses,
+// keeping what is set on them; the user's gestures (a click, pressing or dragging a slider) are what the host calls on them.
 using System.Collections.Generic;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.EventSystems
+{
+    /// <summary>The pointer's event that the event system hands to the UI's handlers.</summary>
+    public class PointerEventData { }
+}
 
 namespace UnityEngine.Events
 {
@@ -30,7 +37,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
 
         /// <summary>The user clicks the button.</summary>
-        public virtual void OnPointerClick() { onClick.Invoke(); }
+        public virtual void OnPointerClick(PointerEventData eventData) { onClick.Invoke(); }
     }
 
     public class Slider : MonoBehaviour
@@ -43,9 +50,9 @@ namespace UnityEngine.UI
         public float normalizedValue { get { return Mathf.InverseLerp(minValue, maxValue, value); } set { this.value = Mathf.Lerp(minValue, maxValue, value); } }
 
         /// <summary>The user presses the slider.</summary>
-        public virtual void OnPointerDown() { }
+        public virtual void OnPointerDown(PointerEventData eventData) { }
 
-        /// <summary>The user drags the slider's handle to a value.</summary>
-        public virtual void OnDrag(float dragged) { value = dragged; }
+        /// <summary>The user drags the slider's handle; the host sets the value the handle reaches, as the engine would.</summary>
+        public virtual void OnDrag(PointerEventData eventData) { }
     }
 }

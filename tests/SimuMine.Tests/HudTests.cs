@@ -117,7 +117,7 @@ public class HudTests : TestScene
         Instructor("Help_Available=true\nHelp_URL=http://127.0.0.1/help\n");
 
         Assert.True(help.button.gameObject.activeSelf);
-        help.button.OnPointerClick();
+        help.button.OnPointerClick(new UnityEngine.EventSystems.PointerEventData());
         Assert.Equal("http://127.0.0.1/help", Application.LastOpenedURL);
     }
 }

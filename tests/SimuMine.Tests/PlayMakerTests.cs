@@ -62,7 +62,8 @@ public class PlayMakerTests : TestScene
         statistics.Values["Time"] = 12;
         var fsm = Machine(State("Variable", new ContextVariableClean { contextVariable = "Lap" }, ("FINISHED", "Params")),
             State("Params", new ContextExerciseParamClear(), ("FINISHED", "Exercise")),
-            State("Exercise", new ContextExerciseClear(), ("FINISHED", "Wait")),
+            State("Exercise", new ContextExerciseClear(), ("FINISHED", "ParamsAgain")),
+            State("ParamsAgain", new ContextExerciseParamClear(), ("FINISHED", "Wait")), // with no statistics left
             State("Wait", null, ("CLEAR", "All")),
             State("All", new ContextClear(), ("FINISHED", "Done")),
             State("Done", null));
@@ -199,6 +200,8 @@ public class PlayMakerTests : TestScene
     {
         var fsm = Chain(new OnExerciseEnd());
         var recorder = new EndRecorder();
+        Host.Step(); // the FSM enters its state before the scene's context has started: no orchestrator yet
+        Assert.Equal("S0", fsm.ActiveStateName);
         var context = StartContext(Settings).Container;
         context.Resolve<IOrchestrator>().SubscribeFinalizeInScene(recorder);
 

@@ -9,6 +9,7 @@ using TellaDor.Services.Replay;
 using TellaDor.Services.Replay.DataTypes;
 using TellaDor.SimulatorModes;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class ReplayTests : TestScene
@@ -158,17 +159,18 @@ public class ReplayTests : TestScene
         Assert.Equal("00:00 / 00:02", controls.replayTime.text);
 
         controls.slider.value = 0.25f;
-        controls.playButton.OnPointerClick();
+        controls.playButton.OnPointerClick(new PointerEventData());
         Assert.Equal(new[] { false, true }, new[] { controls.playButton.gameObject.activeSelf, controls.pauseButton.gameObject.activeSelf });
         Host.Frame(1f);
         Assert.Equal(48, replay.CurrentReplayIndex);
         Assert.Equal("00:01 / 00:02", controls.replayTime.text);
         Assert.Equal(0.75f, controls.slider.value);
 
-        controls.pauseButton.OnPointerClick();
+        controls.pauseButton.OnPointerClick(new PointerEventData());
         Assert.False(replay.IsPlaying);
         Assert.True(controls.playButton.gameObject.activeSelf);
-        controls.slider.OnDrag(0.25f);
+        controls.slider.value = 0.25f; // the user drags the handle to a quarter
+        controls.slider.OnDrag(new PointerEventData());
         Assert.Equal(16, replay.CurrentReplayIndex);
     }
 

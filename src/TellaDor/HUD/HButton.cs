@@ -1,4 +1,5 @@
 using System;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TellaDor.HUD
@@ -7,9 +8,9 @@ namespace TellaDor.HUD
     {
         public event Action OnClickButton;
 
-        public override void OnPointerClick()
+        public override void OnPointerClick(PointerEventData eventData)
         {
-            base.OnPointerClick();
+            base.OnPointerClick(eventData);
             OnClickButton?.Invoke();
         }
     }

@@ -36,6 +36,11 @@ namespace TellaDor.HUD
             _telemetryService.OnServiceReady -= OnServiceReady;
             CheckTelemetry();
         }
+
+        private void OnDestroy()
+        {
+            _telemetryService.OnServiceReady -= OnServiceReady;
+        }
         
         private void CheckTelemetry()
         {

@@ -1,4 +1,5 @@
 using System;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TellaDor.HUD
@@ -8,15 +9,15 @@ namespace TellaDor.HUD
         public event Action OnClick;
         public event Action OnChangeValue;
 
-        public override void OnPointerDown()
+        public override void OnPointerDown(PointerEventData eventData)
         {
-            base.OnPointerDown();
+            base.OnPointerDown(eventData);
             OnClick?.Invoke();
         }
 
-        public override void OnDrag(float dragged)
+        public override void OnDrag(PointerEventData eventData)
         {
-            base.OnDrag(dragged);
+            base.OnDrag(eventData);
             OnChangeValue?.Invoke();
         }
     }

@@ -37,7 +37,7 @@ namespace TellaDor.PlayMaker.Actions
 
         public override void ExecuteContextOperation()
         {
-            ContextService.CurrentExerciseStatistics.Clear();
+            ContextService.CurrentExerciseStatistics?.Clear();
             ContextService.CurrentExerciseStatistics = null;
             ContextService.ClearVariable("SessionID");
 

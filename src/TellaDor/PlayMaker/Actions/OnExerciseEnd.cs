@@ -28,5 +28,10 @@ namespace TellaDor.PlayMaker.Actions
                 Finish();
             }
         }
+
+        public override void OnUpdate()
+        {
+            OnEnter();
+        }
     }
 }
