@@ -177,7 +177,17 @@ public class InfractionTests : VehicleRigScene
     [Fact]
     public void InfractionServiceRunsWithTheExercise()
     {
-        var service = Start(Vehicle()).Container.Resolve<IInfractionService>();
+        var vehicle = Vehicle(); // an excavator and a dumper in a scene with no terrain service: no unloads to watch
+        var excavator = vehicle.AddComponent<ExcavatorController>();
+        Joints(excavator, ConstraintType.Hinge, "SwingHinge", "_boomHinge", "_stickHinge", "_bucketHinge");
+        Joints(excavator, ConstraintType.Prismatic, "BoomPrismatic", "StickPrismatic", "BucketPrismatic");
+        Set(excavator, "bucketRB", new GameObject("Bucket").AddComponent<AGXUnity.RigidBody>());
+        vehicle.AddComponent<LoadableDumperDescriptor>().raycastBackDumperPosition = vehicle.transform;
+        vehicle.AddComponent<CargoTests.LoadManager>();
+        vehicle.AddComponent<VehicleCargoContainer>();
+        Detector<TurnedRightOnUnloadAGXInfraction>();
+        Detector<UnloadingCargoFromHighAGXInfraction>();
+        var service = Start(vehicle).Container.Resolve<IInfractionService>();
         Assert.True(service.IsServiceReady);
 
         Object.FindObjectOfType<SceneContext>().Container.Resolve<IOrchestrator>().InvokeEndExercise();

@@ -193,21 +193,25 @@ public class ReplayPartsTests : TestScene
         var settings = TerrainTests.Settings + "Configuration_Terrain_Record_Interval=0.5\n";
         Time.fixedDeltaTime = 0.03125f;
         var terrain = TerrainTests.UnityTerrain(0).gameObject.AddComponent<AGXUnity.Model.DeformableTerrain>();
+        var second = TerrainTests.UnityTerrain(1).gameObject.AddComponent<AGXUnity.Model.DeformableTerrain>();
         vehicle(true);
         TerrainTests.Service<TellaDor.Services.DeformableTerrains.DeformableTerrainAGXService>();
         Part("ReplayServices", true, part => part.AddComponent<ReplayServicesDescriptor>());
         simulation = StartContext(Settings("Simulator", true) + settings);
         for (int k = 0; k <= 30; k++)
         {
-            // digging for longer than the recorder's 0.5 s interval
-            if (k >= 5 && k <= 25) for (int i = 10; i <= 15; i++) for (int j = 10; j <= 15; j++) terrain.Native.SetHeight(i, j, 2.5);
+            // digging both terrains at once for longer than the recorder's 0.5 s interval, then the second one is reset
+            if (k >= 5 && k <= 25) for (int i = 10; i <= 15; i++) for (int j = 10; j <= 15; j++) { terrain.Native.SetHeight(i, j, 2.5); second.Native.SetHeight(i, j, 1.0); }
+            if (k == 27) simulation.Container.Resolve<IDeformableTerrainsOperationsService>().TerrainManager.ResetDeformableTerrainHeights(1);
             Host.Step();
         }
         var recorded = simulation.Container.Resolve<IDeformableTerrainsOperationsService>().TerrainManager.GetTerrainHeights(0);
+        var flat = simulation.Container.Resolve<IDeformableTerrainsOperationsService>().TerrainManager.InitialHeights[1];
         simulation.Container.Resolve<IOrchestrator>().InvokeEndExercise();
         Host.Clear();
 
         var replayed = TerrainTests.UnityTerrain(0);
+        var replayedSecond = TerrainTests.UnityTerrain(1);
         vehicle(false);
         var service = TerrainTests.Service<TellaDor.Services.DeformableTerrains.DeformableTerrainService>();
         Part("ReplayServices", true, part => part.AddComponent<ReplayServicesDescriptor>());
@@ -216,5 +220,6 @@ public class ReplayPartsTests : TestScene
         Assert.Empty(service.TerrainManager.ModifiedVerticesSinceConnection(0));
         replay.RewindToIndex(1f);
         Assert.Equal(recorded, replayed.terrainData.GetHeights(0, 0, 33, 33));
+        Assert.Equal(flat, replayedSecond.terrainData.GetHeights(0, 0, 33, 33));
     }
 }

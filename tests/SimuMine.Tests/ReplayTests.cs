@@ -142,6 +142,14 @@ public class ReplayTests : TestScene
         Host.Step(10);
         Assert.False(replay.IsPlaying); // the end of the recording
         Assert.Equal(64, replay.CurrentReplayIndex);
+
+        replay.StartReplay(0.25f);
+        replay.GoToIndex(1.5f); // seeking and rewinding while it plays: it plays on from there
+        Host.Step();
+        Assert.Equal(49, replay.CurrentReplayIndex);
+        replay.RewindToIndex(0.25f);
+        Host.Step();
+        Assert.Equal(17, replay.CurrentReplayIndex);
     }
 
     [Fact]

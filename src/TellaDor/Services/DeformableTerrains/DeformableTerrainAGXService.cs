@@ -160,7 +160,7 @@ namespace TellaDor.Services.DeformableTerrains
             foreach (AGXUnity.Model.DeformableTerrain dterrain in _deformableTerrains)
             {
                 if (dterrain.Native == null)
-                    return;
+                    continue;
 
                 // Configurar propiedades de trinchera
                 AGXVehicleParametersData vehicleParams = _vehicleConfigurationService.UserVehicle.AGXVehicleParameters;
@@ -497,9 +497,9 @@ namespace TellaDor.Services.DeformableTerrains
                 loadManagerSync.ForceSendLoadSync();
             }
 
-            RigidBody rb = remoteGo.GetComponent<RigidBody>();
+            _instructorRb = remoteGo.GetComponent<RigidBody>();
 
-            _collisionsService.RegisterDynamicRigidBody(rb, rb.GetComponent<MultiTag>());
+            _collisionsService.RegisterDynamicRigidBody(_instructorRb, _instructorRb.GetComponent<MultiTag>());
 
             netMessageService.RegisterServerBroadcastOthers<FloatNetMessage>(NetMessageType.FILL_BUCKET_PERCENT);
             _fillBucketPercentMessageId = netMessageService.RegisterClientMessageHandler<FloatNetMessage>(NetMessageType.FILL_BUCKET_PERCENT, ReceiveNetPercent);
@@ -534,7 +534,7 @@ namespace TellaDor.Services.DeformableTerrains
         {
             if (pendingVerticesLastTerrainID != -1 && pendingVerticesLastTerrainID != terrainId)
             {
-                return;
+                StartCoroutine(SendTerrainUpdatesCoroutine(pendingVerticesLastTerrainID));
             }
             pendingVerticesLastTerrainID = terrainId;
 
@@ -576,8 +576,10 @@ namespace TellaDor.Services.DeformableTerrains
 
         private void HandleOnTerrainModificationsStopped(int terrainId)
         {
-            pendingVertices.Clear();
-            pendingVerticesLastTerrainID = -1;
+            if (pendingVertices.Count > 0)
+            {
+                StartCoroutine(SendTerrainUpdatesCoroutine(pendingVerticesLastTerrainID));
+            }
         }
 
         private void SendAGXTerrainStatusMessage(int terrainId, byte[] data)

@@ -216,11 +216,11 @@ namespace TellaDor.Services.DeformableTerrains
                     {
                         algry.SetReplayAGXPhysics();
                     }
-                }
 
-                //Ligamos cada fx de los vehículos con la posibilidad de trazado de optimizaciones y estadísticas
-                _particlesFXManagers = _replayService.GraphicVehicles[0].GetComponentsInChildren<ParticlesFXManager>();
-                InitializeParticleFXManagersWithTelemetry();
+                    //Ligamos cada fx de los vehículos con la posibilidad de trazado de optimizaciones y estadísticas
+                    _particlesFXManagers = _replayService.GraphicVehicles[0].GetComponentsInChildren<ParticlesFXManager>();
+                    InitializeParticleFXManagersWithTelemetry();
+                }
             }
         }
 

@@ -35,7 +35,7 @@ namespace TellaDor.Services.Infraction
         {
             vehicleContainers = _vehicleService.MainVehicle.GetComponentsInVehicle<VehicleCargoContainer>();
             iExcavatorAGX = _vehicleService.MainVehicle.GetComponentInVehicle<VehicleDynamics.IExcavatorAGX>();
-            if (iExcavatorAGX == null || vehicleContainers ==null || vehicleContainers.Length == 0) return;
+            if (iExcavatorAGX == null || vehicleContainers ==null || vehicleContainers.Length == 0 || _deformableTerrainsService == null) return;
             foreach (var vehicleContainer in vehicleContainers)
             {
                 vehicleContainer.OnCargoVariation += OnShovelCargoVariation;

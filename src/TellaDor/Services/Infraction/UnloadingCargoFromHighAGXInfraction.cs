@@ -56,7 +56,7 @@ namespace TellaDor.Services.Infraction
         {
             vehicleContainers = _vehicleService.MainVehicle.GetComponentsInVehicle<VehicleCargoContainer>();
             _loadableDumperDescriptor = _vehicleService.MainVehicle.GetComponentInVehicle<LoadableDumperDescriptor>();
-            if (_loadableDumperDescriptor == null || vehicleContainers ==null || vehicleContainers.Length == 0) return;
+            if (_loadableDumperDescriptor == null || vehicleContainers ==null || vehicleContainers.Length == 0 || _deformableTerrainsService == null) return;
             foreach (var vehicleContainer in vehicleContainers)
             {
                 vehicleContainer.OnCargoVariation += OnShovelCargoVariation;

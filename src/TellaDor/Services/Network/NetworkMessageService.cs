@@ -47,7 +47,7 @@ namespace TellaDor.Services.Network
             NetworkServer.RegisterHandler((short)type, message =>
             {
                 T content = message.ReadMessage<T>();
-                foreach (NetworkConnection connection in NetworkServer.connections.Where(connection => connection != message.conn))
+                foreach (NetworkConnection connection in NetworkServer.connections.Where(connection => connection != null && connection != message.conn))
                 {
                     connection.Send((short)type, content);
                 }

@@ -75,6 +75,10 @@ namespace TellaDor.Services.Replay
                 var indexData = RecordData.Get(i);
                 if (indexData.terrainId != -1 && indexData.modifiedVertices.Length != 0)
                     terrainIdToLastDiggedTraceIndex[indexData.terrainId] = i;
+                else if (indexData.terrainId != -1)
+                    terrainIdToLastDiggedTraceIndex.Remove(indexData.terrainId);
+                else
+                    terrainIdToLastDiggedTraceIndex.Clear();
             }
 
             foreach (var lastDiggedTraceIndex in terrainIdToLastDiggedTraceIndex.Values)
@@ -82,6 +86,11 @@ namespace TellaDor.Services.Replay
                 var lastDiggedTrace = RecordData.Get(lastDiggedTraceIndex);
                 ApplyReplayDataToTerrain(lastDiggedTrace);
             }
+        }
+
+        public override void Unpause()
+        {
+            unPaused = true;
         }
 
         private void ApplyReplayDataToTerrain(ReplayDeformableTerrainAGXData data)

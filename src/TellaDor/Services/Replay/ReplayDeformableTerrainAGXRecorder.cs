@@ -110,9 +110,9 @@ namespace TellaDor.Services.Replay
         {
             while (true)
             {
-                if (isCoroutinePaused[terrainId])
+                if (isCoroutinePaused[terrainId] || (hasToRecord && data.terrainId != terrainId))
                 {
-                    yield return null; // Wait until resumed
+                    yield return null; // Wait until resumed, or until another terrain's change is recorded
                     continue;
                 }
 
@@ -147,7 +147,8 @@ namespace TellaDor.Services.Replay
             data.Clear();
             lastData.Clear();
 
-            terrainService.TerrainManager.UnsubscribeFromTerrainUpdates(HandleOnTerrainModified, HandleOnTerrainReset, HandleOnTerrainModificationsStopped);
+            terrainService.OnServiceReady -= OnTerrainServiceReady;
+            terrainService.TerrainManager?.UnsubscribeFromTerrainUpdates(HandleOnTerrainModified, HandleOnTerrainReset, HandleOnTerrainModificationsStopped);
         }
 
         protected override void WriteDefaultData()

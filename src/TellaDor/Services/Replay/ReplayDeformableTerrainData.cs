@@ -96,6 +96,7 @@ namespace TellaDor.Services.Replay
 
         public ReplayMultipleDeformableTerrainData(List<ReplayDeformableTerrainData> data)
         {
+            this.length = data.Count;
             this.Tiles.Clear();
 
             foreach (var t in data)

@@ -36,14 +36,23 @@ namespace TellaDor.Services.Replay
         private void Open()
         {
             Reader = new BinaryReader(File.OpenRead(_path));
-            if (Reader.ReadString() != Mark)
+            string mark;
+            try
+            {
+                mark = Reader.ReadString();
+                Version = (ReplayVersion)Reader.ReadInt16();
+                Session = new SessionInfo { RecordedAt = new DateTime(Reader.ReadInt64()) };
+            }
+            catch (IOException)
+            {
+                mark = null; // too short for a replay file's header
+            }
+            if (mark != Mark)
             {
                 CloseFile();
                 Debug.LogError("ReplayFileManager: " + _path + " is not a replay file");
                 return;
             }
-            Version = (ReplayVersion)Reader.ReadInt16();
-            Session = new SessionInfo { RecordedAt = new DateTime(Reader.ReadInt64()) };
             IsOpen = true;
         }
 

@@ -198,6 +198,10 @@ namespace TellaDor.Services.Replay
         public void GoToIndex(float time)
         {
             CurrentReplayIndex = RealTimeToIndex(time);
+            if (replayFile.Version == ReplayVersion.v0)
+            {
+                currentTime = time;
+            }
             if (replayFile.Version == ReplayVersion.v1)
             {
                 _currentRealReplayTime = time;
@@ -253,7 +257,8 @@ namespace TellaDor.Services.Replay
         {
             if (replayFile.Version == ReplayVersion.v0)
             {
-                CurrentReplayIndex = RealTimeToIndex(MathUtils.Scale(timeNormalized, 0, 1, 0, LastReplayTime));
+                currentTime = MathUtils.Scale(timeNormalized, 0, 1, 0, LastReplayTime);
+                CurrentReplayIndex = RealTimeToIndex(currentTime);
             }
 
             if (replayFile.Version == ReplayVersion.v1)
@@ -304,6 +309,7 @@ namespace TellaDor.Services.Replay
                 if (ObjectUtil.IsNull(template))
                 {
                     Debug.LogError($"{logTag} GameObject with replayID [{replayID}] not found");
+                    OnServiceFailed?.Invoke(this, 36, 6, "replay_object_not_found");
                     yield break;
                 }
 

@@ -142,7 +142,8 @@ namespace TellaDor.Services.Replay.DataTypes
 
             foreach (var item in CurrentModifierEventsState)
             {
-                if (data.CurrentModifierEventsState[item.Key] != CurrentModifierEventsState[item.Key])
+                bool state;
+                if (!data.CurrentModifierEventsState.TryGetValue(item.Key, out state) || state != item.Value)
                 {
                     return false;
                 }
