@@ -69,4 +69,9 @@ public class ParticlesRemover : ScriptComponent
 			}
 		}
 	}
+
+	private void OnDestroy()
+	{
+		Simulation.Instance.StepCallbacks.PostStepForward -= Post;
+	}
 }

@@ -53,4 +53,8 @@ public class ShovelBaseRemover : ScriptComponent
         }
     }
     
+    private void OnDestroy()
+    {
+        Simulation.Instance.StepCallbacks.PostStepForward -= Post;
+    }
 }
