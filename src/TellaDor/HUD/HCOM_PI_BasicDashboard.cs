@@ -30,7 +30,7 @@ namespace TellaDor.HUD
             basicDashboardDescriptor = descriptor as HDES_IG_BasicDashboard;
             basicDashboardHandler = new BasicDashboardHandler(basicDashboardDescriptor);
 
-            if (!_configuration.TryGetValue("Product_Has_ObserverPanel", out bool mustRemove) || !mustRemove)
+            if (!_configuration.TryGetValue("Product_Has_ObserverPanel", out bool hasObserverPanel) || !hasObserverPanel)
             {
                 basicDashboardHandler.RemoveController(false, gameObject);
             }

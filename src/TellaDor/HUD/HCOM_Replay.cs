@@ -38,9 +38,9 @@ namespace TellaDor.HUD
             replayDescriptor.pauseButton.OnClickButton += OnClickPauseButton;
         }
 
-        private void HandleOnSceneReplayProgress(float replayIndex)
+        private void HandleOnSceneReplayProgress(float normalized)
         {
-            replayDescriptor.slider.normalizedValue = replayIndex;
+            replayDescriptor.slider.normalizedValue = normalized;
             RefreshTimePositionSlider();
             OnClickPauseButton();
         }

@@ -12,9 +12,9 @@ namespace TellaDor.PlayMaker.Actions
 
         public override void OnEnter()
         {
-            string c;
-            this.Configuration.TryGetValue(configurationKey, out c);
-            this.storeConfigurationValueIn.Value = c;
+            string value;
+            this.Configuration.TryGetValue(configurationKey, out value);
+            this.storeConfigurationValueIn.Value = value;
             Finish();
         }
     }
