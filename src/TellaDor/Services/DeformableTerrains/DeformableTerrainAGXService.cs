@@ -146,7 +146,7 @@ namespace TellaDor.Services.DeformableTerrains
             TerrainManager.Initialize();
             InitNet();
             this.IsServiceReady = true;
-            this.OnServiceReady?.Invoke((IService)this);
+            this.OnServiceReady?.Invoke(this);
         }
 
 

@@ -294,8 +294,8 @@ namespace TellaDor.Services.DeformableTerrains
         {
             if (!_initialrequest)
             {
-                var terraintransfrom = _vehicleService.MainVehicle.GetComponentInVehicle<NetworkIdentity>();
-                var netid = terraintransfrom.netId;
+                var vehicleIdentity = _vehicleService.MainVehicle.GetComponentInVehicle<NetworkIdentity>();
+                var netid = vehicleIdentity.netId;
                 _netService.ClientSendMessageToServer(NetMessageType.INSTRUCTOR_VEHICLE_NETID, new NetIdentityNetMessage(netid));
                 _initialrequest = true; //Avoids sending more than once
             }

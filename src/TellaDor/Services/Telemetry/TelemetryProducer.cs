@@ -75,9 +75,9 @@ namespace TellaDor.Services.Telemetry
             if (_retarder != null && _retarder.HasSettings) _telemetry.SetValue(TelemetryId.Retarder, _retarder.MaxTorque);
         }
 
-        private void Publish(TelemetryId id, bool flag)
+        private void Publish(TelemetryId id, bool state)
         {
-            _telemetry.SetValue(id, flag ? 1f : 0f);
+            _telemetry.SetValue(id, state ? 1f : 0f);
         }
     }
 }

@@ -53,9 +53,9 @@ namespace TellaDor.Services.Telemetry
 
         private void TelemetryReceived(BaseNetMessage message)
         {
-            foreach (KeyValuePair<TelemetryId, float> value in ((TelemetryNetMessage)message).values)
+            foreach (KeyValuePair<TelemetryId, float> entry in ((TelemetryNetMessage)message).values)
             {
-                _values[value.Key] = value.Value;
+                _values[entry.Key] = entry.Value;
             }
             Ready();
         }

@@ -20,10 +20,10 @@ namespace TellaDor.Services.Network.Messages
         public override void Serialize(NetworkWriter writer)
         {
             writer.Write(values.Count);
-            foreach (KeyValuePair<TelemetryId, float> value in values)
+            foreach (KeyValuePair<TelemetryId, float> entry in values)
             {
-                writer.Write((int)value.Key);
-                writer.Write(value.Value);
+                writer.Write((int)entry.Key);
+                writer.Write(entry.Value);
             }
         }
 
