@@ -118,7 +118,7 @@ namespace TellaDor.Services.Replay
         public static bool AddRecorder<T>(GameObject go, DiContainer container, out T recorder)
             where T : MonoBehaviour, IReplayRecorder
         {
-            recorder = (T) container.InstantiateComponent<T>(go);
+            recorder = container.InstantiateComponent<T>(go);
             if (!recorder.ShouldAddRecorder())
             {
                 recorder.enabled = false;

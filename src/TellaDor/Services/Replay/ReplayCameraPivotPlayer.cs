@@ -51,9 +51,9 @@ namespace TellaDor.Services.Replay
 
         public override void Play(int index)
         {
-            var transforms = RecordData.Get(index);
-            child.transform.position = transforms.Position;
-            child.transform.eulerAngles = transforms.Rotation;
+            var transformData = RecordData.Get(index);
+            child.transform.position = transformData.Position;
+            child.transform.eulerAngles = transformData.Rotation;
         }
     }
 }

@@ -19,8 +19,8 @@ namespace TellaDor.Services.Replay
 
         public override void LoadDefaultData(BinaryReader reader)
         {
-            length = reader.ReadInt32();
-            this.length = (length == 0) ? (int) reader.ReadInt16() : -1;
+            int firstIndex = reader.ReadInt32();
+            length = (firstIndex == 0) ? (int) reader.ReadInt16() : -1;
         }
 
         public override void LoadData(BinaryReader reader, int lastIndex)

@@ -59,12 +59,12 @@ namespace TellaDor.Services.Replay
             };
             float[] pos = GetFloatArray(GetLinePoints());
 
-            float[] returnArray = new float[arrayLength];
+            float[] lineData = new float[arrayLength];
 
-            lineStatus.CopyTo(returnArray, 0);
-            pos.CopyTo(returnArray, 5);
+            lineStatus.CopyTo(lineData, 0);
+            pos.CopyTo(lineData, 5);
 
-            data = new ReplayMultipleFloatData(returnArray);
+            data = new ReplayMultipleFloatData(lineData);
 
             data.Write(Writer);
         }

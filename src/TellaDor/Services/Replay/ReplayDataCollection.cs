@@ -20,25 +20,25 @@ namespace TellaDor.Services.Replay
             {
                 return;
             }
-            KeyValuePair<int, T>[] keys = _recorded.ToArray();
-            _timeline = new T[System.Math.Max(lastIndex, keys[keys.Length - 1].Key) + 1];
+            KeyValuePair<int, T>[] entries = _recorded.ToArray();
+            _timeline = new T[System.Math.Max(lastIndex, entries[entries.Length - 1].Key) + 1];
             for (int i = 0; i < _timeline.Length; i++)
             {
-                int next = System.Array.FindIndex(keys, key => key.Key > i);
-                int previous = next < 0 ? keys.Length - 1 : next - 1;
+                int next = System.Array.FindIndex(entries, entry => entry.Key > i);
+                int previous = next < 0 ? entries.Length - 1 : next - 1;
                 if (previous < 0)
                 {
-                    _timeline[i] = keys[0].Value;
+                    _timeline[i] = entries[0].Value;
                 }
-                else if (next < 0 || keys[previous].Key == i)
+                else if (next < 0 || entries[previous].Key == i)
                 {
-                    _timeline[i] = keys[previous].Value;
+                    _timeline[i] = entries[previous].Value;
                 }
                 else
                 {
-                    int distance = keys[next].Key - keys[previous].Key;
-                    float time = (i - keys[previous].Key) / (float)distance;
-                    _timeline[i] = (T)keys[previous].Value.Interpolate(keys[previous].Value, keys[next].Value, time, distance);
+                    int distance = entries[next].Key - entries[previous].Key;
+                    float time = (i - entries[previous].Key) / (float)distance;
+                    _timeline[i] = (T)entries[previous].Value.Interpolate(entries[previous].Value, entries[next].Value, time, distance);
                 }
             }
         }

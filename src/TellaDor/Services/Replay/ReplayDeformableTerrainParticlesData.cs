@@ -22,39 +22,39 @@ namespace TellaDor.Services.Replay
         {
             int numItems = reader.ReadInt16();
 
-            TransformDataCompressor.CompressedTransformsData[] tempTransformData = new TransformDataCompressor.CompressedTransformsData[numItems];
+            TransformDataCompressor.CompressedTransformsData[] compressedTransforms = new TransformDataCompressor.CompressedTransformsData[numItems];
             for (int i = 0; i < numItems; i++)
             {
-                tempTransformData[i].Id = reader.ReadInt16();
-                tempTransformData[i].deltaPosition.x = reader.ReadByte();
-                tempTransformData[i].deltaPosition.y = reader.ReadByte();
-                tempTransformData[i].deltaPosition.z = reader.ReadByte();
-                tempTransformData[i].rotation.x = reader.ReadByte();
-                tempTransformData[i].rotation.y = reader.ReadByte();
-                tempTransformData[i].rotation.z = reader.ReadByte();
-                tempTransformData[i].scale = reader.ReadByte();
+                compressedTransforms[i].Id = reader.ReadInt16();
+                compressedTransforms[i].deltaPosition.x = reader.ReadByte();
+                compressedTransforms[i].deltaPosition.y = reader.ReadByte();
+                compressedTransforms[i].deltaPosition.z = reader.ReadByte();
+                compressedTransforms[i].rotation.x = reader.ReadByte();
+                compressedTransforms[i].rotation.y = reader.ReadByte();
+                compressedTransforms[i].rotation.z = reader.ReadByte();
+                compressedTransforms[i].scale = reader.ReadByte();
             }
             
-            Data.transformsData = tempTransformData;
+            Data.transformsData = compressedTransforms;
 
             int numPositionCorrectors = reader.ReadInt16();
-            TransformDataCompressor.PositionTransformDataCorrector[] nextTransformData = 
+            TransformDataCompressor.PositionTransformDataCorrector[] positionCorrectors = 
                 new TransformDataCompressor.PositionTransformDataCorrector[numPositionCorrectors];
 
             for(int i = 0; i < numPositionCorrectors; i++)
             {
-                nextTransformData[i].Id = reader.ReadInt16();
-                nextTransformData[i].position.x = reader.ReadSingle();
-                nextTransformData[i].position.y = reader.ReadSingle();
-                nextTransformData[i].position.z = reader.ReadSingle();
-                nextTransformData[i].rotation.x = reader.ReadByte();
-                nextTransformData[i].rotation.y = reader.ReadByte();
-                nextTransformData[i].rotation.z = reader.ReadByte();
-                nextTransformData[i].scale = reader.ReadByte();
+                positionCorrectors[i].Id = reader.ReadInt16();
+                positionCorrectors[i].position.x = reader.ReadSingle();
+                positionCorrectors[i].position.y = reader.ReadSingle();
+                positionCorrectors[i].position.z = reader.ReadSingle();
+                positionCorrectors[i].rotation.x = reader.ReadByte();
+                positionCorrectors[i].rotation.y = reader.ReadByte();
+                positionCorrectors[i].rotation.z = reader.ReadByte();
+                positionCorrectors[i].scale = reader.ReadByte();
             }
 
             Data.timeStamp = reader.ReadSingle();
-            Data.positionCorrector = nextTransformData;
+            Data.positionCorrector = positionCorrectors;
         }
 
         public override void Write(BinaryWriter writer)

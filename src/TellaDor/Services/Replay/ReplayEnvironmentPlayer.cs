@@ -53,9 +53,9 @@ namespace TellaDor.Services.Replay
             environmentService.SetWindIntensity(data.IntensityWind);
             environmentService.SetWindDirection(data.DirectionWind);
 
-            foreach (KeyValuePair<EnvironmentParams.TModifier, bool> key in data.CurrentModifierEventsState)
+            foreach (KeyValuePair<EnvironmentParams.TModifier, bool> modifierState in data.CurrentModifierEventsState)
             {
-                environmentService.SetModifier(key.Key, key.Value);
+                environmentService.SetModifier(modifierState.Key, modifierState.Value);
             }
 
             previousReplayPreset = data;

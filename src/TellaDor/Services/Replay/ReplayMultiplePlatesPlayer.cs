@@ -33,9 +33,9 @@ namespace TellaDor.Services.Replay
 
             for (var i = 0; i < _descriptors.Length; i++)
             {
-                foreach (var myList in _descriptors[i].TransformPivots)
+                foreach (var pivot in _descriptors[i].TransformPivots)
                 {
-                    myList.ObjectPositionY = data.Status[i];
+                    pivot.ObjectPositionY = data.Status[i];
                 }
 
                 _creators[i].SetSettings();

@@ -44,9 +44,9 @@ namespace TellaDor.Services.Replay
                     _plateCreator = DescriptorCreators<PlateDescriptor, PlateCreator>.Create(_descriptors[i].gameObject);
                     _plateCreator.InitializeCreator(Mode.Replay);
 
-                    foreach (var myList in _plateCreator.Descriptor.TransformPivots)
+                    foreach (var pivot in _plateCreator.Descriptor.TransformPivots)
                     {
-                        myList.ObjectPositionY = data.Status[i] - (i*100); 
+                        pivot.ObjectPositionY = data.Status[i] - (i*100); 
                     }
                     _plateCreator.SetSettings();
                 }
@@ -55,9 +55,9 @@ namespace TellaDor.Services.Replay
                     _wheelPivotCreator = DescriptorCreators<WheelsPivotDescriptor, WheelPivotCreator>.Create(_descriptors[i].gameObject);
                     _wheelPivotCreator.InitializeCreator(Mode.Replay);
 
-                    foreach (var myList in _wheelPivotCreator.Descriptor.TransformPivots)
+                    foreach (var pivot in _wheelPivotCreator.Descriptor.TransformPivots)
                     {
-                        myList.ObjectPositionY = data.Status[i] - (i * 100);
+                        pivot.ObjectPositionY = data.Status[i] - (i * 100);
                     }
                     _wheelPivotCreator.SetSettings();
                 }

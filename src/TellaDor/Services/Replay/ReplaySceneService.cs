@@ -115,17 +115,17 @@ namespace TellaDor.Services.Replay
 
         private void DeleteSceneReplayObjects()
         {
-            var replayObject = FindObjectsOfType<Registry.RegistrableIdentity>();
-            for (int i = 0; i < replayObject.Length; i++)
+            var replayObjects = FindObjectsOfType<Registry.RegistrableIdentity>();
+            for (int i = 0; i < replayObjects.Length; i++)
             {
-                if (!replayObject[i].name.Contains("Service")
-                    && replayObject[i].IsRegistredOnType(Registry.RegistryType.Replay))
+                if (!replayObjects[i].name.Contains("Service")
+                    && replayObjects[i].IsRegistredOnType(Registry.RegistryType.Replay))
                 {
-                    DestroyImmediate(replayObject[i].gameObject, false);
+                    DestroyImmediate(replayObjects[i].gameObject, false);
                 }
             }
 
-            replayObject = null;
+            replayObjects = null;
         }
 
         public void OnExerciseEndInScene()
@@ -415,11 +415,11 @@ namespace TellaDor.Services.Replay
 
             if (replayFile.Version == ReplayVersion.v1)
             {
-                float aux = 0;
+                float elapsedTime = 0;
                 for (int i = 0; i < _frameDurations.Length; i++)
                 {
-                    aux += _frameDurations[i];
-                    if (aux >= time)
+                    elapsedTime += _frameDurations[i];
+                    if (elapsedTime >= time)
                     {
                         return i;
                     }

@@ -61,13 +61,13 @@ namespace TellaDor.Services.Replay
         private void PositioningRotaryLights()
         {
             placedLights = true;
-            var vehicleDescriptorlayer = replayService.GetReplayObjectById(vehicleId)
+            var lightContainerDescriptor = replayService.GetReplayObjectById(vehicleId)
                 .GetComponent<SelectionRotatingLightContainerDescriptor>();
-            if (ObjectUtil.IsNotNull(vehicleDescriptorlayer))
+            if (ObjectUtil.IsNotNull(lightContainerDescriptor))
             {
-                for (int i = 0; i < vehicleDescriptorlayer.selectionRotatingLightContainers.Count; i++)
+                for (int i = 0; i < lightContainerDescriptor.selectionRotatingLightContainers.Count; i++)
                 {
-                    vehicleLightsDescriptor.RotatingLights[i].transform.SetParent(vehicleDescriptorlayer
+                    vehicleLightsDescriptor.RotatingLights[i].transform.SetParent(lightContainerDescriptor
                         .selectionRotatingLightContainers[i]);
                     vehicleLightsDescriptor.RotatingLights[i].transform.localPosition = Vector3.zero;
                     vehicleLightsDescriptor.RotatingLights[i].transform.localRotation = Quaternion.identity;
