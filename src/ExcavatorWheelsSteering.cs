@@ -41,9 +41,9 @@ public class ExcavatorWheelsSteering : MonoBehaviour
         var rightSign = Mathf.Sign(right);
         var leftAbs = Mathf.Abs(left);
         var rightAbs = Mathf.Abs(right);
-        var absResult = leftAbs - rightAbs;
+        var absDifference = leftAbs - rightAbs;
 
-        if (absResult != 0)
+        if (absDifference != 0)
         {
             if (rightSign == leftSign && left != 0 && right != 0)
             {
@@ -52,7 +52,7 @@ public class ExcavatorWheelsSteering : MonoBehaviour
                 return;
             }
 
-            if (absResult > 0)
+            if (absDifference > 0)
             {
                 SetLeftSteer(1);
                 SetRightSteer(-1);
@@ -64,7 +64,7 @@ public class ExcavatorWheelsSteering : MonoBehaviour
                 SetRightSteer(-1);
             }
         }
-        else if (absResult == 0 && leftSign != rightSign)
+        else if (absDifference == 0 && leftSign != rightSign)
         {
             if (rightSign > 0)
             {

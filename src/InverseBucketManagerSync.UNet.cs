@@ -12,7 +12,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"Command CmdGet called on client.");
+            UnityEngine.Debug.LogError("Command CmdGet called on client.");
         }
         else
         {
@@ -24,7 +24,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdGet called on server.");
+            UnityEngine.Debug.LogError("Command function CmdGet called on server.");
         }
         else if (base.isServer)
         {
@@ -45,7 +45,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"Command CmdSend called on client.");
+            UnityEngine.Debug.LogError("Command CmdSend called on client.");
         }
         else
         {
@@ -57,7 +57,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdSend called on server.");
+            UnityEngine.Debug.LogError("Command function CmdSend called on server.");
         }
         else if (base.isServer)
         {
@@ -80,7 +80,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC RpcGet called on server.");
+            UnityEngine.Debug.LogError("RPC RpcGet called on server.");
         }
         else
         {
@@ -92,7 +92,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC Function RpcGet called on client.");
+            UnityEngine.Debug.LogError("RPC Function RpcGet called on client.");
         }
         else
         {
@@ -109,7 +109,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC RpcUpdate called on server.");
+            UnityEngine.Debug.LogError("RPC RpcUpdate called on server.");
         }
         else
         {
@@ -121,7 +121,7 @@ public partial class InverseBucketManagerSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC Function RpcUpdate called on client.");
+            UnityEngine.Debug.LogError("RPC Function RpcUpdate called on client.");
         }
         else
         {

@@ -12,7 +12,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"Command CmdGetParticles called on client.");
+            UnityEngine.Debug.LogError("Command CmdGetParticles called on client.");
         }
         else
         {
@@ -24,7 +24,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdGetParticles called on server.");
+            UnityEngine.Debug.LogError("Command function CmdGetParticles called on server.");
         }
         else if (base.isServer)
         {
@@ -45,7 +45,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"Command CmdBroadcastParticle called on client.");
+            UnityEngine.Debug.LogError("Command CmdBroadcastParticle called on client.");
         }
         else
         {
@@ -57,7 +57,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdBroadcastParticle called on server.");
+            UnityEngine.Debug.LogError("Command function CmdBroadcastParticle called on server.");
         }
         else if (base.isServer)
         {
@@ -87,7 +87,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC RpcGetParticles called on server.");
+            UnityEngine.Debug.LogError("RPC RpcGetParticles called on server.");
         }
         else
         {
@@ -99,7 +99,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC Function RpcGetParticles called on client.");
+            UnityEngine.Debug.LogError("RPC Function RpcGetParticles called on client.");
         }
         else
         {
@@ -116,7 +116,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC RpcSetParticle called on server.");
+            UnityEngine.Debug.LogError("RPC RpcSetParticle called on server.");
         }
         else
         {
@@ -128,7 +128,7 @@ public partial class InverseParticlesSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC Function RpcSetParticle called on client.");
+            UnityEngine.Debug.LogError("RPC Function RpcSetParticle called on client.");
         }
         else
         {

@@ -37,15 +37,15 @@ public partial class InverseParticlesSync : NetAuthorityBehaviour
             ParticleSystemCurveMode mode = ps.main.startSpeed.mode;
 
             //mode is constant if mode=0, otherwise, it's between constant max min
-            float valmin = mode == ParticleSystemCurveMode.Constant ? ps.main.startSpeed.constant : ps.main.startSpeed.constantMin;
-            float valmax = mode == ParticleSystemCurveMode.Constant ? ps.main.startSpeed.constant : ps.main.startSpeed.constantMax;
+            float speedMin = mode == ParticleSystemCurveMode.Constant ? ps.main.startSpeed.constant : ps.main.startSpeed.constantMin;
+            float speedMax = mode == ParticleSystemCurveMode.Constant ? ps.main.startSpeed.constant : ps.main.startSpeed.constantMax;
 
             CallCmdBroadcastParticle(i,
                 ps.emission.enabled,
                 ps.main.startLifetimeMultiplier,
                 ps.main.startColor.color.a,
                ps.isPlaying,
-                (int)mode, valmin, valmax,
+                (int)mode, speedMin, speedMax,
                 ps.main.startSize.constant);
         }
     }
@@ -124,8 +124,8 @@ public partial class InverseParticlesSync : NetAuthorityBehaviour
     protected override void AddBehaviourToGameObject()
     {
         particles = GetComponentsInChildren<ParticleSystem>();
-        List<ParticleSystem> tempList = new List<ParticleSystem>();
-        List<string> tempList2 = new List<string>();
+        List<ParticleSystem> renderedParticles = new List<ParticleSystem>();
+        List<string> materialNames = new List<string>();
         if (particles == null || particles.Length == 0) { return; }
         for (int i = 0; i < particles.Length; i++)
         {
@@ -141,10 +141,10 @@ public partial class InverseParticlesSync : NetAuthorityBehaviour
                 Debug.LogError("ParticlesSync . Particle system's renderer does not have any material set. " + ps.gameObject.name + " . Removing from list.");
                 continue;
             }
-            tempList.Add(ps);
-            tempList2.Add(rend.sharedMaterial.name);
+            renderedParticles.Add(ps);
+            materialNames.Add(rend.sharedMaterial.name);
         }
-        particles = tempList.ToArray();
+        particles = renderedParticles.ToArray();
     }
 
     protected override void DefaultConfiguration()

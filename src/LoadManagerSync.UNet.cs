@@ -10,7 +10,7 @@ public partial class LoadManagerSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"Command CmdSend called on client.");
+            UnityEngine.Debug.LogError("Command CmdSend called on client.");
         }
         else
         {
@@ -22,7 +22,7 @@ public partial class LoadManagerSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdSend called on server.");
+            UnityEngine.Debug.LogError("Command function CmdSend called on server.");
         }
         else if (base.isServer)
         {
@@ -45,7 +45,7 @@ public partial class LoadManagerSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC RpcUpdate called on server.");
+            UnityEngine.Debug.LogError("RPC RpcUpdate called on server.");
         }
         else
         {
@@ -57,7 +57,7 @@ public partial class LoadManagerSync
     {
         if (!NetworkServer.active)
         {
-            UnityEngine.Debug.LogError((object)"RPC Function RpcUpdate called on client.");
+            UnityEngine.Debug.LogError("RPC Function RpcUpdate called on client.");
         }
         else
         {

@@ -7,7 +7,7 @@ public partial class LoadWeightLightsSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdBroadcastSetLoadweightLight called on server.");
+            UnityEngine.Debug.LogError("Command function CmdBroadcastSetLoadweightLight called on server.");
         }
         else if (base.isServer)
         {

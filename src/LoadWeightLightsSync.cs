@@ -16,7 +16,7 @@ public partial class LoadWeightLightsSync : NetAuthorityBehaviour
 		{
 			if (!NetworkServer.active)
 			{
-				UnityEngine.Debug.LogError((object)"Command CmdBroadcastSetLoadweightLight called on client.");
+				UnityEngine.Debug.LogError("Command CmdBroadcastSetLoadweightLight called on client.");
 			}
 			else
 			{
@@ -28,7 +28,7 @@ public partial class LoadWeightLightsSync : NetAuthorityBehaviour
 		{
 			if (!NetworkClient.active)
 			{
-				UnityEngine.Debug.LogError((object)"RPC RpcSetLoadweightLight called on server.");
+				UnityEngine.Debug.LogError("RPC RpcSetLoadweightLight called on server.");
 			}
 			else
 			{
@@ -40,7 +40,7 @@ public partial class LoadWeightLightsSync : NetAuthorityBehaviour
 		{
 			if (!NetworkServer.active)
 			{
-				UnityEngine.Debug.LogError((object)"RPC Function RpcSetLoadweightLight called on client.");
+				UnityEngine.Debug.LogError("RPC Function RpcSetLoadweightLight called on client.");
 			}
 			else
 			{
@@ -65,9 +65,7 @@ public partial class LoadWeightLightsSync : NetAuthorityBehaviour
 
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 		{
-			bool result = default(bool);
-			bool result2 = base.OnSerialize(writer, forceAll);
-			return result || result2;
+			return base.OnSerialize(writer, forceAll);
 		}
 
 		public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -7,7 +7,7 @@ public partial class MachineryTrackAnimationSync
     {
         if (!NetworkClient.active)
         {
-            UnityEngine.Debug.LogError((object)"Command function CmdBroadcastSetTracksAnimator called on server.");
+            UnityEngine.Debug.LogError("Command function CmdBroadcastSetTracksAnimator called on server.");
         }
         else if (base.isServer)
         {

@@ -32,11 +32,11 @@ public partial class MachineryTrackAnimationSync : NetAuthorityBehaviour
 		{
 			if (!NetworkServer.active)
 			{
-				UnityEngine.Debug.LogError((object)"Command CmdBroadcastSetTracksAnimator called on client.");
+				UnityEngine.Debug.LogError("Command CmdBroadcastSetTracksAnimator called on client.");
 			}
 			else
 			{
-				((MachineryTrackAnimationSync)obj).CmdBroadcastSetTracksAnimator(reader.ReadBoolean(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (float)reader.ReadSingle(), (float)reader.ReadSingle());
+				((MachineryTrackAnimationSync)obj).CmdBroadcastSetTracksAnimator(reader.ReadBoolean(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadSingle(), reader.ReadSingle());
 			}
 		}
 
@@ -44,11 +44,11 @@ public partial class MachineryTrackAnimationSync : NetAuthorityBehaviour
 		{
 			if (!NetworkClient.active)
 			{
-				UnityEngine.Debug.LogError((object)"RPC RpcSetTrackAnimator called on server.");
+				UnityEngine.Debug.LogError("RPC RpcSetTrackAnimator called on server.");
 			}
 			else
 			{
-				((MachineryTrackAnimationSync)obj).RpcSetTrackAnimator(reader.ReadBoolean(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), (float)reader.ReadSingle(), (float)reader.ReadSingle());
+				((MachineryTrackAnimationSync)obj).RpcSetTrackAnimator(reader.ReadBoolean(), (int)reader.ReadPackedUInt32(), (int)reader.ReadPackedUInt32(), reader.ReadSingle(), reader.ReadSingle());
 			}
 		}
 
@@ -56,7 +56,7 @@ public partial class MachineryTrackAnimationSync : NetAuthorityBehaviour
 		{
 			if (!NetworkServer.active)
 			{
-				UnityEngine.Debug.LogError((object)"RPC Function RpcSetTrackAnimator called on client.");
+				UnityEngine.Debug.LogError("RPC Function RpcSetTrackAnimator called on client.");
 			}
 			else
 			{
@@ -85,9 +85,7 @@ public partial class MachineryTrackAnimationSync : NetAuthorityBehaviour
 
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 		{
-			bool result = default(bool);
-			bool result2 = base.OnSerialize(writer, forceAll);
-			return result || result2;
+			return base.OnSerialize(writer, forceAll);
 		}
 
 		public override void OnDeserialize(NetworkReader reader, bool initialState)
@@ -165,14 +163,14 @@ public partial class MachineryTrackAnimationSync : NetAuthorityBehaviour
   
   private void SetLocalAnimator(bool left, int layer, int stateNameHash, float normalizedTime, float speed)
   {
-    var flaotAbs = Mathf.Abs(speed);
+    var absSpeed = Mathf.Abs(speed);
     if (left)
     {
       if (_leftAnimator != null)
       {
         if (_leftCoroutine != null)
           StopCoroutine(_leftCoroutine);
-        if (flaotAbs <= _threshold && _leftAnimator.GetFloat("Speed")!=0)
+        if (absSpeed <= _threshold && _leftAnimator.GetFloat("Speed")!=0)
         {
           _leftCoroutine = StartCoroutine(CRLerpTo0(_leftAnimator));
           return;
@@ -188,7 +186,7 @@ public partial class MachineryTrackAnimationSync : NetAuthorityBehaviour
         if (_rightCoroutine != null)
           StopCoroutine(_rightCoroutine);
         
-        if (flaotAbs <= _threshold && _rightAnimator.GetFloat("Speed") != 0)
+        if (absSpeed <= _threshold && _rightAnimator.GetFloat("Speed") != 0)
         {
           _rightCoroutine = StartCoroutine(CRLerpTo0(_rightAnimator));
           return;

@@ -22,7 +22,7 @@ public class MaterialSync : NetAuthorityBehaviour
 		{
 			if (!NetworkServer.active)
 			{
-				UnityEngine.Debug.LogError((object)"Command CmdBroadcast called on client.");
+				UnityEngine.Debug.LogError("Command CmdBroadcast called on client.");
 			}
 			else
 			{
@@ -34,7 +34,7 @@ public class MaterialSync : NetAuthorityBehaviour
 		{
 			if (!NetworkClient.active)
 			{
-				UnityEngine.Debug.LogError((object)"Command function CmdBroadcast called on server.");
+				UnityEngine.Debug.LogError("Command function CmdBroadcast called on server.");
 			}
 			else if (base.isServer)
 			{
@@ -57,7 +57,7 @@ public class MaterialSync : NetAuthorityBehaviour
 		{
 			if (!NetworkClient.active)
 			{
-				UnityEngine.Debug.LogError((object)"RPC Rpc called on server.");
+				UnityEngine.Debug.LogError("RPC Rpc called on server.");
 			}
 			else
 			{
@@ -69,7 +69,7 @@ public class MaterialSync : NetAuthorityBehaviour
 		{
 			if (!NetworkServer.active)
 			{
-				UnityEngine.Debug.LogError((object)"RPC Function Rpc called on client.");
+				UnityEngine.Debug.LogError("RPC Function Rpc called on client.");
 			}
 			else
 			{
@@ -95,9 +95,7 @@ public class MaterialSync : NetAuthorityBehaviour
 
 		public override bool OnSerialize(NetworkWriter writer, bool forceAll)
 		{
-			bool result = default(bool);
-			bool result2 = base.OnSerialize(writer, forceAll);
-			return result || result2;
+			return base.OnSerialize(writer, forceAll);
 		}
 
 		public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -210,7 +210,7 @@ public class ParticleDataRenderer : MonoBehaviour
                 int particlesToDraw = particlesAlive;
                 for (int i = 0; i <= matricesArrayIndex; i++)
                 {
-                    Graphics.DrawMeshInstanced(particleMesh, 0, particleMaterial, matrices[i], Math.Min(1023, particlesToDraw));
+                    Graphics.DrawMeshInstanced(particleMesh, 0, particleMaterial, matrices[i], Math.Min(RENDERER_LIMIT_SIZE, particlesToDraw));
                     particlesToDraw = particlesToDraw - RENDERER_LIMIT_SIZE;
                 }
             }

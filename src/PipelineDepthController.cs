@@ -38,8 +38,8 @@ public class PipelineDepthController : ScriptComponent, IDitch
         _id = this.gameObject.name;
         this.rb.enabled = true;
         Debug.Log("InitializePipeline " + _id);
-        cylinder.Height = (float)this.transform.localScale.z * 2;
-        cylinder.Radius = (float)cylinder.Radius * this.transform.localScale.x;
+        cylinder.Height = this.transform.localScale.z * 2;
+        cylinder.Radius = cylinder.Radius * this.transform.localScale.x;
         foreach (var shape in shapes)
         {
             AGXUnity.Collide.Box box = shape.GetComponentInChildren<AGXUnity.Collide.Box>();

@@ -55,7 +55,7 @@ public class UnloadZoneContainer: CCargoContainer
     
     private float ToTons(float value)
     {
-        return (float)((value) / 1000.0f);
+        return value / 1000.0f;
     }
     
     private bool isSandZone()

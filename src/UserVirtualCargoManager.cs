@@ -6,11 +6,11 @@ using Zenject;
 public class UserVirtualCargoManager : MonoBehaviour, DeformableTerrainsCargoManager
 {
     [SerializeField] private UnloadZoneChecker _checker;
-    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight0 = 154;
-    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight25 = 155;
-    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight50 = 156;
-    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight75 = 157;
-    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight100 = 158;
+    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight0 = RewiredActions.SetCargo0;
+    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight25 = RewiredActions.SetCargo25;
+    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight50 = RewiredActions.SetCargo50;
+    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight75 = RewiredActions.SetCargo75;
+    [Rewired.ActionIdProperty(typeof(RewiredActions))] private int weight100 = RewiredActions.SetCargo100;
 
     public bool IsUnloading { get; private set; } = false;
     public VehicleCargoContainer container;

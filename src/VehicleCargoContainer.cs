@@ -61,7 +61,7 @@ public class VehicleCargoContainer : CCargoContainer
 
     public delegate void RatioVariation(float previousRatio, float newRatio);
 
-    public delegate void CargoVariation(float previousRatio, float newRatio, float maxCargo);
+    public delegate void CargoVariation(float previousCargo, float newCargo, float maxCargo);
     public event RatioVariation OnRatioVariation = delegate { };
     public event CargoVariation OnCargoVariation = delegate { };
 }
