@@ -47,24 +47,24 @@ namespace VehicleDynamics {
         }
 
         protected override float GetCurrentGear() {
-            float value = 0;
+            float currentGear = 0;
             if (_driveTrain.IsWorking()) {
                 _totalTime ++;
             }
             if (leverGear == LeverGears.R) {
-                value = gears[(int)_current.reverseGear];
+                currentGear = gears[(int)_current.reverseGear];
                 if (_driveTrain.IsWorking()) {
                     _reverseGearTimeOn ++;
                 }
             } else if (leverGear == LeverGears.F) {
-                value = gears[(int)_current.forwardGear];
+                currentGear = gears[(int)_current.forwardGear];
             }
 
-            if (_driveTrain.IsWorking() && lastGear != value) {
-                SetAvgGear(value);
+            if (_driveTrain.IsWorking() && lastGear != currentGear) {
+                SetAvgGear(currentGear);
             }
-            lastGear = value;
-            return value;
+            lastGear = currentGear;
+            return currentGear;
         }
 
         protected override float GetReverseGearPercentage() {

@@ -104,9 +104,9 @@ namespace VehicleDynamics {
         }
 
         void UpdateTorqueCapacity () {
-            float p = dumperDriveTrain.GetInclinationPercent();
+            float inclinationPercent = dumperDriveTrain.GetInclinationPercent();
             float torqueCapacity = defaultTorqueCapacty;
-            if (p > 0.1f && currentGear >= 0) {
+            if (inclinationPercent > 0.1f && currentGear >= 0) {
                 torqueCapacity = cluthTorqueModifier[currentGear] * defaultTorqueCapacty;
             }
             if (torqueCapacity < 0) {

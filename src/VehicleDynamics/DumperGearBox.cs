@@ -176,11 +176,11 @@ namespace VehicleDynamics {
         }
 
         RealVector InitGearBox() {
-            RealVector gearBoxes = new RealVector();
+            RealVector ratios = new RealVector();
             for (int i = 0; i < gearRatios.Length; i ++) {
-                gearBoxes.Add(gearRatios[i]);
+                ratios.Add(gearRatios[i]);
             }
-            return gearBoxes;
+            return ratios;
         }
 
         public float GetCustomRPMs() {

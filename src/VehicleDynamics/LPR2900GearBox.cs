@@ -49,28 +49,28 @@ namespace VehicleDynamics {
 
         public void DesiredGearUp() {
             if (currentDesiredGear < Gears.THIRD) {
-                currentDesiredGear = (Gears)currentDesiredGear + 1;
+                currentDesiredGear = currentDesiredGear + 1;
                 DesiredGearChanged(currentDesiredGear);
             }
         }
 
         public void DesiredGearDown() {
             if (currentDesiredGear > Gears.FIRST) {
-                currentDesiredGear = (Gears)currentDesiredGear - 1;
+                currentDesiredGear = currentDesiredGear - 1;
                 DesiredGearChanged(currentDesiredGear);
             }
         }
 
         public void AutoGearUp() {
             if (currentGear < Gears.THIRD) {
-                currentGear = (Gears)currentGear + 1;
+                currentGear = currentGear + 1;
                 SetCurrentGear(currentGear);
             }
         }
 
         public void AutoGearDown() {
             if (currentGear > Gears.FIRST) {
-                currentGear = (Gears)currentGear - 1;
+                currentGear = currentGear - 1;
                 SetCurrentGear(currentGear);
             }
         }

@@ -177,11 +177,11 @@ namespace VehicleDynamics {
         }
 
     	agx.RealVector InitGearBox() {
-            agx.RealVector gearBoxes = new agx.RealVector();
+            agx.RealVector ratios = new agx.RealVector();
             for (int i = 0; i < gearRatios.Length; i ++) {
-                gearBoxes.Add(gearRatios[i]);
+                ratios.Add(gearRatios[i]);
             }
-            return gearBoxes;
+            return ratios;
         }
     }
 }

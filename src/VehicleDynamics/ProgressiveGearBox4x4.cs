@@ -35,14 +35,14 @@ namespace VehicleDynamics {
         protected override float GetDesiredGearRatio() {
             int gear;
             if (leverGear == LeverGears.F) {
-                gear = (int)Mathf.FloorToInt(_current.forwardGear);
+                gear = Mathf.FloorToInt(_current.forwardGear);
                 if (gear < numOfForwardGears - 1) {
                     return MathUtils.Scale(_current.forwardGear % 1, 0, 1, activeSet.forwardRatios[gear], activeSet.forwardRatios[gear + 1]);
                 }
                 return activeSet.forwardRatios[numOfForwardGears - 1];
             }
             if (leverGear == LeverGears.R) {
-                gear = (int)Mathf.FloorToInt(_current.reverseGear);
+                gear = Mathf.FloorToInt(_current.reverseGear);
                 if (gear < numOfReverseGears - 1) {
                     return MathUtils.Scale(_current.reverseGear % 1, 0, 1, activeSet.reverseRatios[gear], activeSet.reverseRatios[gear + 1]);
                 }

@@ -1310,9 +1310,9 @@ namespace VehicleDynamics.AGX
         /// </summary>
         public bool CheckCollisionWithLadder()
         {
-            var distanceBetweenTheRightSidePivots =
-                Vector3.Distance(leftBucketPivot.position, leftCabinPivot.position);
             var distanceBetweenTheLeftSidePivots =
+                Vector3.Distance(leftBucketPivot.position, leftCabinPivot.position);
+            var distanceBetweenTheRightSidePivots =
                 Vector3.Distance(rightBucketPivot.position, rightCabinPivot.position);
 
             return distanceBetweenTheLeftSidePivots <= ladderDistanceThreshold ||
