@@ -29,20 +29,20 @@ public class CollisionListener : ContactEventListener
     {
         if (contactInfo.rigidBody(objectA) is null || contactInfo.rigidBody(objectB) is null || !CanInvokeCallback)
         {
-            return KeepContactPolicy.Discard;
+            return KeepContactPolicy.REMOVE_CONTACT;
         }
 
-        return _impactCallback == null ? KeepContactPolicy.Discard : _impactCallback?.Invoke(arg0, contactInfo) ?? KeepContactPolicy.Discard;
+        return _impactCallback == null ? KeepContactPolicy.REMOVE_CONTACT : _impactCallback?.Invoke(arg0, contactInfo) ?? KeepContactPolicy.REMOVE_CONTACT;
     }
 
     public override KeepContactPolicy contact(double arg0, GeometryContact contactInfo)
     {
         if (contactInfo.rigidBody(objectA) is null || contactInfo.rigidBody(objectB) is null || !CanInvokeCallback)
         {
-            return KeepContactPolicy.Discard;
+            return KeepContactPolicy.REMOVE_CONTACT;
         }
 
-        return _contactCallback == null ? KeepContactPolicy.Discard : _contactCallback?.Invoke(arg0, contactInfo) ?? KeepContactPolicy.Discard;
+        return _contactCallback == null ? KeepContactPolicy.REMOVE_CONTACT : _contactCallback?.Invoke(arg0, contactInfo) ?? KeepContactPolicy.REMOVE_CONTACT;
     }
 
     public override void separation(double arg0, GeometryPair geometryPairInfo)

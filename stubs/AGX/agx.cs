@@ -241,8 +241,8 @@ namespace agxSDK
     /// <summary>Receives the contacts of the geometries it listens to; what it returns decides whether a contact is kept.</summary>
     public class ContactEventListener
     {
-        /// <summary>KEEP_CONTACT keeps it; REMOVE_CONTACT and Discard (this project's name for it) remove it.</summary>
-        public enum KeepContactPolicy { KEEP_CONTACT, REMOVE_CONTACT, REMOVE_CONTACT_IMMEDIATELY, Discard = REMOVE_CONTACT }
+        /// <summary>KEEP_CONTACT keeps it; REMOVE_CONTACT removes it.</summary>
+        public enum KeepContactPolicy { KEEP_CONTACT, REMOVE_CONTACT, REMOVE_CONTACT_IMMEDIATELY }
 
         public virtual KeepContactPolicy impact(double time, agxCollide.GeometryContact contact) { return KeepContactPolicy.KEEP_CONTACT; }
         public virtual KeepContactPolicy contact(double time, agxCollide.GeometryContact contact) { return KeepContactPolicy.KEEP_CONTACT; }

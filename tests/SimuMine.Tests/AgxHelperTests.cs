@@ -92,12 +92,12 @@ public class AgxHelperTests : TestScene
             (t, p) => { calls.Add("separation"); return true; },
             (t, c) => { calls.Add("contact"); return KeepContactPolicy.KEEP_CONTACT; });
         var bodies = new GeometryContact(bucket.Native, chassis.Native);
-        Assert.Equal(KeepContactPolicy.Discard, listener.impact(0.02, bodies)); // not yet listening
+        Assert.Equal(KeepContactPolicy.REMOVE_CONTACT, listener.impact(0.02, bodies)); // not yet listening
         listener.CanInvokeCallback = true;
         Assert.Equal(KeepContactPolicy.KEEP_CONTACT, listener.impact(0.02, bodies));
         Assert.Equal(KeepContactPolicy.KEEP_CONTACT, listener.contact(0.04, bodies));
         listener.separation(0.06, new GeometryPair());
-        Assert.Equal(KeepContactPolicy.Discard, listener.contact(0.08, new GeometryContact(bucket.Native, null))); // a static side
+        Assert.Equal(KeepContactPolicy.REMOVE_CONTACT, listener.contact(0.08, new GeometryContact(bucket.Native, null))); // a static side
         Assert.Equal(new[] { "impact", "contact", "separation" }, calls);
     }
 
