@@ -4,7 +4,7 @@ using TellaDor.Services;
 
 public class AGXParticlesDetector : MonoBehaviour
 {
-    public delegate void MassVariation(float val);
+    public delegate void MassVariation(float value);
     public event MassVariation OnMassVariation;
     public DeformableTerrain terrain;
 

@@ -358,12 +358,12 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command CmdSendWheel called on client.");
+            Debug.LogError("Command CmdSendWheel called on client.");
         }
         else
         {
-            ((AGXWheelSync)obj).CmdSendWheel((int)reader.ReadPackedUInt32(), (float)reader.ReadSingle(),
-                (float)reader.ReadSingle());
+            ((AGXWheelSync)obj).CmdSendWheel((int)reader.ReadPackedUInt32(), reader.ReadSingle(),
+                reader.ReadSingle());
         }
     }
 
@@ -371,11 +371,11 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"Command CmdFinishStream called on client.");
+            Debug.LogError("Command CmdFinishStream called on client.");
         }
         else
         {
-            ((AGXWheelSync)obj).CmdFinishStream((float)reader.ReadSingle());
+            ((AGXWheelSync)obj).CmdFinishStream(reader.ReadSingle());
         }
     }
 
@@ -383,7 +383,7 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdSendWheel called on server.");
+            Debug.LogError("Command function CmdSendWheel called on server.");
         }
         else if (isServer)
         {
@@ -407,7 +407,7 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"Command function CmdFinishStream called on server.");
+            Debug.LogError("Command function CmdFinishStream called on server.");
         }
         else if (isServer)
         {
@@ -429,12 +429,12 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcReceiveWheel called on server.");
+            Debug.LogError("RPC RpcReceiveWheel called on server.");
         }
         else
         {
-            ((AGXWheelSync)obj).RpcReceiveWheel((int)reader.ReadPackedUInt32(), (float)reader.ReadSingle(),
-                (float)reader.ReadSingle());
+            ((AGXWheelSync)obj).RpcReceiveWheel((int)reader.ReadPackedUInt32(), reader.ReadSingle(),
+                reader.ReadSingle());
         }
     }
 
@@ -442,11 +442,11 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkClient.active)
         {
-            Debug.LogError((object)"RPC RpcFinishStream called on server.");
+            Debug.LogError("RPC RpcFinishStream called on server.");
         }
         else
         {
-            ((AGXWheelSync)obj).RpcFinishStream((float)reader.ReadSingle());
+            ((AGXWheelSync)obj).RpcFinishStream(reader.ReadSingle());
         }
     }
 
@@ -454,7 +454,7 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"RPC Function RpcReceiveWheel called on client.");
+            Debug.LogError("RPC Function RpcReceiveWheel called on client.");
         }
         else
         {
@@ -474,7 +474,7 @@ public class AGXWheelSync : NetAuthorityBehaviour
     {
         if (!NetworkServer.active)
         {
-            Debug.LogError((object)"RPC Function RpcFinishStream called on client.");
+            Debug.LogError("RPC Function RpcFinishStream called on client.");
         }
         else
         {
@@ -507,9 +507,7 @@ public class AGXWheelSync : NetAuthorityBehaviour
 
     public override bool OnSerialize(NetworkWriter writer, bool forceAll)
     {
-        bool flag = false;
-        bool flag2 = base.OnSerialize(writer, forceAll);
-        return flag || flag2;
+        return base.OnSerialize(writer, forceAll);
     }
 
     public override void OnDeserialize(NetworkReader reader, bool initialState)

@@ -162,7 +162,7 @@ public class BackhoeLoaderDriveTrain : DriveTrainController, IThrotle, ITraction
 
         frontGearComp = new Gear();
         //This line is to connect the front differential shaft to the same shaft as the transfer case, so the front wheels can rotate manually
-        frontGearComp.setGearRatio((double)(radiusRear / radiusFront));
+        frontGearComp.setGearRatio(radiusRear / radiusFront);
         frontGearInputShaft = new Shaft();
         frontGearOutputShaft = new Shaft();
         shaftB.connect(frontGearInputShaft);
@@ -260,7 +260,7 @@ public class BackhoeLoaderDriveTrain : DriveTrainController, IThrotle, ITraction
 
     public override float GetCurrentSpeed()
     {
-        return (float)Mathf.Round(_bodyRigidbody.LinearVelocity.magnitude * 3.6f * 10f) / 10f;
+        return Mathf.Round(_bodyRigidbody.LinearVelocity.magnitude * 3.6f * 10f) / 10f;
     }
 
     public override bool IsGoingForward()
@@ -344,7 +344,7 @@ public class BackhoeLoaderDriveTrain : DriveTrainController, IThrotle, ITraction
 
         if ((frontGearComp != null))
         {
-            frontGearComp.setGearRatio((double)(_current4x4Enabled ? radiusRear / radiusFront : 0));
+            frontGearComp.setGearRatio(_current4x4Enabled ? radiusRear / radiusFront : 0);
         }
 
         if (gearBox != null)

@@ -161,11 +161,11 @@ public class BucketCell
         particlesContained += 1;
         if (fxPaticlesEnable && (fxParticles != null && fxParticles.Length > 0))
         {
-            foreach (var owp in fxParticles)
+            foreach (var fxParticle in fxParticles)
             {
-                if (owp && !owp.isEmitting)
+                if (fxParticle && !fxParticle.isEmitting)
                 {
-                    owp.Play();
+                    fxParticle.Play();
                 }
             }
         }
@@ -175,7 +175,7 @@ public class BucketCell
 
     private void UpdateFillingPercent()
     {
-        nFillingValue = (float)particlesContained / (float)capacity;
+        nFillingValue = (float)particlesContained / capacity;
         fillingPercent = nFillingValue * 125f;
         isFull = (particlesContained >= capacity);
         SetBonePositionBecauseOfContained();

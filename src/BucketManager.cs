@@ -224,7 +224,7 @@ public class BucketManager : BaseVehicleComponent, ILoadManager, ILoad
         bucketHalfWidth = bucketWidth * 0.5f;
 
         var totalCells = bucketCells.Length;
-        int cellCapacity = (int)Mathf.Ceil((float)maxParticlesAllowed / (float)totalCells);
+        int cellCapacity = (int)Mathf.Ceil((float)maxParticlesAllowed / totalCells);
         emptyingCoeficient = maxParticlesAllowed / timeMaxToDownload;
         for (int i = 0; i < totalCells; i++)
         {
@@ -549,7 +549,7 @@ public class BucketManager : BaseVehicleComponent, ILoadManager, ILoad
         }
         else
         {
-            LoadValueNormalized = (float)particlesContained / (float)maxParticlesAllowed;
+            LoadValueNormalized = (float)particlesContained / maxParticlesAllowed;
         }
 
         LoadPercent = LoadValueNormalized * 100f;

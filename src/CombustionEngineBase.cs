@@ -63,7 +63,7 @@ public abstract class CombustionEngineBase : AGXUnity.ScriptComponent
     }
     public float GetRPM()
     {
-        return (float)_rpm;
+        return _rpm;
     }
 
     public double GetTotalFuel()

@@ -40,8 +40,8 @@ public class DitchController : ScriptComponent, IDitch
         Debug.Log($"Shape Position {geometry.getPosition().x},{geometry.getPosition().y},{geometry.getPosition().z} y local {geometry.getLocalPosition().x},{geometry.getLocalPosition().y}, {geometry.getLocalPosition().z}");
         Vec3iVector elementosCelda = new Vec3iVector();
         terrain.getIntersectingActiveGridElements(geometry, elementosCelda, agxTerrain.Terrain.MassType.SOIL);
-        Vec3iVector activeElallocati = new Vec3iVector();
-        terrain.getIntersectingGridElements(geometry, activeElallocati);
+        Vec3iVector intersectingGridElements = new Vec3iVector();
+        terrain.getIntersectingGridElements(geometry, intersectingGridElements);
         double voxelVolume = terrain.getVoxelVolume();
         TerrainGridControl gridControl = terrain.getTerrainGridControl();
         double masa = 0;
@@ -67,8 +67,8 @@ public class DitchController : ScriptComponent, IDitch
     {
         Vec3iVector elementosCelda = new Vec3iVector();
         terrain.getIntersectingActiveGridElements(geometry, elementosCelda, agxTerrain.Terrain.MassType.SOIL);
-        Vec3iVector activeElallocati = new Vec3iVector();
-        terrain.getIntersectingGridElements(geometry, activeElallocati);
+        Vec3iVector intersectingGridElements = new Vec3iVector();
+        terrain.getIntersectingGridElements(geometry, intersectingGridElements);
         double voxelVolume = terrain.getVoxelVolume();
         TerrainGridControl gridControl = terrain.getTerrainGridControl();
         double masa = 0;

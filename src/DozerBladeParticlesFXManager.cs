@@ -44,11 +44,11 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 
 	protected override void PlayParticlesSIM()
 	{
-		if ((bool)descriptor.stonesSmoke && !descriptor.stonesSmoke.isEmitting)
+		if (descriptor.stonesSmoke && !descriptor.stonesSmoke.isEmitting)
 		{
 			descriptor.stonesSmoke.Play();
 		}
-		if ((bool)descriptor.ambiental && !descriptor.ambiental.isEmitting)
+		if (descriptor.ambiental && !descriptor.ambiental.isEmitting)
 		{
 			descriptor.ambiental.Play();
 		}
@@ -56,11 +56,11 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 
 	protected override void StopParticlesSIM()
 	{
-		if ((bool)descriptor.stonesSmoke && descriptor.stonesSmoke.isEmitting)
+		if (descriptor.stonesSmoke && descriptor.stonesSmoke.isEmitting)
 		{
 			descriptor.stonesSmoke.Stop();
 		}
-		if ((bool)descriptor.ambiental && descriptor.ambiental.isEmitting)
+		if (descriptor.ambiental && descriptor.ambiental.isEmitting)
 		{
 			descriptor.ambiental.Stop();
 		}
@@ -69,7 +69,7 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 	protected override void PlayParticlesPI()
 	{
 		AdjustStonesParticlesShape();
-		if ((bool)descriptor.stones && !descriptor.stones.isPlaying)
+		if (descriptor.stones && !descriptor.stones.isPlaying)
 		{
 			descriptor.stones.Play();
 			shrinking = false;
@@ -78,7 +78,7 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 
 	protected override void StopParticlesPI()
 	{
-		if ((bool)psStones && descriptor.stones.isPlaying)
+		if (psStones && descriptor.stones.isPlaying)
 		{
 			psStones.Stop(withChildren: true, ParticleSystemStopBehavior.StopEmitting);
 			shrinking = true;
@@ -92,11 +92,11 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 			value = Mathf.Clamp(value,0,1000f);
 			_posY = (descriptor.maxPositionY - descriptor.minPositionY) / descriptor.maxMassLoadedToBladeTop * value + descriptor.minPositionY;
 		}
-		Vector3 position = descriptor.leftCornerTransform.position;
-		Vector3 position2 = descriptor.groundLevelReference.position;
-		Vector3 position3 = descriptor.rightCornerTransform.position;
-        Vector3 position4 = descriptor.groundLevelReference.position;
-		float num = Mathf.Abs(descriptorTransform.right.y);
+		Vector3 leftCornerPosition = descriptor.leftCornerTransform.position;
+		Vector3 leftGroundLevelPosition = descriptor.groundLevelReference.position;
+		Vector3 rightCornerPosition = descriptor.rightCornerTransform.position;
+        Vector3 rightGroundLevelPosition = descriptor.groundLevelReference.position;
+		float absTilt = Mathf.Abs(descriptorTransform.right.y);
         if (_posY < 0.5f)
         {
             stonesShapePosition.z = _posY * descriptor.stonesZOffset;

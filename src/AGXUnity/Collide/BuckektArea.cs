@@ -107,8 +107,8 @@ namespace AGXUnity.Collide
             float newconX= conInLocal.x + halfScaleX;
             float newconZ = -conInLocal.z + halfScaleZ;
 
-            cellX = Mathf.Clamp((int)(newconX / (areaWidth / numOfXGridX)), 0, (int)numOfXGridX - 1);
-            cellZ = Mathf.Clamp((int)(newconZ / (areaDepth / numOfXGridZ)), 0, (int)numOfXGridZ - 1);
+            cellX = Mathf.Clamp((int)(newconX / (areaWidth / numOfXGridX)), 0, numOfXGridX - 1);
+            cellZ = Mathf.Clamp((int)(newconZ / (areaDepth / numOfXGridZ)), 0, numOfXGridZ - 1);
         }
 
         public void RequestAddParticle(int cellX, int cellZ)
