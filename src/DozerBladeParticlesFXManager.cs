@@ -115,7 +115,7 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 
 	private void LateUpdate()
 	{
-		if (shrinking && !(psStones == null))
+		if (shrinking && psStones != null)
 		{
 			int particleCount = psStones.particleCount;
 			if (particles == null || particles.Length < particleCount)
