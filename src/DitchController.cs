@@ -39,7 +39,7 @@ public class DitchController : ScriptComponent, IDitch
 
         Debug.Log($"Shape Position {geometry.getPosition().x},{geometry.getPosition().y},{geometry.getPosition().z} y local {geometry.getLocalPosition().x},{geometry.getLocalPosition().y}, {geometry.getLocalPosition().z}");
         Vec3iVector elementosCelda = new Vec3iVector();
-        terrain.getIntersectingActiveGridElements(geometry, elementosCelda, agxTerrain.Terrain.MassType.SOIL);
+        terrain.getIntersectingActiveGridElements(geometry, elementosCelda, agxTerrain.Terrain.MassType.SOLID);
         Vec3iVector intersectingGridElements = new Vec3iVector();
         terrain.getIntersectingGridElements(geometry, intersectingGridElements);
         double voxelVolume = terrain.getVoxelVolume();
@@ -66,7 +66,7 @@ public class DitchController : ScriptComponent, IDitch
     public void CalculateCurrentValues()
     {
         Vec3iVector elementosCelda = new Vec3iVector();
-        terrain.getIntersectingActiveGridElements(geometry, elementosCelda, agxTerrain.Terrain.MassType.SOIL);
+        terrain.getIntersectingActiveGridElements(geometry, elementosCelda, agxTerrain.Terrain.MassType.SOLID);
         Vec3iVector intersectingGridElements = new Vec3iVector();
         terrain.getIntersectingGridElements(geometry, intersectingGridElements);
         double voxelVolume = terrain.getVoxelVolume();

@@ -47,7 +47,7 @@ public class PipelineDepthController : ScriptComponent, IDitch
             this.geometry = shape.GetInitialized<AGXUnity.Collide.Box>().NativeGeometry;
             this.terrain = deformableTerrain.GetInitialized<DeformableTerrain>().Native;
             var activeElements = new Vec3iVector();
-            this.terrain.getIntersectingActiveGridElements(geometry, activeElements, agxTerrain.Terrain.MassType.HCM_BOUNDARY);
+            this.terrain.getIntersectingActiveGridElements(geometry, activeElements, agxTerrain.Terrain.MassType.SOLID);
             var elements = new Vec3iVector();
             this.terrain.getIntersectingGridElements(geometry, elements);
             var voxelVolume = this.terrain.getVoxelVolume();
@@ -79,7 +79,7 @@ public class PipelineDepthController : ScriptComponent, IDitch
         {
             this.geometry = shape.GetInitialized<AGXUnity.Collide.Box>().NativeGeometry;
             var activeElements = new Vec3iVector();
-            terrain.getIntersectingActiveGridElements(geometry, activeElements, agxTerrain.Terrain.MassType.HCM_BOUNDARY);
+            terrain.getIntersectingActiveGridElements(geometry, activeElements, agxTerrain.Terrain.MassType.SOLID);
             var elements = new Vec3iVector();
             terrain.getIntersectingGridElements(geometry, elements);
 

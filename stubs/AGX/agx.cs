@@ -386,7 +386,7 @@ namespace agxTerrain
 
     public class Terrain
     {
-        public enum MassType { SOIL, HCM_BOUNDARY }
+        public enum MassType { SOLID }
 
         private readonly SoilSimulationInterface _soil = new SoilSimulationInterface();
         private readonly Dictionary<Shovel, TerrainToolCollection> _tools = new Dictionary<Shovel, TerrainToolCollection>();

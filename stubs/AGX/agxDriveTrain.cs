@@ -100,6 +100,6 @@ namespace agxDriveTrain
         private bool _lock;
 
         public void setLock(bool locked) { _lock = locked; }
-        public bool getLock() { return _lock; }
+        public bool getLockEnabled() { return _lock; }
     }
 }

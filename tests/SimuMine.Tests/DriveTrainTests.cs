@@ -104,10 +104,10 @@ public class DriveTrainTests : VehicleRigScene
         train.SetTractionMode(TractionMode.FourWD);
         train.GetComponent<AGXUnity.RigidBody>().LinearVelocity = new Vector3(0, 0, 0.3f); // slowly, on flat ground
         Host.Step();
-        Assert.False(Get<Differential>(train, "frontDifferential").getLock());
+        Assert.False(Get<Differential>(train, "frontDifferential").getLockEnabled());
         train.transform.rotation = Quaternion.Euler(-20, 0, 0); // up a steep slope
         Host.Step();
-        Assert.True(Get<Differential>(train, "frontDifferential").getLock());
+        Assert.True(Get<Differential>(train, "frontDifferential").getLockEnabled());
         train.transform.rotation = Quaternion.identity;
         train.SetTractionMode(TractionMode.TwoWD);
 
