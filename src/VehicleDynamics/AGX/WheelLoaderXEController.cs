@@ -73,7 +73,7 @@ namespace VehicleDynamics.AGX
         {
             if (_boomKickout.ButtonActive)
             {
-                Start(_boomKickout, _boomKickout.SavedPosition);
+                StartKickout(_boomKickout, _boomKickout.SavedPosition);
             }
             else
             {
@@ -83,7 +83,7 @@ namespace VehicleDynamics.AGX
 
         public void ActivateKickoutBoomBottomMode()
         {
-            Start(_boomKickout, BoomPrismatic.GetController<RangeController>().Range.Min);
+            StartKickout(_boomKickout, BoomPrismatic.GetController<RangeController>().Range.Min);
         }
 
         public void SetKickoutBucketButtonActive(bool active)
@@ -100,7 +100,7 @@ namespace VehicleDynamics.AGX
         {
             if (_bucketKickout.ButtonActive)
             {
-                Start(_bucketKickout, _bucketKickout.SavedPosition);
+                StartKickout(_bucketKickout, _bucketKickout.SavedPosition);
             }
             else
             {
@@ -110,10 +110,10 @@ namespace VehicleDynamics.AGX
 
         public void ActivateKickoutBucketBottomMode()
         {
-            Start(_bucketKickout, BucketPrismatic.GetController<RangeController>().Range.Min);
+            StartKickout(_bucketKickout, BucketPrismatic.GetController<RangeController>().Range.Min);
         }
 
-        private void Start(Kickout kickout, float target)
+        private void StartKickout(Kickout kickout, float target)
         {
             kickout.Target = target;
             kickout.Running = true;
