@@ -433,18 +433,18 @@ namespace TellaDor.Services.Replay
 
         public float GetRealTimeCurrentPositionSlider(float timeNormalized)
         {
-            float auxTime = 0;
+            float sliderTime = 0;
 
             if (replayFile.Version == ReplayVersion.v0)
             {
-                auxTime = MathUtils.Scale(timeNormalized, 0, 1, 0, LastReplayTime);
+                sliderTime = MathUtils.Scale(timeNormalized, 0, 1, 0, LastReplayTime);
             }
             else if (replayFile.Version == ReplayVersion.v1)
             {
-                auxTime = MathUtils.Scale(timeNormalized, 0, 1, 0, _totalSimuRealTime);
+                sliderTime = MathUtils.Scale(timeNormalized, 0, 1, 0, _totalSimuRealTime);
             }
 
-            return auxTime;
+            return sliderTime;
         }
 
         /// <summary>
