@@ -261,10 +261,10 @@ namespace TellaDor.Services.DeformableTerrains
         {
             FloatNetMessage netMessage = message as FloatNetMessage;
             MotorVehicle graphicVehicle = _vehicleService.RemoteMotorVehicle.GraphicVehicle;
-            var agxVehiclesManagers = graphicVehicle.GetComponentsInChildren<AGXParticlesDetector>();
-            foreach (AGXParticlesDetector particleModifier in agxVehiclesManagers)
+            var particlesDetectors = graphicVehicle.GetComponentsInChildren<AGXParticlesDetector>();
+            foreach (AGXParticlesDetector particlesDetector in particlesDetectors)
             {
-                particleModifier.CallOnMassVariation(netMessage.value);
+                particlesDetector.CallOnMassVariation(netMessage.value);
             }
         }
 
