@@ -87,10 +87,10 @@ public class DozerBladeParticlesFXManager : DozerParticlesFXManager
 
 	protected override void AdjustStonesParticlesShape()
 	{
-		if (_telemetryService.TryGetValue(TelemetryId.MassLoaded, out float value))
+		if (_telemetryService.TryGetValue(TelemetryId.MassLoaded, out float massLoaded))
 		{
-			value = Mathf.Clamp(value,0,1000f);
-			_posY = (descriptor.maxPositionY - descriptor.minPositionY) / descriptor.maxMassLoadedToBladeTop * value + descriptor.minPositionY;
+			massLoaded = Mathf.Clamp(massLoaded,0,1000f);
+			_posY = (descriptor.maxPositionY - descriptor.minPositionY) / descriptor.maxMassLoadedToBladeTop * massLoaded + descriptor.minPositionY;
 		}
 		Vector3 leftCornerPosition = descriptor.leftCornerTransform.position;
 		Vector3 leftGroundLevelPosition = descriptor.groundLevelReference.position;

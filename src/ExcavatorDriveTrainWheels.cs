@@ -569,8 +569,8 @@ public class ExcavatorDriveTrainWheels : DriveTrainController, ITracksAGX
                 steeringComponent.SelectSteerDirection(leftGearRange, rightGearRange);
             }
 
-            SetLeftClutch(leftGearRange == 0 ? false : true);
-            SetRightClutch(rightGearRange == 0 ? false : true);
+            SetLeftClutch(leftGearRange != 0);
+            SetRightClutch(rightGearRange != 0);
             SetTracksThrottle(leftGearRange != 0 || rightGearRange != 0);
         }
 

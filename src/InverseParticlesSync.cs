@@ -96,10 +96,9 @@ public partial class InverseParticlesSync : NetAuthorityBehaviour
         }
         main.startSpeed = curve;
 
-        ParticleSystem.MainModule main2 = particles[particleIndex].main;
-        Color c = main2.startColor.color;
+        Color c = main.startColor.color;
         c = new Color(c.r, c.g, c.b, startColor);
-        main2.startColor = c;
+        main.startColor = c;
         if (isPlaying)
         {
             if (!particles[particleIndex].isPlaying)
